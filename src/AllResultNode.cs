@@ -2,7 +2,6 @@ using System;
 using devDept.Eyeshot.Entities;
 
 using RFC;
-using EntityOperators.Map;
 
 namespace Slide3
 {

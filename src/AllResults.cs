@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using devDept.Geometry;
-using devDept.Graphics;
-using devDept.Eyeshot.Translators;
-using devDept.Graphics.Rendering;
 using RFC;
 
 

@@ -1,8 +1,6 @@
 using System.IO;
 using RFC;
 using RFC.PropertyDefinitions;
-using RFC.Localization.StringLocalizer.Localizable;
-using RFC.Contexts;
 
 namespace Slide3
 {

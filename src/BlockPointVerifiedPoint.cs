@@ -1,6 +1,5 @@
 using BlockModel;
 using devDept.Geometry;
-using Slide3BlockModel;
 using Point3D = devDept.Geometry.Point3D;
 
 namespace Slide3

@@ -2,9 +2,6 @@ using System;
 using devDept.Eyeshot.Entities;
 
 using RFC;
-using ReliaSlide.Interop;
-using Slide3.Background;
-using EntityOperators.Map;
 
 namespace Slide3
 {

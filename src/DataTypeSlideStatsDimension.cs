@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using RFC;
 using static Slide3.SlideCharting;
-using SA = Slide3.SlideAnalysis;
 
 namespace Slide3
 {

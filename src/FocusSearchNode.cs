@@ -5,8 +5,6 @@ using System.Windows.Media;
 using RFC;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot;
-using devDept.Eyeshot.Translators;
-using EntityOperators.Comparer;
 
 namespace Slide3
 {

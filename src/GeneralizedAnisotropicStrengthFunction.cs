@@ -1,6 +1,4 @@
 using RFC;
-using RFC.Contexts;
-using RFC.Localization.StringLocalizer.Localizable;
 using RFC.PropertyDefinitions;
 using Slide3BlockModel;
 using System;

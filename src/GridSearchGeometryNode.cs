@@ -1,8 +1,6 @@
 using devDept.Eyeshot.Entities;
-using devDept.Graphics;
 using devDept.Geometry;
 
-using RFC = RF_Core;
 
 namespace Slide3
 {

@@ -1,7 +1,5 @@
-using EyeshotMath;
 using RFC;
 using RFCCore;
-using RFCUtilities;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;

@@ -1,18 +1,13 @@
-using CM2;
-using CSV;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using RFC;
-using UnitParsing.Utility;
-using UnitParsing.Unit;
 using System.Xml.Linq;
 using Slide3;
 using DesignStandards;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using devDept.Serialization;
 using System.Diagnostics.Eventing.Reader;
 
 namespace Slide3

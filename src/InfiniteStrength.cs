@@ -1,5 +1,4 @@
 using RFC;
-using Slide3.UI.UserInterface.Project;
 using System.ComponentModel;
 
 namespace Slide3

@@ -1,4 +1,3 @@
-using Slide3.Enums;
 using RFC;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using RFC;
-using Utility;
 
 namespace Slide3 {
     /// <summary>

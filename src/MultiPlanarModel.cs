@@ -1,8 +1,6 @@
-using devDept.Graphics;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using devDept.Serialization;
 
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using Slide3BlockModel;
 
 using RFC;
 using Slide3;

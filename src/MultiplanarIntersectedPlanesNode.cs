@@ -2,7 +2,6 @@ using System.Windows;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using EntityOperators;
-using EntityOperators.Map;
 using RFC;
 
 namespace Slide3

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using EntityOperators.Map;
 using RFC;
 
 namespace Slide3

@@ -1,4 +1,3 @@
-using PersisterTranslators;
 using System;
 
 namespace Slide3

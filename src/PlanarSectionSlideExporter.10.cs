@@ -1,10 +1,6 @@
-using CSVModel;
 using Slide3BlockModel;
 using Slide3.PropertyDefinitions;
-using Slide3.PropertyDefinitions.GroundWaterOptions;
-using Slide3.Interop;
 using devDept.Geometry;
-using RFCPersistence;
 using RFC;
 using RFC.BlockModel;
 using System;
@@ -12,7 +8,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Collections.Generic;
 using System.Linq;
-using static Slide3.Functions.SystemFunctions;
 using static DesignStandards.DesignStandardSettingsController;
 using DesignStandards;
 
@@ -20,7 +15,6 @@ using System.Windows;
 using static RFC.Functions.SystemFunctions;
 
 using System.Windows.Media.Media3D;
-using GeometryOperatorsAndVisGroup;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
@@ -30,33 +24,8 @@ namespace Slide3
     /// <summary>
     /// Class responsible for rewriting the Slide3 save file into a proper Slide2 file.
     /// </summary>
-    public class PlanarSectionSlideExporter : PlanarSectionExporter
+    public partial class PlanarSectionSlideExporter : PlanarSectionExporter
     {
-        //contains a key and value pair for values that indicate there was issues
-        //while trying to complete the task
-        private const string BOUNDARY_SIMPLIFICATION_ISSUE_KEY = "Boundary Simplification";
-        private const string BOUNDARY_SIMPLIFICATION_ISSUE_VALUE =
-            "Failed to complete boundary simplification on the Slide2 model.";
-
-        //project that we are dealing with.
-        private SlideProject _project;
-
-        //flag that indicates whether the geometry will too be cleaned after
-        //exporting the file.
-        private bool _geomCleanup;
-
-        //maximum distance from one edge to another for the edge interaction to
-        //get detected.
-        private double _epsilon;
-
-        //List of materials that will actually be exported to the new Slide2 model
-        private List<MaterialData> _lstMaterialsToExport;
-
-        //Dictionary of issues that might have occurred during the export.
-        //There could be application specific issues, thus it is not a string list,
-        //or using localization or utility files.
-        private Dictionary<string, string> _issues;
-
         /// <summary>
         /// Write GSI parameters to the file.
         /// </summary>

@@ -1,17 +1,8 @@
-using CSVModel;
 using devDept.Geometry;
-using LC;
 using Microsoft.Win32;
 using RFC;
 using RFC.BlockModel;
-using RFC.GeometryTermAssign;
-using RFC.SupportAssign;
-using RFC.SurfacesAssign.Mat;
-using RFC.SurfacesAssign.Water;
-using RFCPersistence;
 using Slide3;
-using Slide3.Slide2;
-using SliceIns;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -19,8 +10,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
-using static Slide3.DictUtils;
-using Textblock = RFC.SlopeStability.Textblock;
 using Vector2D = devDept.Geometry.Vector2D;
 
 namespace Slide3

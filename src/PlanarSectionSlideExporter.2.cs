@@ -7,10 +7,10 @@ using System.Windows;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using LORRAVIA;
-using LORRAVIA.PropertyDefinitions;
-using LORRAVIA.StageFactors;
-using LORRAVIAInterpolation;
+using RFC;
+using RFC.PropertyDefinitions;
+using RFC.StageFactors;
+using RFCInterpolation;
 using Slide3.PropertyDefinitions;
 using Point = System.Windows.Point;
 
@@ -23,7 +23,7 @@ namespace Slide3
         /// </summary>
         /// <param name="oldFunction">3d function used by the material</param>
         /// <param name="lstGridPts">points for new grid</param>
-        private void Interpolate2DDiscFnGridFrom3DFn(DiscreteFunctionStrengthFunction oldFunction, ObservableCollection<DiscreteFunctionPoints> lstGridPts, LORRAVIABackgroundWorker bw)
+        private void Interpolate2DDiscFnGridFrom3DFn(DiscreteFunctionStrengthFunction oldFunction, ObservableCollection<DiscreteFunctionPoints> lstGridPts, RFCBackgroundWorker bw)
         {
             List<InterpolationPoint3DData> cohesions = new List<InterpolationPoint3DData>();
             List<InterpolationPoint3DData> cohesionsCu = new List<InterpolationPoint3DData>();

@@ -1,4 +1,3 @@
-using CM2UtilClasses;
 using devDept.Geometry;
 using EntityOperators;
 using RFC;

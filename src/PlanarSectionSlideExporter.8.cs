@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-using LORRAVIA;
+using RFC;
 
-using Xceed.Wpf.Toolkit;
 
 using devDept.Geometry;
 
@@ -13,7 +12,7 @@ using Point = System.Windows.Point;
 using System.Windows.Media;
 using System.Diagnostics;
 using System.Windows;
-using PointF = LORRAVIA.PointF;
+using PointF = RFC.PointF;
 using Vector2D = devDept.Geometry.Vector2D;
 using System.Text;
 
@@ -172,7 +171,7 @@ namespace Slide3
             }
 
             List<Point3D> cloudPts = _exportedWaterGrid.points.Select(p => new Point3D(p.X, p.Y, p.Z)).ToList();
-            LORRAVIAFastPointCloud pointCloudsInSeparateGroundwater = new LORRAVIAFastPointCloud(cloudPts, _project.SlideModelGraph.GlobalOffset);
+            RFCFastPointCloud pointCloudsInSeparateGroundwater = new RFCFastPointCloud(cloudPts, _project.SlideModelGraph.GlobalOffset);
 
             var vol = (pointCloudsInSeparateGroundwater.BoxMax.X - pointCloudsInSeparateGroundwater.BoxMin.X)
             * (pointCloudsInSeparateGroundwater.BoxMax.Y - pointCloudsInSeparateGroundwater.BoxMin.Y)
@@ -200,8 +199,8 @@ namespace Slide3
             // the captured interpolatedPoints list.
             _project.LongActionHandler.DoLongAction((sender, e) =>
             {
-                (sender as LORRAVIABackgroundWorker).LongActionHandler.ExecOnGUI(new Action(() => {
-                    var interpolator = new LORRAVIAInterpolation.Interpolator(
+                (sender as RFCBackgroundWorker).LongActionHandler.ExecOnGUI(new Action(() => {
+                    var interpolator = new RFCInterpolation.Interpolator(
                             _exportedWaterGrid.Is3D,
                             _exportedWaterGrid.Plane2D_type,
                             _exportedWaterGrid.InterpolationMethod,
@@ -209,7 +208,7 @@ namespace Slide3
                             _project.SlideModelGraph.BoxMax
                         );
 
-                    // Samples are shifted by the global offset to match the LORRAVIAFastPointCloud
+                    // Samples are shifted by the global offset to match the RFCFastPointCloud
                     // built with the same offset above.
                     interpolator.InitializeInterpolation(_exportedWaterGrid.points
                         .Select(ip => new InterpolationPoint(ip.point - _project.SlideModelGraph.GlobalOffset, ip.CommonValue)).ToList());

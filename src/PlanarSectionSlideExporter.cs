@@ -8,12 +8,10 @@ using System.Windows;
 using System.Windows.Media;
 using Alphaleonis.Win32.Filesystem;
 using BlockModelSectionCreatorInterop;
-using CSVComponents;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using EntityOperators;
 using RFC;
-using StrengthFunctionOperator;
 
 namespace Slide3
 {

@@ -1,5 +1,3 @@
-using CADModel;
-using CSVModel;
 using RFC;
 using System;
 using System.Collections.Concurrent;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Alphaleonis.Win32.Filesystem;
 
 using RFC;
-using UnitParsingConverter;
 
 namespace Slide3
 {

@@ -1,5 +1,4 @@
 using RFC;
-using RFC.persistence;
 
 namespace Slide3
 {

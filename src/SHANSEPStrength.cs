@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using RFC;
-using RFCMath;
 
 namespace Slide3
 {
@@ -286,6 +285,27 @@ namespace Slide3
         public override string Formula
         {
             get { return @"\tau = A + \sigma'_{v}S\left(OCR\right)^{m}"; }
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = new RFCPropertyTree(this);
+            if (proj is SlideProject)
+            {
+                int strnode = tree.AddNodeToRoot("Strength", eRFCPropertyTreeFilters.STATISTICAL);
+                tree.AddNodeAsChild(strnode, "stressHistoryType", eRFCPropertyTreeFilters.NONE);
+                tree.AddNodeAsChild(strnode, "SHANSEP_a", eRFCPropertyTreeFilters.NONE);
+                tree.AddNodeAsChild(strnode, "SHANSEP_s", eRFCPropertyTreeFilters.NONE);
+                tree.AddNodeAsChild(strnode, "SHANSEP_m", eRFCPropertyTreeFilters.NONE);
+                tree.AddNodeAsChild(strnode, "isMaxShear", eRFCPropertyTreeFilters.NONE);
+                if (isMaxShear)
+                    tree.AddNodeAsChild(strnode, "MaxShear", eRFCPropertyTreeFilters.NONE);
+                tree.AddNodeAsChild(strnode, "isMaterialDependentVerticalStress", eRFCPropertyTreeFilters.NONE);
+                tree.AddNodeAsChild(strnode, "isTensile", new RFCPropertyNotFilter(new eRFCPropertyTreeFilters[] { eRFCPropertyTreeFilters.STATISTICAL }));
+                if (isTensile)
+                    tree.AddNodeAsChild(strnode, "TensileStrength", eRFCPropertyTreeFilters.NONE);
+            }
+            return tree;
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using devDept.Geometry;
 using System.Collections.Generic;
 using RFC;
-using UnitParsingConverter;
 
 namespace Slide3
 {

@@ -4,11 +4,9 @@ using System.Diagnostics;
  using devDept.Eyeshot;
  using devDept.Geometry;
 
-using SlideGeometry2D;
-using Set_Material;
-using SlideSeismicLoading;
+using static Slide3.SlideSeismicLoading;
 using RFC;
-using RFC.Units;
+using static RFC.Units;
 
  namespace Slide3
  {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using RFC;
-using PermissionResult = RFC.ManageModelChanges.PermissionResult;
-using BMSCInterface;
 using Slide3.PropertyDefinitions;
 
 namespace Slide3

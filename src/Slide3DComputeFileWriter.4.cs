@@ -1,12 +1,9 @@
-using CuttingBlockProcessor;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using RFC;
-using RFCPersistence.Vector3D;
 using System;
 using System.Linq;
 using System.Text;
-using Slide3Block;
 
 namespace Slide3
 {

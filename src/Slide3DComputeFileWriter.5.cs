@@ -1,15 +1,9 @@
-using CSVModel;
 using DesignStandards;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using EntityOperators;
 using RFC;
-using RFCPersistence;
-using Slide3BlockModel;
-using Slide3Shared;
-using Slide3ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

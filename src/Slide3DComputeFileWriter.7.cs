@@ -1,15 +1,8 @@
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using RFC;
-using RFC.Loading;
-using RFC.Loading.CompLoads;
 using RFC.StageFactors;
 using RFCInterpolation;
-using RFCMaterials;
-using RFCSoilGraph.Points.Data;
-using Slide3.AnnularFosData;
-using Slide3.SoilDefendSettings;
-using Slide3Model;
 using System;
 using System.IO;
 using System.Linq;

@@ -1,12 +1,7 @@
-using CSVFile;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using RFC;
 using RFCCore;
-using Slide2;
-using RFCMeshExtension;
-using RFCPersistence;
-using Slide2.Compute;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

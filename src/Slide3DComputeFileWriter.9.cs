@@ -4,26 +4,12 @@ using System.Linq;
 using System.Windows;
 
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Translators;
 using devDept.Geometry;
-using devDept.Graphics;
 
-using RFCCore.CommandStack;
 using RFC;
 
-using DM = DefaultMaterials;
-using SM = StructureMaterials;
-using ML = MetalMaterials;
-using PropMats = PropertyMaterials;
-using GM = GroutMaterials;
 
-using CADModel;
 
-using CSVModel;
-using CSVModel.UsageRecord;
-using CSVModel.MenuTagRecord;
-using CSVModel.DataRecord;
-using CSVModel.FilterRecord;
 
 namespace Slide3
 {

@@ -8,7 +8,6 @@ using Alphaleonis.Win32.Filesystem;
 using EntityOperators;
 using System.Windows;
 using devDept.Eyeshot.Entities;
-using DataImporter;
 
 
 namespace Slide3

@@ -4,10 +4,8 @@ using System.Windows;
 
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
-using devDept.Graphics;
 using devDept.Geometry;
 
-using RFC = RF_Core;
 
 namespace Slide3
 {

@@ -1,6 +1,5 @@
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using RFC = RF_Core;
 
 namespace Slide3
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using RFC;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using EntityOperators.Map;
 
 namespace Slide3
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using devDept.Geometry;
-using devDept.Graphics;
 using RFC;
 
 namespace Slide3

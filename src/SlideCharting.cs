@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 using RFC;
-using UnitParsingConverter;
 
 namespace Slide3
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using LORRAVIA;
+using RFC;
 using System.Linq;
 
 namespace Slide3

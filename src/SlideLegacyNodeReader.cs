@@ -1,5 +1,4 @@
 using System;
-using DSS = DesignStandards;
 using System.Collections.Generic;
 using System.Linq;
 using devDept.Geometry;
@@ -8,7 +7,6 @@ using devDept.Eyeshot.Entities;
 using RFC;
 using System.ComponentModel;
 using System.Xml.Linq;
-using devDept.Eyeshot.Translators;
 using System.IO.Compression;
 using AlphaFS = Alphaleonis.Win32.Filesystem;
 

@@ -1,8 +1,5 @@
-using CADDS13;
 using devDept.Geometry;
 using RFC;
-using Slide3BlockModel;
-using Slide3_Model.Queries.Slope;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Xml;
-using CM2.Util;
 
 namespace Slide3
 {

@@ -6,9 +6,7 @@ using System.Windows.Media.Media3D;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using RFC;
-using RFC.FileParsers.Reader;
 using Point = System.Windows.Point;
-using Vector = devDept.Geometry.Vector;
 
 namespace Slide3
 {

@@ -1,6 +1,6 @@
 using System.Linq;
 using devDept.Eyeshot.Entities;
-using LORRAVIA;
+using RFC;
 
 namespace Slide3
 {

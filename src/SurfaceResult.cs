@@ -1,4 +1,4 @@
-using Results;
+using static Slide3.Results;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;

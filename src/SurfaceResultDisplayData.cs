@@ -1,5 +1,4 @@
 using RFC;
-using RFC.InfoFile;
 using System.Windows.Media;
 
 namespace Slide3

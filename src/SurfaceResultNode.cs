@@ -10,9 +10,7 @@ using Point3D = devDept.Geometry.Point3D;
 using System.Drawing;
 using EntityOperators;
 using RFC;
-using CM2Util.Misc;
 using CM2Util;
-using CM2Util.VolumeSkin;
 
 namespace Slide3
 {

@@ -1,9 +1,7 @@
-using devDept.Eyeshot.Translators;
 using RFC;
 using RFC.BlockModel;
 using RFC.PropertyDefinitions;
 using Slide3.PropertyDefinitions;
-using Slide3.UI.UserInterface.Project;
 using Slide3BlockModel;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using devDept.Geometry;
-using Legacy3DArchive;
 using RFC;
 using RFCCore;
-using RFCPersistence;
 using System.Xml.Serialization;
 
 namespace Slide3

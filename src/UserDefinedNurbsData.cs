@@ -1,8 +1,6 @@
 using devDept.Geometry;
-using Legacy3DArchive;
 using RFC;
 using RFCCore;
-using RFCPersistence;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

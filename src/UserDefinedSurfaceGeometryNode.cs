@@ -1,8 +1,6 @@
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
-using EntityOperators.Map;
-using CADModel;
-using LORRAVIA;
+using RFC;
 
 namespace Slide3
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
-using LORRAVIA;
+using RFC;
 
 
 namespace Slide3

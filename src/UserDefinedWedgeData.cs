@@ -1,7 +1,5 @@
 using devDept.Geometry;
-using Legacy3DArchive;
 using RFCCore;
-using RFCPersistence;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

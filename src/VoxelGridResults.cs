@@ -1,5 +1,5 @@
 using RFC;
-using Results;
+using static Slide3.Results;
 using System;
 using System.Collections.Generic;
 using System.Linq;

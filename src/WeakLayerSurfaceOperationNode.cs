@@ -4,7 +4,6 @@ using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using RFC;
-using devDept.Serialization;
 
 namespace Slide3
 {

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 
-using Xceed.Wpf.Toolkit;
 
 namespace Slide3
 {

@@ -1,4 +1,3 @@
-using RFC.IO;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -9,8 +8,7 @@ using File = Alphaleonis.Win32.Filesystem.File;
 
 using RFC;
 using RFC.BlockModel;
-using RFC.IOCore;
-using RFC.SelectionGraphCore;
+using RFC.IO;
 using System.Linq;
 using Slide3.PropertyDefinitions;
 using System.Reflection;

@@ -12,7 +12,7 @@ namespace Slide3.PropertyDefinitions
         /// Block data is used only if a block model exists, its parameter exists and the user chose
         /// to use it. A null list or missing meta entry counts as false.
         /// </summary>
-        public static bool UseBlockData(IEnumerable<MetaData> metaData)
+        public static bool UseBlockData(this IEnumerable<MetaData> metaData)
         {
             bool blockmodelExists = metaData?.OfType<BlockModelProviderMeta>()?.FirstOrDefault()?.blockModelExists ?? false;
 
@@ -28,7 +28,7 @@ namespace Slide3.PropertyDefinitions
         /// <summary>
         /// Same check as UseBlockData without the user's choice to use it.
         /// </summary>
-        public static bool BlockDataExists(IEnumerable<MetaData> metaData)
+        public static bool BlockDataExists(this IEnumerable<MetaData> metaData)
         {
             bool blockmodelExists = metaData?.OfType<BlockModelProviderMeta>()?.FirstOrDefault()?.blockModelExists ?? false;
 
@@ -49,7 +49,7 @@ namespace Slide3.PropertyDefinitions
         /// Returns null when there is no provider meta or its data type is not a continuous numeric
         /// query.
         /// </summary>
-        public static BlockModelDataProvider BuildBlockModelDataProviderFromMeta(IEnumerable<MetaData> metaData)
+        public static BlockModelDataProvider BuildBlockModelDataProviderFromMeta(this IEnumerable<MetaData> metaData)
         {
             return BlockModelHelperFunctions.GetBlockModelContineousNumericValueHavingBlockModelQuery(metaData) is IContineousNumericValueHavingBlockModelQuery contineousNumericQuery ? new BlockModelDataProvider(contineousNumericQuery) : null;
         }

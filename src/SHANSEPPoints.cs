@@ -1,0 +1,14 @@
+namespace Slide3
+{
+    public enum eStressHistoryType
+    {
+    }
+
+    public enum eStressHistoryTypeMethod
+    {
+    }
+
+    public class SHANSEPPoints
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Slide3BlockModel
+{
+    public static class FileWriterHelper
+    {
+    }
+}

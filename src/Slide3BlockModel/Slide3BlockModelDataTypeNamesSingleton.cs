@@ -1,0 +1,6 @@
+namespace Slide3BlockModel
+{
+    public class Slide3BlockModelDataTypeNamesSingleton
+    {
+    }
+}

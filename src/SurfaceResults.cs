@@ -1,0 +1,6 @@
+namespace Slide3
+{
+    public class SurfaceResults
+    {
+    }
+}
