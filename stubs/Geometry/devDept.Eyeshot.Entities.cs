@@ -6,6 +6,11 @@ namespace devDept.Eyeshot.Entities
 {
     public abstract partial class Entity
     {
+        /// <summary>Returns a copy of the entity.</summary>
+        public virtual object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 
     public partial class Mesh : Entity
