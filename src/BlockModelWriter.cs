@@ -92,7 +92,7 @@ namespace Slide3
             _shRootObject = _shDoc.beginSave(stream, SLIDE_MODEL_BLOCK_MODEL_FILE_ROOT_LABEL, ref log);
             // Writes the model count, 0 or 1. The readers loop that many times, so at most one
             // model is stored.
-            _shRootObject.Write(project.functionLibrary.ContainsBlockModels() ? 1 : 0);
+            _shRootObject.Write(project.functionLibrary.HasBlockModels() ? 1 : 0);
             // Version 2.0 sends readers to the format that uses separate archive entries.
             _shDoc.addVersionMetadata("SLIDE3_BLOCK_MODEL_VERSION_LABEL", 2.0, "F3");
         }

@@ -148,6 +148,9 @@ namespace Slide3 {
                 _phreaticCondition = pc;
         }
 
+        public MaterialStageFactors() : this(null) {
+        }
+
         /// <summary>
         /// Builds a copy field by field onto a default-constructed object. A field left out of this
         /// list keeps the value restoreDefault gave it in the copy, not this object's value.

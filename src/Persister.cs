@@ -359,7 +359,7 @@ namespace Slide3
                     spy.Restart();
 
                     Slide3DComputeFileWriter compute_writer = new Slide3DComputeFileWriter(temp_file_path, project);
-                    var success = compute_writer.SaveSlide3ComputeFile();
+                    compute_writer.SaveSlide3ComputeFile();
 
                     Debug.WriteLine($"Saving binary compute file took { spy.ElapsedMilliseconds }ms");
 

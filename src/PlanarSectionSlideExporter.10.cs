@@ -49,7 +49,7 @@ namespace Slide3
                     "  gsi: " + strength.GsiParameters.GetStandardGSI().ToString() +
                     "  mi: " + strength.GsiParameters.GetStandardMi().ToString() +
                     "  disturbance: " + strength.GsiParameters.GetStandardD().ToString() +
-                    "  use_gsi_mi_d: " + (strength.defineType == GeneralizedHoekBrownStrength.DefineType.GSI ? "1" : "0") +
+                    "  use_gsi_mi_d: " + (strength.defineType == GeneralizedHoekBrownStrength.eGHBDefineType.DEFINE_USING_GSI ? "1" : "0") +
                     "  use_block_gsi: " + (BlockModelHelperFunctions.UseBlockData(strength.GsiParameters.GSI.metaData) ? 1 : 0).ToString() +
                     "  use_block_mi: " + (BlockModelHelperFunctions.UseBlockData(strength.GsiParameters.IntactRockConstantMI.metaData) ? 1 : 0).ToString() +
                     "  use_block_d: " + (BlockModelHelperFunctions.UseBlockData(strength.GsiParameters.DisturbanceFactorD.metaData) ? 1 : 0).ToString());
@@ -301,7 +301,7 @@ namespace Slide3
         {
             fileWriter.WriteLine("gen aniso advanced options:");
             // Joint dominance maps to 0 and every other option maps to 1.
-            fileWriter.WriteLine(String.Format("  ga_multijoint_handling: {0}  ga_consider_weaker_bedding: {1}", (_project.genAnisoAdvancedOptions.multiple_joint_option == GenAnisotropyAdvancedOptions.MultipleJointOption.JOINT_DOMINANCE ? 0 : 1), _project.genAnisoAdvancedOptions.use_base_material_strength ? 1 : 0));
+            fileWriter.WriteLine(String.Format("  ga_multijoint_handling: {0}  ga_consider_weaker_bedding: {1}", (_project.genAnisoAdvancedOptions.multiple_joint_option == GeneralizedAnisotropicAdvancedOptions.eMultipleJointOption.MJO_WORST_CASE ? 0 : 1), _project.genAnisoAdvancedOptions.use_base_material_strength ? 1 : 0));
 
             fileWriter.WriteLine("");
             return true;

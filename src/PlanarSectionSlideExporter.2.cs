@@ -300,9 +300,9 @@ namespace Slide3
             // ways to handle water. The links to the file of course needs to match the slide 9.033.1 project file format. The old
             // version of this plugin does not support this feature. It will work with most features except water. So when adding
             // grids in Slide 9.033.1 they want to export with old Slide 3 converter. Advanced GW settings needs to be off.
-            if (_exportedWaterMethod == GroundwaterSettings.GroundwaterMethod.HU_ONLY)
+            if (_exportedWaterMethod == GroundwaterSettings.GroundwaterMethod.WATER_SURFACES)
             {
-                // For HU_ONLY and for any method not handled below, the water value is the
+                // For water surfaces and for any method not handled below, the water value is the
                 // material's Hu value.
                 fileWriter.Write("water: " + (mat.HuValue).ToString());
             }
@@ -344,8 +344,8 @@ namespace Slide3
                 fileWriter.Write("uwbwt: " + Units.SpecialConversions(mat.SaturatedWeight, _project.Units, newUnitsHelper, Unit.UnitType.UnitWeight, 3).ToString() + " ");
             }
 
-            // Background dry/water type becomes 0. Every other type becomes 1.
-            fileWriter.Write("hutype: " + (mat.huType == MaterialData.DryWaterType.BACKGROUND ? 0 : 1).ToString() + " ");
+            // The custom Hu type becomes 0. Every other type becomes 1.
+            fileWriter.Write("hutype: " + (mat.huType == MaterialData.HuType.CUSTOM ? 0 : 1).ToString() + " ");
 
             //write strengths
             if (mat.StrengthType == MaterialStrengthType.MOHR_COULOMB)
@@ -642,9 +642,9 @@ namespace Slide3
             }
 
 
-            // && binds tighter than ||. These keys are written for equilibrium seepage, or for
+            // && binds tighter than ||. These keys are written for excess pore pressure, or for
             // rapid drawdown using the effective-stress method.
-            if (_project.GWSetting.IsAdvancedGW && _project.GWSetting.AdvancedGWMethod == GroundwaterSettings.AdvancedGWOption.EQUIL_SEEP || 
+            if (_project.GWSetting.IsAdvancedGW && _project.GWSetting.AdvancedGWMethod == GroundwaterSettings.AdvancedGWOption.EXCESS_PORE_PRESSURE || 
                 _project.GWSetting.IsAdvancedGW && _project.GWSetting.AdvancedGWMethod == GroundwaterSettings.AdvancedGWOption.RAPID_DRAWDOWN_METHOD
                 && _project.GWSetting.RapidDrawdownMethod == GroundwaterSettings.RapidDrawdownMethodOption.EFFECTIVE_STRESS)
             {

@@ -61,7 +61,7 @@ namespace Slide3
             // Each material's water value comes from the exported method, not from the material's
             // own method. GRIDS is the exception, where the material's method and grid ID are both
             // checked.
-            if (_exportedWaterMethod == GroundwaterSettings.GroundwaterMethod.HU)
+            if (_exportedWaterMethod == GroundwaterSettings.GroundwaterMethod.WATER_SURFACES)
             {
                 fileWriter.Write("water: " + mat.HuValue);
             }
@@ -138,7 +138,7 @@ namespace Slide3
             fileWriter.Write(waterText);
 
             //specify the groundwater method type
-            fileWriter.Write("hutype: " + (mat.huType == GroundwaterSettings.HuMethod.USER_DEFINED_HU ? 0 : 1) + " ");
+            fileWriter.Write("hutype: " + (mat.huType == MaterialData.HuType.CUSTOM ? 0 : 1) + " ");
 
             //check anisotropic
             int anisotropicSurfaceIndex = -1;

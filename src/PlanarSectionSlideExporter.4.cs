@@ -163,14 +163,14 @@ namespace Slide3 {
 
             // Check if we have a saved slope failure direction. If it is defined from the scenario,
             // prioritize using that over the geometry determined direction for consistency sake
-            if (scenario == null || scenario.SlopeFailureDirection == SlideSectionPlaneNodeData.SlopeDirection.NotDefined) {
+            if (scenario == null || scenario.SlopeFailureDirection == SlideSectionPlaneNodeData.SlopeDirection.Auto) {
                 // Deferred query over the 1-based slope vertex IDs, evaluated only when the
                 // direction is derived from geometry.
                 IEnumerable<Point> slopePoints = 
                     from id in slopeMaterials
                     select verticesDictionary[id - 1]; // because of DB's 1-based IDs
 
-                if (scenario.SlopeFailureDirection == SlideSectionPlaneNodeData.SlopeDirection.NotDefined) {
+                if (scenario.SlopeFailureDirection == SlideSectionPlaneNodeData.SlopeDirection.Auto) {
                     DetermineSlopeDirectionFromGeometry(slopePoints, out lrSlopeSelected);
                 }
             } else if (scenario.SlopeFailureDirection == SlideSectionPlaneNodeData.SlopeDirection.RightToLeft)

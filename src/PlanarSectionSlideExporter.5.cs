@@ -527,7 +527,7 @@ namespace Slide3
         }
 
         /// <summary>
-        /// Ru writes "ru", and filled as well as any other method writes "hu". A grid method takes
+        /// Ru writes "ru", and water surfaces as well as any other method write "hu". A grid method takes
         /// its wording from the grid type and falls back to pore pressure when there is no grid or
         /// its type is not listed.
         /// </summary>
@@ -537,7 +537,7 @@ namespace Slide3
             {
                 return "ru";
             }
-            else if (_exportedWaterMethod == GroundwaterSettings.GroundwaterMethod.FILLED)
+            else if (_exportedWaterMethod == GroundwaterSettings.GroundwaterMethod.WATER_SURFACES)
             {
                 return "hu";
             }

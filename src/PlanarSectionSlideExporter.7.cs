@@ -28,7 +28,7 @@ namespace Slide3
 				continue;
 			// Get the zero-based index of the base material
 			int baseMatIndex = GetOneBasedPropertyIndexFromLst(baseMat.ID, _lstMaterialsToExport) - 1;
-			if (gasf.anisotropyDefinition == GeneralizedAnisotropicStrengthFunction.eGeneralizedAnisotropyDefinition.USE_POINTS)
+			if (gasf.anisotropyDefinition == AnisotropyDefinition.DIP_DIPDIR)
 			{
 				// anisotropy_definition 0 marks the dip and dip-direction point form. The other
 				// branch writes 1 for the surface form.
@@ -47,8 +47,8 @@ namespace Slide3
 
 					// This overwrites A1 and B1 on the model's own point objects, not on a copy.
 					// The forced values therefore remain after export for every mapping type other
-					// than MI_AND_GSI.
-					if (gasf.anisotropyMappingFunction != GeneralizedAnisotropicStrengthFunction.eAnisotropyMappingFunctions.MI_AND_GSI)
+					// than A and B.
+					if (gasf.anisotropyMappingFunction != eAnisotropyMappingFunction.MAPPING_A_B)
 					{
 						// need to set A = 0 and B = 90 in this case
 						gaPoint.A1 = 0.0;
@@ -80,7 +80,7 @@ namespace Slide3
 					// generated surface name.
 					int importSurfaceId = GenerateAnisotropicSurfaceID(surfaceUid);
 
-					if (gasf.anisotropyMappingFunction != GeneralizedAnisotropicStrengthFunction.eAnisotropyMappingFunctions.MI_AND_GSI)
+					if (gasf.anisotropyMappingFunction != eAnisotropyMappingFunction.MAPPING_A_B)
 					{
 						// need to set A = 0 and B = 90 in this case
 						gaPoint.A1 = 0.0;

@@ -5,6 +5,7 @@ using RFC;
 using System.Windows;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
+using Point = System.Windows.Point;
 
 namespace Slide3
 {

@@ -12,6 +12,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using EntityOperators;
 using RFC;
+using Point = System.Windows.Point;
 
 namespace Slide3
 {
@@ -717,7 +718,7 @@ namespace Slide3
             // Initialize the new generalized anisotropic material from the original 3d material.
             new_mat = new MaterialData(anisoMat, _project);
             new_mat.StrengthType = MaterialStrengthType.GENERALIZED_ANISOTROPIC;
-            (new_mat.Strength as StrengthFunctionOperator.GeneralizedAnisotropicStrength).SelectedFunctionID = new_func.UUID;    
+            (new_mat.Strength as GeneralizedAnisotropicStrength).SelectedFunctionID = new_func.UUID;    
         }
     }
 }

@@ -353,7 +353,7 @@ namespace Slide3
             // get all material stats
             var the_list = new List<Tuple<StatsDistribution, string>>();
 
-            foreach (var mat in p.MaterialsLibrary)
+            foreach (var mat in p.MaterialsLibrary.OfType<MaterialData>())
             {
                 var props = RFCStatsPropertyGetter.GetAllStatsProperties(mat, p);
 

@@ -489,23 +489,23 @@ namespace Slide3
                 if (_stressHistoryTypeMethod == eStressHistoryTypeMethod.EFFECTIVE_STRESS_AS_FUNCTION_OF_ELEV)
                 {
                     str = "Elevation";
-                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), ref str);
+                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), str);
                 }
                 else
                 {
                     str = "Depth";
-                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), ref str);
+                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), str);
                 }
 
                 if (_stressHistoryType == eStressHistoryType.UNIFORM_OCR_RATIO)
                 {
                     str = "OverconsolidationRatio";
-                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), ref str);
+                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), str);
                 }
                 else
                 {
                     str = "Pc";
-                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), ref str);
+                    _allowedEntries.AddDisplayNameToList(typeof(SHANSEPPoints), str);
                 }
 
                 return _allowedEntries;

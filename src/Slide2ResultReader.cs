@@ -184,7 +184,7 @@ namespace Slide3 {
                 string analysisType = slideResultReader.ReadLine();
                 // Names that map to NONE are dropped, so the returned list can be shorter than
                 // numAnalysisTypes. Later FS columns are indexed by position in this list.
-                if (analysisType.ToAnalysisType() != SlideAnalysisTypes.NONE) {
+                if (analysisType.ToAnalysisType() != SlideAnalysisTypes.None) {
                     analysisTypes.Add(analysisType.ToAnalysisType());
                 }
             }
@@ -244,7 +244,7 @@ namespace Slide3 {
                         analysis_type_tokens[j] = tokens[j + 8];
                     }
                     SlideAnalysisTypes min_surface_analysis_type = String.Join(" ", analysis_type_tokens).ToAnalysisType();
-                    if (min_surface_analysis_type != SlideAnalysisTypes.NONE) {
+                    if (min_surface_analysis_type != SlideAnalysisTypes.None) {
                         globalMinSurface.AnalysisType = min_surface_analysis_type;
                     }
 

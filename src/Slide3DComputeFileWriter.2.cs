@@ -64,8 +64,8 @@ using static RFC.Units;
    private void write_gen_aniso_advanced_options()
    {
      fw.WriteLine("gen aniso advanced options:");
-     // USE_ACTUAL is written as 0 and every other option as 1.
-     fw.WriteLine("\tga_multijoint_handling: " + (project.genAnisoAdvancedOptions.multiple_joint_option == enum_multiple_joint_option.USE_ACTUAL ? 0 : 1).ToString());
+     // Worst case is written as 0 and closest as 1, the option's own values.
+     fw.WriteLine("\tga_multijoint_handling: " + (project.genAnisoAdvancedOptions.multiple_joint_option == GeneralizedAnisotropicAdvancedOptions.eMultipleJointOption.MJO_WORST_CASE ? 0 : 1).ToString());
      // 0 takes smallest jn strength, 1 takes switched jn strength
      fw.WriteLine("\tga_consider_weaker_bedding: " + (project.genAnisoAdvancedOptions.use_base_material_strength ? 1 : 0).ToString());
      // The string already holds a newline, so WriteLine leaves a blank line after the block.
@@ -154,8 +154,8 @@ using static RFC.Units;
      fw.WriteLine("\tdesign_selection: " + project.DesignStandardSetting.DesignStandards.IndexOf(project.DesignStandardSetting.SelectedDesignStandard).ToString());
      fw.WriteLine("\tsinglesource: " + project.DesignStandardSetting.SingleFactor.ToString());
      fw.WriteLine("\tapply_permanent_loading_factor: " + project.DesignStandardSetting.ApplyPermanentLoadingFactor.ToString());
-     // TRILINEAR is written as 1 and any other method as 0.
-     fw.WriteLine("\trdd_interpolation_method: " + ((project.GWSetting.UndrainedStrengthInterpolationMethod != InterpolationType.TRILINEAR ? 0 : 1).ToString()));
+     // VandenBerge-Wright is written as 1 and Duncan-Wright-Wong as 0.
+     fw.WriteLine("\trdd_interpolation_method: " + ((project.GWSetting.UndrainedStrengthInterpolationMethod != GroundwaterSettings.UndrainedStrengthInterpolation.VANDENBERGE_WRIGHT ? 0 : 1).ToString()));
 
      fw.WriteLine("\tseismic_orientation: " + ((int)project.SeismicLoad.SeismicType).ToString());
      // Each orientation writes a different set of keys. The horizontal-vertical case has no
@@ -184,9 +184,9 @@ using static RFC.Units;
      fw.WriteLine("\tseismic_pseudostatic: " + (project.SeismicLoad.StagedPsuedostaticStrength ? 1 : 0).ToString());
      fw.WriteLine("\tseismic_pseudostatic_method: " + ((int)project.SeismicLoad.PsuedostaticStrengthType).ToString());
      fw.WriteLine("\tseismic_stage2: " + (project.SeismicLoad.IsLoadExcessPP ? 1 : 0).ToString());
-     // Here TRILINEAR is written as 0 and any other method as 1, the reverse of
-     // rdd_interpolation_method. Each key keeps its own mapping.
-     fw.WriteLine("\tseismic_interpolation_method: " + ((project.SeismicLoad.SeismicUndrainedStrengthInterpolationMethod == InterpolationType.TRILINEAR ? 0 : 1).ToString()));
+     // Duncan-Wright-Wong is written as 0 and VandenBerge-Wright as 1, as for
+     // rdd_interpolation_method.
+     fw.WriteLine("\tseismic_interpolation_method: " + ((project.SeismicLoad.SeismicUndrainedStrengthInterpolationMethod == SeismicUndrainedStrengthInterpolation.DUNCAN_WRIGHT_WONG ? 0 : 1).ToString()));
      fw.WriteLine("\tcheck_max_columns_base_tension: " + (project.AnalysisSetting.is_max_columns_with_base_tension ? 1 : 0).ToString());
      fw.WriteLine("\tmax_columns_base_tension: " + project.AnalysisSetting.max_columns_with_base_tension_percent.ToString());
      fw.WriteLine("\tzero_shear_check: " + (project.AnalysisSetting.is_zero_shear_when_base_tension ? 1 : 0).ToString());
@@ -231,7 +231,7 @@ using static RFC.Units;
 
      // Any discretizer other than the enum's default value is written as "yes". Adding a new enum
      // member therefore also gives "yes".
-     fw.WriteLine("\tuse_new_disc_algo: " + ((project.AnalysisSetting.discretizer_algorithm != default(discretizer_types)) ? "yes" : "no"));
+     fw.WriteLine("\tuse_new_disc_algo: " + ((project.AnalysisSetting.discretizer_algorithm != default(AnalysisSettings.eDiscretizerAlgorithmOption)) ? "yes" : "no"));
      fw.WriteLine("\tuse_new_srch_algo: " + (project.AnalysisSetting.is_enhanced_search_formulation ? "yes" : "no"));
      fw.WriteLine("\tuse_strict_surface_filtering: " + YesNoString(project.AnalysisSetting.is_strict_slip_surface_filtering));
      fw.WriteLine("\tuse_new_wklyr_sampling: " + YesNoString(project.AnalysisSetting.is_improved_weak_layer_handling));

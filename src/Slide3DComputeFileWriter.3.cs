@@ -38,7 +38,7 @@ namespace Slide3
                     waterType = PhreaticCondition.WaterType.USER_DEFINED_VALUE;
                 }
                 // check if the defined water surface actually exists
-                else if (md.groundwaterMethod == GroundwaterSettings.GroundwaterMethod.WATER_SURFACE)
+                else if (md.groundwaterMethod == GroundwaterSettings.GroundwaterMethod.WATER_SURFACES)
                 {
                     // A water surface ID that matches no node leaves waterType at DRY, so the
                     // material is written as dry (wtable: 0) rather than failing.
@@ -81,9 +81,9 @@ namespace Slide3
                                 waterPartOfLine = " wtable: " + (waterSurfaceNodes.IndexOf(waterLine) + 1).ToString();
                             }
 
-                            // huvalue is written only for the default Hu method. hutype is always
+                            // huvalue is written only for the custom Hu method. hutype is always
                             // written later, so the solver can tell which applies.
-                            if(md.huType == MaterialData.HuValueMethod.DEFAULT)
+                            if(md.huType == MaterialData.HuType.CUSTOM)
                             {
                                 waterPartOfLine += " huvalue: " + md.HuValue.ToString();
                             }
@@ -136,7 +136,7 @@ namespace Slide3
 
                             // GSI/mi/D and mb/s/a are alternative inputs. The use_block flags
                             // after this block read the GSI objects in both modes.
-                            if (ghb.defineType == GeneralizedHoekBrownStrength.eDefineType.GSI_MI)
+                            if (ghb.defineType == GeneralizedHoekBrownStrength.eGHBDefineType.DEFINE_USING_GSI)
                             {
                                 strLine = strLine + " sigc: " + ghb.IntactCompressiveStrength.data.GetUnderDefaultContext().ToString() + " gsi: " + ghb.GsiParameters.GSI.data.GetUnderDefaultContext().ToString() +
                                     " mi: " + ghb.GsiParameters.IntactRockConstantMI.data.GetUnderDefaultContext().ToString() + 
@@ -364,7 +364,7 @@ namespace Slide3
 
                     // Only one of the envelope's parameter sets is written, chosen by envelope
                     // type. Both nonlinear types share the rd_fnid key.
-                    if (md.rddEnvelopeType == MaterialData.RapidDrawdownShearStrengthEnvelopeType.MOHR_COULOMB)
+                    if (md.rddEnvelopeType == MaterialData.RapidDrawdownShearStrengthEnvelopeType.TOTAL_STRESS_LINEAR)
                     {
                         strLine = strLine + " rd_cr: " + md.rdd_CR.ToString() + " rd_phir: " + md.rdd_PhiR.ToString();
                     }

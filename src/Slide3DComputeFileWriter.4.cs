@@ -427,8 +427,8 @@ namespace Slide3
         {
             SlideProject p = project;
 
-            // don't output this for anything other than polyline
-            if (p.SurfOptions.SurfaceGenerationMethod == SurfaceOptions.eSurfaceGenerationMethod.SURFACE_GEN_POLYLINE)
+            // don't output this for anything other than the search method
+            if (p.SurfOptions.SurfaceGenerationMethod == SurfaceOptions.eSurfaceGenerationMethod.SURFACE_GEN_SEARCH_METHOD)
             {
                 fw.WriteLine("");
                 switch (p.SurfOptions.method)
@@ -503,9 +503,9 @@ namespace Slide3
 
             if (p.SurfOptions.optimization_is_on())
             {
-                // Optimization is written for every case except polyline generation with wedge
+                // Optimization is written for every case except search-method generation with wedge
                 // surfaces.
-                if (p.SurfOptions.SurfaceGenerationMethod != SurfaceOptions.eSurfaceGenerationMethod.SURFACE_GEN_POLYLINE
+                if (p.SurfOptions.SurfaceGenerationMethod != SurfaceOptions.eSurfaceGenerationMethod.SURFACE_GEN_SEARCH_METHOD
                     || p.SurfOptions.surfaceType != SurfaceOptions.SurfaceType.WEDGE)
                 {
                     fw.WriteLine("");

@@ -506,7 +506,7 @@ namespace Slide3
             {
                 // Only solid and surface focus regions are made of mesh vertices. Other geometry
                 // types add nothing to the index.
-                if (fsn.settings.geometry_type == FocusSearchSettings.GeometryType.SOLID || fsn.settings.geometry_type == FocusSearchSettings.GeometryType.SURFACE)
+                if (fsn.settings.geometry_type == FocusSearchSettings.GeometryType.VOLUME || fsn.settings.geometry_type == FocusSearchSettings.GeometryType.SURFACE)
                 {
                     if (fsn.CleanEntity is devDept.Eyeshot.Entities.Solid || fsn.CleanEntity is devDept.Eyeshot.Entities.Mesh)
                     {

@@ -804,7 +804,7 @@ namespace Slide3
             SlideProject slideProj = project as SlideProject;
             // If no library entry matches the ID, the node is created with a null borehole
             // property.
-            foreach (var bh in slideProj.BoreholePropsLibrary)
+            foreach (BoreholeData bh in slideProj.BoreholePropsLibrary)
             {
                 if (bh.ID == borehole_id)
                 {
@@ -1042,7 +1042,7 @@ namespace Slide3
                     appliedOn, subEntitiesIdx, label,
                     cad_project.GeomGraph,
                     nodes[parent_name] as OperationNode,
-                    startLocations, endLocations, boltToFace);
+                    startLocations, endLocations, boltToFace, true);
             });
             GeometryNode.SetEntityData(cleanEntity, n);
             n.Role = Role;

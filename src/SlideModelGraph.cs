@@ -1193,7 +1193,7 @@ namespace Slide3
 				{
 					text = ((WaterSurfaceData)(g as WaterSurfaceByLocationNode).current_property).role_sub_type;
 				}
-				PhreaticCondition.WaterType waterType = (text == CAD3DGraph.WATERTABLE_ROLE) ? PhreaticCondition.WaterType.TABLE : ((text == CAD3DGraph.PIEZOSURFACE_ROLE) ? PhreaticCondition.WaterType.PIEZO : ((text == CAD3DGraph.DRAWDOWNSURFACE_ROLE) ? PhreaticCondition.WaterType.DRAWDOWN : PhreaticCondition.WaterType.NONE));
+				PhreaticCondition.WaterType waterType = (text == CAD3DGraph.WATERTABLE_ROLE) ? PhreaticCondition.WaterType.WATER_SURFACE : ((text == CAD3DGraph.PIEZOSURFACE_ROLE) ? PhreaticCondition.WaterType.PIEZOMETRIC_LINE : ((text == CAD3DGraph.DRAWDOWNSURFACE_ROLE) ? PhreaticCondition.WaterType.DRAWDOWN_LINE : PhreaticCondition.WaterType.DRY));
 				if (text == CAD3DGraph.WATERTABLE_ROLE)
 				{
 					list.Add(new PhreaticCondition(waterType, g.Name, g.UID, g.AppliedProperties.GetFirstOfType<PropertyData>().Colour, PhreaticCondition.ParameterType.NONE, -1.0));
@@ -1775,7 +1775,7 @@ namespace Slide3
 
 		public virtual void removeInterpretNodes()
 		{
-			List<CAD3DNode> list = new List<CAD3DNode>();
+			List<CAD3DNode> list = this.Nodes.Cast<CAD3DNode>().Where(n => n.Role == CAD3DGraph.RESULT_ROLE || n.Role == CAD3DGraph.PRELIMINARY_RESULT_ROLE).ToList();
 			foreach (CAD3DNode node_ in list)
 			{
 				this.removeArbitrarySubTreeFromGraph(node_, null);

@@ -9,6 +9,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Windows;
 using System.Xml;
+using Point = System.Windows.Point;
 
 namespace Slide3
 {
@@ -274,7 +275,7 @@ namespace Slide3
             string appliedPropertyUID = this._shCurrentNodeObject.ReadString();
             BoreholeData applied_borehole_prop = null;
             // The cast assumes a SlideProject. The first matching ID wins.
-            foreach (var prop in (this.project as SlideProject).BoreholePropsLibrary)
+            foreach (BoreholeData prop in (this.project as SlideProject).BoreholePropsLibrary)
             {
                 if (prop.ID == appliedPropertyUID)
                 {

@@ -512,7 +512,7 @@ namespace Slide3
 
       PhreaticCondition pCond = null;
       // check groundwater method
-      if (mDataForS.groundwaterMethod == GroundwaterSettings.GroundwaterMethod.WaterSurfaces)
+      if (mDataForS.groundwaterMethod == GroundwaterSettings.GroundwaterMethod.WATER_SURFACES)
       {
         // A per-stage condition is used only when stage factor values exist and the material opts
         // into groundwater stage factors; otherwise the material's single hydraulic setting
@@ -944,7 +944,7 @@ namespace Slide3
           {
             // A material is used as an alternate only when the referencing material is set to
             // water surfaces and its water surface is not the dry condition.
-            if ((mat.DefineAlternateStrengthType) && mat.groundwaterMethod == GroundwaterSettings.GroundwaterMethod.WaterSurfaces && mat.WaterSurfaceID != "<RS-WaterCondition-Dry>" && mat.AlternateMaterialID == (p as PropertyData).ID)
+            if ((mat.DefineAlternateStrengthType) && mat.groundwaterMethod == GroundwaterSettings.GroundwaterMethod.WATER_SURFACES && mat.WaterSurfaceID != "<RS-WaterCondition-Dry>" && mat.AlternateMaterialID == (p as PropertyData).ID)
             {
               return true;
             }

@@ -437,7 +437,7 @@ namespace Slide3
             bool isInUse = GetStatsMap().ContainsKey("Cohesion") ? GetStatsMap()["Cohesion"].isInUse : false;
 
             Cohesion.metaData.OfType<BlockModelParamExistsMeta>().First().disabled = !((SlideProject)material.StagedProject).IsBlockModelParameterEnabled
-                                                              (Slide3BlockModelDataTypeNamesSingleton.Instance.Cohesion) | isInUse;
+                                                              (Slide3BlockModelDataTypeNamesSingleton.Instance.Cohesion, false) | isInUse;
             Cohesion.metaData.OfType<BlockModelParamExistsMeta>().First().disabledTooltip = GetDisabledBlockModelTooltip((SlideProject)material.StagedProject,
                                                               Slide3BlockModelDataTypeNamesSingleton.Instance.Cohesion);
         }
