@@ -129,7 +129,7 @@ namespace Slide3
 
 
             if(StagedProject != null)
-                StageFactors = new RFC.StageFactors.StageDictionary<MaterialStageFactors>(StagedProject, new MaterialStageFactors());
+                StageFactors = new RFC.StageFactors.StageDictionary<MaterialStageFactors>(StagedProject, new MaterialStageFactors(null));
 
             allowedStageFactorEntries = new List<string>();
 
@@ -314,6 +314,8 @@ namespace Slide3
                 {
                     foreach (Stage stage in oldStages)
                     {
+                        if (StageFactors.ProjectContainsStage(stage))
+                            StageFactors.Remove(stage);
                     }
                 }
             }
@@ -414,7 +416,7 @@ namespace Slide3
                 {
                     foreach (var xFactor in xMaterialStageFactors.ObjectElements())
                     {
-                        MaterialStageFactors factor = new MaterialStageFactors();
+                        MaterialStageFactors factor = new MaterialStageFactors(null);
                         factor.fromXML(xFactor.ObjectElement("Factor"), xDoc);
                         // Uses Add, so two factors for the same stage in one file would make the
                         // dictionary reject the second.

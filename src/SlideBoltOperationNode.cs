@@ -34,7 +34,7 @@ namespace Slide3
                 // unique in the graph.
                 String uid = System.Guid.NewGuid().ToString();
                 String name = this.GeomGraph.NodeNames.AddOrMakeUniqueName(uid, this.prefix); //Generate the name!
-                var geotextileNode = new SlideBoltGeometryNode(uid, name, this, entitySetting);
+                var geotextileNode = new SlideBoltGeometryNode(uid, name, this, entitySetting, false);
                 this.addChild(geotextileNode);
             }
 
