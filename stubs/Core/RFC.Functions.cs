@@ -1,4 +1,4 @@
-// Stand-in for the outside library namespace RFC.Functions: a plain replacement written from its callers in src/.
+// Stand-in for the framework's system helpers in namespace RFC.Functions.
 
 using System;
 

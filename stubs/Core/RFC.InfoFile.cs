@@ -1,11 +1,12 @@
-// Stand-in for the outside library namespace RFC.InfoFile: a plain replacement written from its callers in src/.
-
-using System;
+// Stand-in for the framework's info-file settings in namespace RFC.InfoFile.
 
 namespace RFC.InfoFile
 {
+    /// <summary>Size of labels drawn in the view.</summary>
     public enum FontSizeType
     {
+        Small,
+        Normal,
+        Large,
     }
-
 }

@@ -1,177 +1,27 @@
-// Stand-in for the outside library namespace RFC: a plain replacement written from its callers in src/.
-
-using System;
+// Stand-in for the framework's application data hooks in namespace RFC: the strings an application supplies to the framework.
 
 namespace RFC
 {
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class DisplayPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class DescriptionWithFileLabelAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class SearchablePropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class StatisticalPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class ResettingPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class SubDialogPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class ComboPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class ListComboPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class ListComboPropertyDataPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class ImportExportPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class DisplayReadonlyStringValuePropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class SearchableSelectorPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class ShowHidePropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class PropertyDataPropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class BlockModelParameterAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public partial class WriteToOutputAttribute : Attribute
-    {
-    }
-
-    public abstract partial class PropertyChangedRaiser
-    {
-    }
-
-    public partial class PropertyChangedExtendedEventArgs : EventArgs
-    {
-    }
-
-    public partial class Units
-    {
-    }
-
-    public partial class Unit
-    {
-    }
-
-    public partial class XObjectElement
-    {
-    }
-
-    public partial class XDocumentWithMetadata
-    {
-    }
-
-    public partial class SerialHierarchicalObjectElement
-    {
-    }
-
-    public partial class SerialHierarchicalDocumentWithMetadata
-    {
-    }
-
-    public partial interface ISerialHierarchicalConvertible
-    {
-    }
-
-    public partial interface IXMLConvertible
-    {
-    }
-
-    public partial interface IUnitConvertable
-    {
-    }
-
-    public partial class RFCPropertyTree
-    {
-    }
-
-    public partial class DelayedObservableCollection<T> : System.Collections.ObjectModel.ObservableCollection<T>
-    {
-    }
-
-    public partial interface IReadOnlyObservableCollection<T> : System.Collections.Generic.IReadOnlyList<T>, System.Collections.Specialized.INotifyCollectionChanged
-    {
-    }
-
-    public partial interface ILongActionHandler
-    {
-    }
-
-    public partial class RFCBackgroundWorker : System.ComponentModel.BackgroundWorker
-    {
-    }
-
-    public abstract partial class UndoableAction
-    {
-    }
-
-    public partial class UndoRedoManager
-    {
-    }
-
+    /// <summary>Application strings the framework asks the application for.</summary>
     public enum eRFCIOStrings
     {
+        PROJECT_EXTENSION_LEGACY,
+        PROJECT_EXTENSION_DEFAULT,
+        APP_NAME_WindowsReg,
+        APP_NAME_FullText,
+        APP_RELEASE_NOTES_URI,
+        DOWNLOAD_URI,
+        APP_ASSETS_LABEL,
+        APP_CREDITS_URI,
+        REG_CONSTANTS_BASE_SOFTWARE,
+        REG_CONSTANTS_HKCU_SOFTWARE,
+        MESH_CACHE_PATH,
     }
 
+    /// <summary>Supplies application strings and defaults to the framework.</summary>
     public partial interface IGenerateAppData
     {
+        string GetAppString(eRFCIOStrings stringToGenerate);
+        Units.UnitSystem GetDefaultUnitSystem();
     }
-
-    public delegate void PropertyChangedExtendedEventHandler(object sender, PropertyChangedExtendedEventArgs e);
-
-    public static partial class EnumViewConverter
-    {
-    }
-
-    public enum SearchableSelectorLocation
-    {
-    }
-
 }
