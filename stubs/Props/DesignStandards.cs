@@ -1,15 +1,161 @@
-// Stand-in for the outside library namespace DesignStandards: a plain replacement written from its callers in src/.
+// Stand-in for the design standards library namespace DesignStandards: partial factors of limit-state design codes.
 
 using System;
+using System.Collections.Generic;
 
 namespace DesignStandards
 {
-    public partial class DesignStandard
+    /// <summary>Which design code (and variant) a standard follows.</summary>
+    public enum DesignStandardType
     {
+        NOT_SET,
+        EUROCODE_G1,
+        EUROCODE_G2,
+        EUROCODE_G3,
+        EUROCODE_GENERAL,
+        EUROCODE_CUSTOM,
+        BRITISH_GENERAL,
+        BRITISH_PERMANENT,
+        BRITISH_TEMPORARY,
+        User,
     }
 
+    /// <summary>
+    /// A set of partial factors. The base holds the material and resistance factors shared by all
+    /// codes; every factor is 1 unless set.
+    /// </summary>
+    public partial class DesignStandard
+    {
+        public DesignStandard()
+        {
+            GUID = Guid.NewGuid().ToString();
+            Name = "None";
+            DesignType = DesignStandardType.NOT_SET;
+        }
+
+        public string GUID { get; set; }
+
+        public string Name { get; set; }
+
+        public DesignStandardType DesignType { get; set; }
+
+        /// <summary>False for built-in standards; only editable ones are saved.</summary>
+        public bool editable { get; set; }
+
+        public bool IsEurocode => this is EurocodeDesignStandard;
+
+        public bool IsBS8006 => this is BSDesignStandard;
+
+        public double EffectiveCohesion { get; set; } = 1;
+
+        public double UndrainedStrength { get; set; } = 1;
+
+        public double MaterialShearStrength { get; set; } = 1;
+
+        public double EarthResistance { get; set; } = 1;
+
+        public double TensilePlateStrength { get; set; } = 1;
+
+        public double AnchorageShearStrength { get; set; } = 1;
+
+        public double CompressiveStrength { get; set; } = 1;
+
+        public double BondStrength { get; set; } = 1;
+
+        public double SeismicCoefficient { get; set; } = 1;
+    }
+
+    /// <summary>Eurocode 7 partial factors.</summary>
+    public partial class EurocodeDesignStandard : DesignStandard
+    {
+        public EurocodeDesignStandard()
+        {
+            Name = "Eurocode 7";
+            DesignType = DesignStandardType.EUROCODE_GENERAL;
+        }
+
+        public double PermanentFavourable { get; set; } = 1;
+
+        public double VariableFavourable { get; set; } = 1;
+
+        public double PermanentUnfavourable { get; set; } = 1;
+
+        public double VariableUnfavourable { get; set; } = 1;
+
+        public double CoefficientShearingResistance { get; set; } = 1;
+
+        public double WeightDensity { get; set; } = 1;
+    }
+
+    /// <summary>BS 8006 partial factors.</summary>
+    public partial class BSDesignStandard : DesignStandard
+    {
+        public BSDesignStandard()
+        {
+            Name = "BS 8006";
+            DesignType = DesignStandardType.BRITISH_GENERAL;
+        }
+
+        public double ExternalDeadFavourable { get; set; } = 1;
+
+        public double ExternalLiveFavourable { get; set; } = 1;
+
+        public double ExternalDeadUnfavourable { get; set; } = 1;
+
+        public double ExternalLiveUnfavourable { get; set; } = 1;
+
+        public double SoilUnfavourable { get; set; } = 1;
+
+        public double SoilFavourable { get; set; } = 1;
+
+        public double EffectiveFriction { get; set; } = 1;
+    }
+
+    /// <summary>Builds the built-in design standards.</summary>
+    public static partial class ManageDesignStandards
+    {
+        /// <summary>
+        /// The seven built-in, read-only standards: none, Eurocode 7 design approach 1 combinations
+        /// 1 and 2, design approach 2, and BS 8006 general, permanent and temporary works.
+        /// </summary>
+        public static List<DesignStandard> CreateDefaultDesignStandards()
+        {
+            return new List<DesignStandard>
+            {
+                new DesignStandard { Name = "None", DesignType = DesignStandardType.NOT_SET },
+                new EurocodeDesignStandard
+                {
+                    Name = "Eurocode 7 - Design Approach 1, Combination 1",
+                    DesignType = DesignStandardType.EUROCODE_G1,
+                    PermanentUnfavourable = 1.35,
+                    VariableUnfavourable = 1.5,
+                },
+                new EurocodeDesignStandard
+                {
+                    Name = "Eurocode 7 - Design Approach 1, Combination 2",
+                    DesignType = DesignStandardType.EUROCODE_G2,
+                    VariableUnfavourable = 1.3,
+                    EffectiveCohesion = 1.25,
+                    CoefficientShearingResistance = 1.25,
+                    UndrainedStrength = 1.4,
+                },
+                new EurocodeDesignStandard
+                {
+                    Name = "Eurocode 7 - Design Approach 2",
+                    DesignType = DesignStandardType.EUROCODE_G3,
+                    PermanentUnfavourable = 1.35,
+                    VariableUnfavourable = 1.5,
+                    EarthResistance = 1.1,
+                },
+                new BSDesignStandard { Name = "BS 8006 - General", DesignType = DesignStandardType.BRITISH_GENERAL },
+                new BSDesignStandard { Name = "BS 8006 - Permanent", DesignType = DesignStandardType.BRITISH_PERMANENT, SoilUnfavourable = 1.5, ExternalLiveUnfavourable = 1.3 },
+                new BSDesignStandard { Name = "BS 8006 - Temporary", DesignType = DesignStandardType.BRITISH_TEMPORARY, SoilUnfavourable = 1.3, ExternalLiveUnfavourable = 1.3 },
+            };
+        }
+    }
+
+    /// <summary>Controller of the design standard settings view.</summary>
     public partial class DesignStandardSettingsController
     {
     }
-
 }
