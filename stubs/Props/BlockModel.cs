@@ -99,50 +99,6 @@ namespace RFC.BlockModel
     }
 
     /// <summary>
-    /// A numeric data type that reports the mean, minimum and maximum of its values.
-    /// </summary>
-    public partial class StatsHavingBlockModelDataTypeTest : BlockModelDataType<double>, IContineousNumericValueHavingBlockModelQuery
-    {
-        public StatsHavingBlockModelDataTypeTest(DataTypeName dataName)
-            : base(dataName)
-        {
-        }
-
-        /// <summary>Mean of all values, 0 when there are none.</summary>
-        public double mean()
-        {
-            return Values.Count == 0 ? 0 : Values.Values.Average();
-        }
-
-        public double min()
-        {
-            return Values.Count == 0 ? 0 : Values.Values.Min();
-        }
-
-        public double max()
-        {
-            return Values.Count == 0 ? 0 : Values.Values.Max();
-        }
-    }
-
-    /// <summary>
-    /// The material data type: each block holds a material ID.
-    /// </summary>
-    public partial class MaterialExample : BlockModelDataType<string>
-    {
-        public MaterialExample(DataTypeName dataName)
-            : base(dataName)
-        {
-        }
-
-        /// <summary>The distinct material IDs, in first-seen order.</summary>
-        public IEnumerable<string> GetAllValueOptions()
-        {
-            return Values.Values.Distinct().ToList();
-        }
-    }
-
-    /// <summary>
     /// A block model: its grid geometry and its data types, looked up by name.
     /// </summary>
     public partial class BlockModelNew

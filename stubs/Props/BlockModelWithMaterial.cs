@@ -10,7 +10,7 @@ namespace BlockModel
     /// Legacy block model: grid parameters, a material name table and the blocks that carry a
     /// material. Binary layout read by Deserialize (little endian, strings as BinaryWriter writes
     /// them): block size x,y,z (double); blocks x,y,z (int); min corner x,y,z (double); material
-    /// count (int) and names (string); block count (int) and per block i,j,k,material index (int).
+    /// count (int) and IDs (string); block count (int) and per block i,j,k,material index (int).
     /// </summary>
     public partial class BlockModelWithMaterial
     {
@@ -25,11 +25,21 @@ namespace BlockModel
         /// <summary>Grid parameters (a BlockModelParameters).</summary>
         public object Parameters { get; private set; }
 
-        /// <summary>Material names; a block's material index points into this list.</summary>
+        /// <summary>Material IDs; a block's material index points into this list.</summary>
         public List<string> Materials { get; }
 
         /// <summary>Blocks as (i, j, k, material index).</summary>
         public List<(int, int, int, int)> Blocks { get; }
+
+        /// <summary>Each block's index (counted from the min corner) and its material ID.</summary>
+        public IEnumerable<KeyValuePair<(int, int, int), string>> GetBlockMaterials()
+        {
+            foreach ((int i, int j, int k, int material) in Blocks)
+            {
+                string name = material >= 0 && material < Materials.Count ? Materials[material] : null;
+                yield return new KeyValuePair<(int, int, int), string>((i, j, k), name);
+            }
+        }
 
         /// <summary>Reads the model from the reader, replacing the current contents.</summary>
         public void Deserialize(BinaryReader reader)
