@@ -1,75 +1,93 @@
-// Stand-in for the outside library namespace RFC: a plain replacement written from its callers in src/.
+// Stand-in for the framework's persistence helpers used by the legacy graph reader (namespace RFC).
 
 using System;
+using System.Collections.Generic;
+using System.IO;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace RFC
 {
-    public partial class SimpleFileWriter
-    {
-    }
-
-    public partial class BinIdxReader
-    {
-    }
-
-    public partial class TemporaryPersistence
-    {
-    }
-
+    /// <summary>Stages of a project looked up by UID.</summary>
     public partial class StageList
     {
     }
 
-    public partial class NodeReader
-    {
-    }
-
-    public partial class NodeWriter
-    {
-    }
-
-    public partial class GeometryNodesReadArgs
-    {
-    }
-
-    public partial class EyeshotBinReader
-    {
-    }
-
-    public partial class EyeshotBinWriter
-    {
-    }
-
-    public partial interface IEntityFactoryReader
-    {
-    }
-
-    public partial interface IEntityFactoryWriter
-    {
-    }
-
+    /// <summary>Graph nodes looked up by UID.</summary>
     public partial class IDNodeMap
     {
     }
 
+    /// <summary>A path along which segments are laid out, given by a curve or a reference geometry node.</summary>
     public partial class SegmentPath
     {
+        public SegmentPath(string name, ICurve curve, GeometryNode referenceGeometry, bool referenceIsPath, bool reversed, Vector3D referenceVector)
+        {
+            Name = name;
+            Curve = curve;
+            ReferenceGeometry = referenceGeometry;
+            ReferenceIsPath = referenceIsPath;
+            Reversed = reversed;
+            ReferenceVector = referenceVector;
+        }
+
+        public string Name { get; private set; }
+        public ICurve Curve { get; private set; }
+        public GeometryNode ReferenceGeometry { get; private set; }
+        public bool ReferenceIsPath { get; private set; }
+        public bool Reversed { get; private set; }
+        public Vector3D ReferenceVector { get; private set; }
     }
 
-    public partial class PrimitiveParameters
+    /// <summary>
+    /// The parameters a primitive was created from. They are stored as a count followed by that
+    /// many doubles.
+    /// </summary>
+    public abstract partial class PrimitiveParameters
+    {
+        public List<double> Values { get; private set; } = new List<double>();
+
+        /// <summary>Reads the stored values.</summary>
+        public virtual void FromSerial(BinaryReader reader, double version)
+        {
+            int count = reader.ReadInt32();
+            Values = new List<double>(count);
+            for (int i = 0; i < count; i++)
+            {
+                Values.Add(reader.ReadDouble());
+            }
+        }
+    }
+
+    public class PrimitiveBoxParameters : PrimitiveParameters
     {
     }
 
-    public partial class PersistentProjectData
+    public class PrimitiveCylinderParameters : PrimitiveParameters
     {
     }
 
-    public partial class RFCPersisterConstants
+    public class PrimitiveConeParameters : PrimitiveParameters
     {
     }
 
-    public static partial class RFCPersistence
+    public class PrimitiveSphereParameters : PrimitiveParameters
     {
     }
 
+    public class PrimitiveTorusParameters : PrimitiveParameters
+    {
+    }
+
+    public class PrimitiveSpringParameters : PrimitiveParameters
+    {
+    }
+
+    public class PrimitiveEllipsoidParameters : PrimitiveParameters
+    {
+    }
+
+    public class PolylineParameters : PrimitiveParameters
+    {
+    }
 }
