@@ -120,20 +120,51 @@ namespace Slide3
       vec.Z = dblBuffer;
     }
 
+    /// <summary>
+    /// Display name of a result data type: for solids the AnalysisDataType's description, with its
+    /// unit in brackets when include_units is set and units are given, e.g. "Shear Stress [kPa]".
+    /// Other materials and codes have no predefined name and give "".
+    /// </summary>
     public static string DataTypeToName(Material material, ulong datatype, Units units, bool include_units)
     {
-      return "";
+      if (material != Material.SOLIDS || datatype >= (ulong)AnalysisDataType.NUM_DATA_TYPE)
+        return "";
+
+      string name = EnumViewConverter.GetEnumDescription((AnalysisDataType)datatype);
+      if (include_units && units != null)
+      {
+        string unit = DataTypeUnits(material, datatype, units, true);
+        if (unit != "")
+          name = name + " " + unit;
+      }
+      return name;
     }
 
+    /// <summary>
+    /// Unit label of a result data type, as getAnalysisDataTypeUnits gives it for solids, in
+    /// brackets when asked. Unitless types and codes with no predefined type give "" without
+    /// brackets. The label length is not used, since those labels come in one length.
+    /// </summary>
     public static string DataTypeUnits(Material material, ulong dataType, Units units,
       bool include_brackets = true, Units.LabelLength label_length = Units.LabelLength.SHORT)
     {
-      return "";
+      if (units == null || material != Material.SOLIDS || dataType >= (ulong)AnalysisDataType.NUM_DATA_TYPE)
+        return "";
+
+      string unit = getAnalysisDataTypeUnits((AnalysisDataType)dataType, units);
+      if (include_brackets && unit != "")
+        unit = "[" + unit + "]";
+      return unit;
     }
 
+    /// <summary>
+    /// Icon of a result data type: the results icon for every solids data type, "" otherwise.
+    /// </summary>
     public static string predefinedDataTypeToIcon(Material material, ulong dataType)
     {
-      return "";
+      if (material != Material.SOLIDS || dataType >= (ulong)AnalysisDataType.NUM_DATA_TYPE)
+        return "";
+      return "/Slide3/Icons/results/results.ico";
     }
 
     /// <summary>
