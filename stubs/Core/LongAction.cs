@@ -37,7 +37,7 @@ namespace RFC
     }
 
     /// <summary>A handler without a window: runs every long action and GUI call at once on the calling thread.</summary>
-    public partial class SynchronousLongActionHandler : ILongActionHandler
+    public partial class LongActionHandler : ILongActionHandler
     {
         public string Title { get; private set; }
 

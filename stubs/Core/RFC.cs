@@ -24,4 +24,10 @@ namespace RFC
         string GetAppString(eRFCIOStrings stringToGenerate);
         Units.UnitSystem GetDefaultUnitSystem();
     }
+
+    /// <summary>Holds the application's data generator for the framework.</summary>
+    public static partial class AppData
+    {
+        public static IGenerateAppData Generator { get; set; }
+    }
 }

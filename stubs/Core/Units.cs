@@ -214,15 +214,17 @@ namespace RFC
         private const double PoundForce = 4.4482216152605;
         private const double TonneForce = 9806.65;
 
-        public UnitSystem Unit_System { get; set; } = UnitSystem.SI;
+        public UnitSystem Unit_System { get; set; }
         public TimeUnits TimeUnit { get; set; } = TimeUnits.SECONDS;
         public PermeabilityUnitsMetric Permeability_Metric { get; set; } = PermeabilityUnitsMetric.METERS_PERSECOND;
         public PermeabilityUnitsImperial Permeability_Imperial { get; set; } = PermeabilityUnitsImperial.FEET_PER_SECOND;
         /// <summary>Whether defaults are chosen for large (rock) strengths.</summary>
         public bool UseLargeDefaults { get; set; }
 
+        /// <summary>Units in the application's default unit system.</summary>
         public Units()
         {
+            Unit_System = AppData.Generator?.GetDefaultUnitSystem() ?? UnitSystem.SI;
         }
 
         public Units(UnitSystem system)
