@@ -730,6 +730,11 @@ namespace RFC
             }
         }
 
+        public static bool GetIsExternalDivided(GeometryNode node)
+        {
+            return node != null && node.IsExternalDivided;
+        }
+
         /// <summary>Marks the nodes and their descendants as external pieces (or not).</summary>
         protected virtual void updateIsExternalPiece(bool isExternal, params CAD3DNode[] nodes)
         {

@@ -24,7 +24,7 @@ namespace RFC
             UID = uid;
             _name = name;
             GeomGraph = graph;
-            FileLabel = "";
+            FileLabel = GetType().Name;
             Parents = new ObservableCollection<CAD3DNode>();
             Children = new ObservableCollection<CAD3DNode>();
         }
@@ -179,10 +179,10 @@ namespace RFC
             }
         }
 
-        public Entity OrigEntity
+        /// <summary>The original entity (as given to the constructor or rebuilt from the clean one).</summary>
+        public Entity OriginalEntity
         {
             get { return _origEntity; }
-            set { _origEntity = value; }
         }
 
         public Entity CleanEntity
