@@ -1,9 +1,12 @@
 // Stand-in for the framework's binary persistence of CAD entities (namespace RFC).
+//#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace RFC
 {
@@ -15,6 +18,168 @@ namespace RFC
     /// <summary>Writes entity types that the base writer does not know.</summary>
     public partial interface IEntityFactoryWriter
     {
+    }
+
+    /// <summary>
+    /// The layout of one entity, shared by the readers and the writer: a type label ("null",
+    /// "Mesh", "Solid", "LinearPath", "MultiLinearPath"), then for a non-null entity its material
+    /// name and ARGB colour, then its shape: a mesh (and a solid, stored as its mesh) is a vertex
+    /// count, the vertices (x, y, z), a triangle count and the triangles (three vertex indices); a
+    /// linear path is a vertex count and the vertices; a multi linear path is a path count and each
+    /// path.
+    /// </summary>
+    internal static class EntityLayout
+    {
+        internal const string NullLabel = "null";
+
+        internal static void Write(Entity entity, Action<string> writeString, Action<int> writeInt, Action<double> writeDouble)
+        {
+#if PERSIST_PHASE2
+            if (entity == null)
+            {
+                writeString(NullLabel);
+                return;
+            }
+            Mesh mesh = null;
+            if (entity is Solid)
+            {
+                writeString("Solid");
+                mesh = (entity as Solid).ConvertToMesh();
+            }
+            else if (entity is Mesh)
+            {
+                writeString("Mesh");
+                mesh = entity as Mesh;
+            }
+            else if (entity is LinearPath)
+            {
+                writeString("LinearPath");
+            }
+            else if (entity is MultiLinearPath)
+            {
+                writeString("MultiLinearPath");
+            }
+            else
+            {
+                throw new NotSupportedException("Cannot store an entity of type " + entity.GetType().Name);
+            }
+            writeString(entity.MaterialName ?? "");
+            writeInt(entity.Color.ToArgb());
+            if (mesh != null)
+            {
+                WritePoints(mesh.Vertices, writeInt, writeDouble);
+                IndexTriangle[] triangles = mesh.Triangles ?? new IndexTriangle[0];
+                writeInt(triangles.Length);
+                foreach (IndexTriangle t in triangles)
+                {
+                    writeInt(t.V1);
+                    writeInt(t.V2);
+                    writeInt(t.V3);
+                }
+            }
+            else if (entity is LinearPath)
+            {
+                WritePoints(entity.Vertices, writeInt, writeDouble);
+            }
+            else
+            {
+                List<LinearPath> paths = (entity as MultiLinearPath).Paths.ToList();
+                writeInt(paths.Count);
+                foreach (LinearPath path in paths)
+                {
+                    WritePoints(path.Vertices, writeInt, writeDouble);
+                }
+            }
+#else
+            throw new NotImplementedException();
+#endif
+        }
+
+        internal static Entity Read(Func<string> readString, Func<int> readInt, Func<double> readDouble)
+        {
+#if PERSIST_PHASE2
+            string label = readString();
+            if (label == NullLabel)
+            {
+                return null;
+            }
+            string materialName = readString();
+            System.Drawing.Color color = System.Drawing.Color.FromArgb(readInt());
+            Entity entity;
+            switch (label)
+            {
+                case "Mesh":
+                case "Solid":
+                    Mesh mesh = new Mesh();
+                    mesh.Vertices = ReadPoints(readInt, readDouble);
+                    IndexTriangle[] triangles = new IndexTriangle[readInt()];
+                    for (int i = 0; i < triangles.Length; i++)
+                    {
+                        int v1 = readInt();
+                        int v2 = readInt();
+                        int v3 = readInt();
+                        triangles[i] = new IndexTriangle(v1, v2, v3);
+                    }
+                    mesh.Triangles = triangles;
+                    entity = label == "Solid" ? (Entity)mesh.ConvertToSolid() : mesh;
+                    break;
+                case "LinearPath":
+                    entity = ReadPath(readInt, readDouble);
+                    break;
+                case "MultiLinearPath":
+                    int count = readInt();
+                    List<LinearPath> paths = new List<LinearPath>(count);
+                    for (int i = 0; i < count; i++)
+                    {
+                        paths.Add(ReadPath(readInt, readDouble));
+                    }
+                    entity = new MultiLinearPath(paths);
+                    break;
+                default:
+                    throw new InvalidDataException("Unknown entity type " + label);
+            }
+            entity.MaterialName = materialName.Length == 0 ? null : materialName;
+            entity.Color = color;
+            return entity;
+#else
+            throw new NotImplementedException();
+#endif
+        }
+
+#if PERSIST_PHASE2
+        private static LinearPath ReadPath(Func<int> readInt, Func<double> readDouble)
+        {
+            Point3D[] points = ReadPoints(readInt, readDouble);
+            LinearPath path = new LinearPath(points.Length);
+            path.Vertices = points;
+            return path;
+        }
+
+        private static void WritePoints(Point3D[] points, Action<int> writeInt, Action<double> writeDouble)
+        {
+            points = points ?? new Point3D[0];
+            writeInt(points.Length);
+            foreach (Point3D p in points)
+            {
+                writeDouble(p.X);
+                writeDouble(p.Y);
+                writeDouble(p.Z);
+            }
+        }
+
+        private static Point3D[] ReadPoints(Func<int> readInt, Func<double> readDouble)
+        {
+            Point3D[] points = new Point3D[readInt()];
+            for (int i = 0; i < points.Length; i++)
+            {
+                double x = readDouble();
+                double y = readDouble();
+                double z = readDouble();
+                points[i] = new Point3D(x, y, z);
+            }
+            return points;
+        }
+#endif
     }
 
     /// <summary>Reads the entities written by EyeshotBinWriter from a serialized object.</summary>
@@ -29,7 +194,7 @@ namespace RFC
             _shObject = shObject;
         }
 
-        /// <summary>Sets up the readers of entity types beyond the standard ones.</summary>
+        /// <summary>Sets up the readers of entity types beyond the standard ones (none in the base).</summary>
         protected virtual void SetupFactories()
         {
         }
@@ -37,7 +202,18 @@ namespace RFC
         /// <summary>Reads a count followed by that many entities.</summary>
         public Entity[] LoadElements()
         {
+#if PERSIST_PHASE2
+            SetupFactories();
+            int count = _shObject.ReadInt32();
+            Entity[] entities = new Entity[count];
+            for (int i = 0; i < count; i++)
+            {
+                entities[i] = EntityLayout.Read(_shObject.ReadString, _shObject.ReadInt32, _shObject.ReadDouble);
+            }
+            return entities;
+#else
             throw new NotImplementedException();
+#endif
         }
     }
 
@@ -55,7 +231,7 @@ namespace RFC
             _cadProject = cadProject;
         }
 
-        /// <summary>Sets up the writers of entity types beyond the standard ones.</summary>
+        /// <summary>Sets up the writers of entity types beyond the standard ones (none in the base).</summary>
         protected virtual void SetupFactories()
         {
         }
@@ -63,11 +239,20 @@ namespace RFC
         /// <summary>Writes the count of entities followed by each entity.</summary>
         public void WriteElements(Entity[] entities)
         {
+#if PERSIST_PHASE2
+            SetupFactories();
+            _shObject.Write(entities.Length);
+            foreach (Entity entity in entities)
+            {
+                EntityLayout.Write(entity, s => _shObject.Write(s), i => _shObject.Write(i), d => _shObject.Write(d));
+            }
+#else
             throw new NotImplementedException();
+#endif
         }
     }
 
-    /// <summary>Reads entities from the older plain binary geometry files.</summary>
+    /// <summary>Reads entities from the older plain binary geometry files (same entity layout).</summary>
     public class LegacyEyeshotBinReader
     {
         private readonly BinaryReader _reader;
@@ -80,7 +265,7 @@ namespace RFC
         /// <summary>Reads one entity.</summary>
         public Entity LoadElement()
         {
-            throw new NotImplementedException();
+            return EntityLayout.Read(_reader.ReadString, _reader.ReadInt32, _reader.ReadDouble);
         }
 
         /// <summary>Reads a count followed by that many entities.</summary>

@@ -1,4 +1,5 @@
-// Stand-in for the framework's persistence helpers used by the legacy graph reader (namespace RFC).
+// Stand-in for the framework's persistence helpers used by the graph readers (namespace RFC).
+//#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;
@@ -11,11 +12,55 @@ namespace RFC
     /// <summary>Stages of a project looked up by UID.</summary>
     public partial class StageList
     {
+        private readonly Dictionary<string, Stage> _stages = new Dictionary<string, Stage>();
+
+#if PERSIST_PHASE2
+        public void Add(Stage stage)
+        {
+            _stages[stage.UID] = stage;
+        }
+#endif
+
+        public bool Contains(string uid)
+        {
+            return uid != null && _stages.ContainsKey(uid);
+        }
+
+        /// <summary>The stage with this UID, or null.</summary>
+        public Stage this[string uid]
+        {
+            get
+            {
+                return Contains(uid) ? _stages[uid] : null;
+            }
+        }
     }
 
     /// <summary>Graph nodes looked up by UID.</summary>
     public partial class IDNodeMap
     {
+        private readonly Dictionary<string, CAD3DNode> _nodes = new Dictionary<string, CAD3DNode>();
+
+#if PERSIST_PHASE2
+        public void Add(CAD3DNode node)
+        {
+            _nodes[node.UID] = node;
+        }
+#endif
+
+        public bool Contains(string uid)
+        {
+            return uid != null && _nodes.ContainsKey(uid);
+        }
+
+        /// <summary>The node with this UID, or null.</summary>
+        public CAD3DNode this[string uid]
+        {
+            get
+            {
+                return Contains(uid) ? _nodes[uid] : null;
+            }
+        }
     }
 
     /// <summary>A path along which segments are laid out, given by a curve or a reference geometry node.</summary>
