@@ -14,6 +14,23 @@ namespace RFC
         public SurfaceInterpolationMethod InterpolationMode { get; set; }
 
         public SurfaceResolutionType SurfaceResolution { get; set; }
+
+        public void fromXML(XObjectElement xData, XDocumentWithMetadata xDoc)
+        {
+            if (xData == null)
+            {
+                return;
+            }
+            InterpolationMode = (SurfaceInterpolationMethod)xData.Item("InterpolationMode", (int)InterpolationMode);
+            SurfaceResolution = (SurfaceResolutionType)xData.Item("SurfaceResolution", (int)SurfaceResolution);
+        }
+
+        public XObjectElement toXML(XObjectElement xData, XDocumentWithMetadata xDoc)
+        {
+            xData.Item("InterpolationMode", (int)InterpolationMode);
+            xData.Item("SurfaceResolution", (int)SurfaceResolution);
+            return xData;
+        }
     }
 
     /// <summary>

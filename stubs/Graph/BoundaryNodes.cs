@@ -35,6 +35,7 @@ namespace RFC
         NewGeometry,
         ExistingGeometry,
         SlopeLimitSections,
+        BOLT_PATTERN,
     }
 
     /// <summary>Choices made in the boundary-condition application wizard.</summary>
@@ -49,6 +50,29 @@ namespace RFC
 
         /// <summary>UIDs of the geometry nodes the condition was applied to.</summary>
         public List<string> geom_node_ids { get; set; }
+
+        /// <summary>Writes the mode and the node UIDs.</summary>
+        public void Write(SerialHierarchicalObjectElement shObject)
+        {
+            shObject.Write((int)mode);
+            shObject.Write(geom_node_ids.Count);
+            foreach (string id in geom_node_ids)
+            {
+                shObject.Write(id);
+            }
+        }
+
+        /// <summary>Reads what Write wrote.</summary>
+        public void Read(SerialHierarchicalObjectElement shObject)
+        {
+            mode = (BCGeometryApplicationMode)shObject.ReadInt32();
+            int n = shObject.ReadInt32();
+            geom_node_ids = new List<string>(n);
+            for (int i = 0; i < n; i++)
+            {
+                geom_node_ids.Add(shObject.ReadString());
+            }
+        }
     }
 
     /// <summary>

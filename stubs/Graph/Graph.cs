@@ -129,7 +129,7 @@ namespace RFC
     /// <summary>
     /// Display settings of the graph's CAD view. Plain stand-in: keeps what is set, draws nothing.
     /// </summary>
-    public class GeometryDisplaySettings
+    public partial class GeometryDisplaySettings
     {
         public string RoleForCADInteraction { get; set; }
 
@@ -375,9 +375,9 @@ namespace RFC
 
         public bool load_leaf_nodes_when_changed { get; set; }
 
-        public PropertyData borehole_water_settings { get; set; }
+        public WaterSurfaceData borehole_water_settings { get; set; }
 
-        public PropertyData discharge_property { get; set; }
+        public DischargeSectionData discharge_property { get; set; }
 
         public virtual BoreholeContainer borehole_container
         {

@@ -355,6 +355,21 @@ namespace RFC
             }
         }
 
+        /// <summary>The point moved from model coordinates into world coordinates (by the graph's global offset).</summary>
+        public Point3D getGloballyOffsetPoint(Point3D p)
+        {
+#if GRAPH_GEOMETRY
+            Vector3D o = GeomGraph?.GlobalOffset;
+            if (p == null || o == null)
+            {
+                return p;
+            }
+            return new Point3D(p.X + o.X, p.Y + o.Y, p.Z + o.Z);
+#else
+            return p;
+#endif
+        }
+
         public virtual bool getShouldUseViewForExport()
         {
             return false;

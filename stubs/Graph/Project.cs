@@ -93,8 +93,15 @@ namespace RFC
             _title = string.IsNullOrEmpty(tempTitle) ? getDefaultTitle() : tempTitle;
             _lastFileSaveTime = DateTime.Now;
             ActiveOperation = "Idle";
+            Units = new Units();
             UndoRedoManager = new UndoRedoManager(this);
         }
+
+        /// <summary>The unit system of the document.</summary>
+        public Units Units { get; protected set; }
+
+        /// <summary>Version of the file format the document was last read from or saved in.</summary>
+        public double file_saved_version { get; set; }
 
         public string Location
         {
@@ -215,7 +222,6 @@ namespace RFC
         public StagedProject(string location, bool tempLoc, ILongActionHandler longActionHandler, string tempTitle = "")
             : base(location, tempLoc, longActionHandler, tempTitle)
         {
-            Units = new Units();
             _stages.CollectionChanged += (s, e) => RaisePropertyChanged("Stages");
         }
 
@@ -248,8 +254,6 @@ namespace RFC
                 _stages.RemoveAt(i);
             }
         }
-
-        public Units Units { get; protected set; }
 
         public virtual Units GetUnits()
         {
@@ -535,6 +539,27 @@ namespace RFC
         public string company { get; set; } = "";
         public string title { get; set; } = "";
         public string comments { get; set; } = "";
+
+        public void fromXML(XObjectElement xData, XDocumentWithMetadata xDoc)
+        {
+            if (xData == null)
+            {
+                return;
+            }
+            author = xData.Item("author", author);
+            company = xData.Item("company", company);
+            title = xData.Item("title", title);
+            comments = xData.Item("comments", comments);
+        }
+
+        public XObjectElement toXML(XObjectElement xData, XDocumentWithMetadata xDoc)
+        {
+            xData.Item("author", author);
+            xData.Item("company", company);
+            xData.Item("title", title);
+            xData.Item("comments", comments);
+            return xData;
+        }
     }
 
     /// <summary>
@@ -586,9 +611,42 @@ namespace RFC
             return Name + " (" + Time.ToString() + ")";
         }
 
+        public void fromXML(XObjectElement xStage, XDocumentWithMetadata xDoc)
+        {
+            Name = xStage.Item("Name", Name);
+            UID = xStage.Item("UID", UID);
+            Time = xStage.Item("Time", Time);
+        }
+
+        public XObjectElement toXML(XObjectElement xStage, XDocumentWithMetadata xDoc)
+        {
+            xStage.Item("Name", Name);
+            xStage.Item("UID", UID);
+            xStage.Item("Time", Time);
+            return xStage;
+        }
+
         public override string ToString()
         {
             return Name;
+        }
+    }
+
+    /// <summary>A placeholder property for nodes that must carry one but have no real property.</summary>
+    public partial class DummyProperty : PropertyData
+    {
+        public const string DUMMY_PROPERTY_STRING = "Dummy Property";
+
+        public DummyProperty()
+            : base(DUMMY_PROPERTY_STRING)
+        {
+        }
+
+        public override object Clone()
+        {
+            DummyProperty c = new DummyProperty();
+            c.copyPropertyDataFrom(this);
+            return c;
         }
     }
 }

@@ -209,6 +209,12 @@ namespace RFC
 
         public SlopeLimitType LimitType { get; set; }
 
+        /// <summary>Lowest elevation of a Z-limit surface.</summary>
+        public double min_z { get; set; }
+
+        /// <summary>Highest elevation of a Z-limit surface.</summary>
+        public double max_z { get; set; }
+
         public override void copyProperties(PropertyData other)
         {
             base.copyProperties(other);
@@ -216,6 +222,8 @@ namespace RFC
             if (o != null)
             {
                 LimitType = o.LimitType;
+                min_z = o.min_z;
+                max_z = o.max_z;
             }
         }
 
@@ -224,6 +232,8 @@ namespace RFC
             SlopeLimitData c = new SlopeLimitData();
             c.copyPropertyDataFrom(this);
             c.LimitType = LimitType;
+            c.min_z = min_z;
+            c.max_z = max_z;
             return c;
         }
     }
@@ -368,6 +378,15 @@ namespace RFC
             : base(uid, name, origEntity, cleanEntity, null, graph, false, initializeLater)
         {
             Role = CAD3DGraph.RESULT_ROLE;
+        }
+    }
+
+    /// <summary>A geometry node made directly in the CAD view.</summary>
+    public partial class CADNode : GeometryNode
+    {
+        public CADNode(string uid, string name, Entity origEntity, Entity cleanEntity, CAD3DGraph graph)
+            : base(uid, name, origEntity, cleanEntity, null, graph, false, false)
+        {
         }
     }
 
