@@ -423,7 +423,7 @@ namespace Slide3 {
                         // boundary and holes.
                         if (!forceNoCleanup) {
                             List<List<Point>> boundary = new List<List<Point>>() { pwh.Boundary };
-                            if (!Geometry2DHelper.SimplifyBoundaries(ref boundary, other_entities, -1)) {
+                            if (!Slide3.Functions.GeometryHelper.SimplifyBoundaries(ref boundary, other_entities, -1)) {
                                 // For some reason, simplify boundaries has failed in releases of the software.
                                 // Let's add an issue so we can record this and help diagnose why the
                                 // boundary simplification failed

@@ -426,7 +426,7 @@ namespace Slide3
 							// The x column holds depth or elevation, chosen by the stress history
 							// method. The y column holds OCR or Pc, chosen by the stress history
 							// type. Only one of each pair is written per point.
-							if (tempShansepStrength.stressHistoryTypeMethod == eStressHistoryTypeMethod.DEPTH_BASED)
+							if (tempShansepStrength.stressHistoryTypeMethod == eStressHistoryTypeMethod.DEPTH)
 							{
 								pointDataToWrite += "id1: " + (i + 1).ToString() + " x: " + pointsEntry.Depth.ToString() + " ";
 							}
@@ -434,7 +434,7 @@ namespace Slide3
 							{
 								pointDataToWrite += "id1: " + (i + 1).ToString() + " x: " + pointsEntry.Elevation.ToString() + " ";
 							}
-							if (tempShansepStrength.stressHistoryType == eStressHistoryType.OCR)
+							if (tempShansepStrength.stressHistoryType == eStressHistoryType.UNIFORM_OCR_RATIO)
 							{
 								pointDataToWrite += "y: " + pointsEntry.OverconsolidationRatio.ToString();
 							}
