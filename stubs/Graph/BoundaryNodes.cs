@@ -448,7 +448,7 @@ namespace RFC
     /// <summary>Bolt geometry that also shows force diagrams from results.</summary>
     public partial class BoltForceDiagramGeometryNode : BoltGeometryNode
     {
-        private readonly List<Tuple<Point3D, object>> _diagrams = new List<Tuple<Point3D, object>>();
+        private readonly List<Tuple<Point3D, BoltForceDiagram>> _diagrams = new List<Tuple<Point3D, BoltForceDiagram>>();
 
         public BoltForceDiagramGeometryNode(string uid, string name, PropertyApplicatorNode parent, Tuple<Entity, EntityLevel, List<int>> appliedGeometry, bool initializeLater)
             : base(uid, name, parent, appliedGeometry, initializeLater)
@@ -461,7 +461,7 @@ namespace RFC
         }
 
         /// <summary>Force diagrams attached to bolt start locations.</summary>
-        public IReadOnlyList<Tuple<Point3D, object>> BoltForceDiagrams
+        public IReadOnlyList<Tuple<Point3D, BoltForceDiagram>> BoltForceDiagrams
         {
             get { return _diagrams; }
         }
@@ -471,9 +471,9 @@ namespace RFC
             _diagrams.Clear();
         }
 
-        public void AddNewBoltForceDiagram(Point3D startLocation, object diagram)
+        public void AddNewBoltForceDiagram(Point3D startLocation, BoltForceDiagram diagram)
         {
-            _diagrams.Add(new Tuple<Point3D, object>(startLocation, diagram));
+            _diagrams.Add(new Tuple<Point3D, BoltForceDiagram>(startLocation, diagram));
         }
 
         /// <summary>Tells the view the diagrams changed; the stand-in draws nothing.</summary>
