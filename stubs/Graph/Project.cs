@@ -504,7 +504,10 @@ namespace RFC
             }
         }
 
-        /// <summary>Lets derived geometry take the properties of the nodes it came from.</summary>
+        /// <summary>
+        /// Volume pieces made by modelling operations take the properties of the node they came
+        /// from while they have none of their own.
+        /// </summary>
         public void TryInheritForAllDerivedNodes()
         {
             if (_geomGraph == null)
@@ -513,18 +516,19 @@ namespace RFC
             }
             foreach (DerivedGeometryNode n in _geomGraph.GeometryNodeEnumerator.OfType<DerivedGeometryNode>().ToList())
             {
+                bool volume = n.Role == "Geology" || n.Role == CAD3DGraph.EXCAVATION_ROLE || n.Role == CAD3DGraph.CONSTRUCTION_ROLE || n.Role == CAD3DGraph.GEOLOGY_ROLE_PREDIVIDED;
+                if (!volume || n.AppliedProperties.Count > 0 || n.ParentOperation is PropertyApplicatorNode)
+                {
+                    continue;
+                }
                 GeometryNode source = n.ParentOperation?.Parents.OfType<GeometryNode>().FirstOrDefault();
                 if (source == null)
                 {
                     continue;
                 }
-                foreach (Stage s in Stages)
+                foreach (KeyValuePair<Stage, PropertyData> kv in source.AppliedProperties.StageValues.ToList())
                 {
-                    bool has = n.AppliedProperties.ContainsStage(s) && n.AppliedProperties[s] != null;
-                    if (!has && source.AppliedProperties.ContainsStage(s) && source.AppliedProperties[s] != null)
-                    {
-                        n.ApplyProperty(s, source.AppliedProperties[s]);
-                    }
+                    n.ApplyProperty(kv.Key, kv.Value);
                 }
             }
         }
