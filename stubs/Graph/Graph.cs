@@ -1022,7 +1022,9 @@ namespace RFC
         /// <summary>The undoable action that deletes the given nodes.</summary>
         public virtual UndoableAction DeleteMultipleNodesAction(IReadOnlyList<CAD3DNode> nodes)
         {
-            return new RFC.DeleteMultipleNodesAction(nodes, this);
+            RFC.DeleteMultipleNodesAction action = new RFC.DeleteMultipleNodesAction(nodes, this);
+            action.Setup();
+            return action;
         }
     }
 }
