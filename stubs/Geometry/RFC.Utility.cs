@@ -11,6 +11,12 @@ namespace RFC
     /// <summary>Geometry helpers.</summary>
     public static partial class Utility
     {
+        /// <summary>True when <paramref name="index"/> is a valid position in the list.</summary>
+        public static bool IsValidIndex<T>(this IList<T> list, int index)
+        {
+            return index >= 0 && index < list.Count;
+        }
+
         /// <summary>Degrees to radians.</summary>
         public static double ToRadians(this double degrees)
         {

@@ -17,6 +17,14 @@ namespace RFCInterpolation
         ON_X_AXIS = XZ,
     }
 
+    /// <summary>Interpolation methods for scattered data.</summary>
+    public enum RFCInterpolationType
+    {
+        InverseDistance = 2,
+        ThinPlateSpline = 3,
+        OrdinaryKriging = 5,
+    }
+
     /// <summary>A data point: location and value.</summary>
     public partial class InterpolationPoint3DData
     {

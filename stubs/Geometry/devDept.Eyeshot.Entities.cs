@@ -29,6 +29,9 @@ namespace devDept.Eyeshot.Entities
         public float LineWeight { get; set; }
         public string MaterialName { get; set; }
 
+        /// <summary>A slot for the owner's data.</summary>
+        public object EntityData { get; set; }
+
         protected Entity()
         {
         }
@@ -42,6 +45,7 @@ namespace devDept.Eyeshot.Entities
             LineWeightMethod = other.LineWeightMethod;
             LineWeight = other.LineWeight;
             MaterialName = other.MaterialName;
+            EntityData = other.EntityData;
         }
 
         /// <summary>Returns a deep copy of the entity.</summary>
@@ -96,6 +100,11 @@ namespace devDept.Eyeshot.Entities
         }
     }
 
+    /// <summary>An entity made of faces (meshes and solids).</summary>
+    public partial interface IFace
+    {
+    }
+
     /// <summary>A curve entity.</summary>
     public partial interface ICurve
     {
@@ -114,7 +123,7 @@ namespace devDept.Eyeshot.Entities
     }
 
     /// <summary>A triangle mesh: Vertices plus index Triangles.</summary>
-    public partial class Mesh : Entity
+    public partial class Mesh : Entity, IFace
     {
         /// <summary>How normals are shared between triangles.</summary>
         public enum natureType
@@ -226,7 +235,7 @@ namespace devDept.Eyeshot.Entities
     /// A solid. This stand-in holds a faceted boundary (vertices and triangles); boolean operations
     /// are not computed.
     /// </summary>
-    public partial class Solid : Entity
+    public partial class Solid : Entity, IFace
     {
         public IndexTriangle[] Triangles { get; set; } = new IndexTriangle[0];
 
@@ -302,24 +311,57 @@ namespace devDept.Eyeshot.Entities
             Vertices = points.ToArray();
         }
 
+        public LinearPath(params Point3D[] points)
+        {
+            Vertices = points;
+        }
+
         public Point3D StartPoint => Vertices[0];
 
         public Point3D EndPoint => Vertices[Vertices.Length - 1];
     }
 
-    /// <summary>A set of polylines; Points lists their vertices in order.</summary>
+    /// <summary>A set of polylines. Vertices (and Points) list the paths' vertices in order.</summary>
     public partial class MultiLinearPath : Entity
     {
+        private List<LinearPath> _paths;
+
+        /// <summary>A set of copies of the paths.</summary>
         public MultiLinearPath(List<LinearPath> paths)
         {
-            Vertices = paths.SelectMany(p => p.Vertices).ToArray();
+            _paths = paths.Select(p => (LinearPath)p.Clone()).ToList();
+            Vertices = CopyPoints(paths.SelectMany(p => p.Vertices).ToArray());
         }
 
+        /// <summary>A deep copy of <paramref name="other"/>.</summary>
         public MultiLinearPath(MultiLinearPath other) : base(other)
         {
+            _paths = other._paths.Select(p => (LinearPath)p.Clone()).ToList();
         }
 
+        public override object Clone()
+        {
+            MultiLinearPath m = (MultiLinearPath)base.Clone();
+            m._paths = _paths.Select(p => (LinearPath)p.Clone()).ToList();
+            return m;
+        }
+
+        /// <summary>The paths (copies of those given to the constructor).</summary>
+        public IList<LinearPath> Paths => _paths;
+
         public IList<Point3D> Points => Vertices;
+
+        public override void Translate(double dx, double dy, double dz)
+        {
+            base.Translate(dx, dy, dz);
+            _paths.ForEach(p => p.Translate(dx, dy, dz));
+        }
+
+        public override void TransformBy(Transformation t)
+        {
+            base.TransformBy(t);
+            _paths.ForEach(p => p.TransformBy(t));
+        }
     }
 
     /// <summary>A single point entity.</summary>

@@ -208,6 +208,12 @@ namespace devDept.Geometry
             return new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         }
 
+        /// <summary>Drops Z.</summary>
+        public static explicit operator Vector2D(Vector3D v)
+        {
+            return new Vector2D(v.X, v.Y);
+        }
+
         public static Vector3D operator *(double s, Vector3D a)
         {
             return new Vector3D(s * a.X, s * a.Y, s * a.Z);
@@ -274,6 +280,11 @@ namespace devDept.Geometry
         public static bool operator !=(Point2D a, Point2D b)
         {
             return !(a == b);
+        }
+
+        public static Point2D operator +(Point2D a, Vector2D b)
+        {
+            return new Point2D(a.X + b.X, a.Y + b.Y);
         }
     }
 
