@@ -45,7 +45,8 @@ namespace RFCInterpolation
     /// <summary>
     /// Interpolates scattered values. 3D data uses (x, y, z); 2D data uses the two coordinates of
     /// its plane (x or y, and z). ThinPlateSpline fits a polyharmonic spline (r^2 log r in 2D, r in
-    /// 3D) with a linear term; every other method uses inverse distance weighting (power 2).
+    /// 3D) with a linear term (a constant only when the points make the linear term singular); every
+    /// other method uses inverse distance weighting (power 2).
     /// Coordinates are scaled by the model box so the fit is well conditioned.
     /// </summary>
     public partial class Interpolator
@@ -67,6 +68,7 @@ namespace RFCInterpolation
         private double[] _values = new double[0];
         private double[] _weights;
         private bool _singular;
+        private int _linearTerms;
 
         public Interpolator(bool is3D, Plane2DType plane, RFCInterpolationType method, Point3D boxMin, Point3D boxMax)
         {
@@ -104,7 +106,7 @@ namespace RFCInterpolation
             double[] x = Coordinates(point.X, point.Y, point.Z, true);
             if (_weights != null)
             {
-                int n = _points.Length, d = x.Length;
+                int n = _points.Length, d = _linearTerms;
                 double s = _weights[n];
                 for (int k = 0; k < d; k++)
                 {
@@ -141,25 +143,35 @@ namespace RFCInterpolation
             {
                 return;
             }
-            // Solve [K P; P^T 0] [w; a] = [values; 0].
-            int n = points.Length, d = points[0].Length, size = n + 1 + d;
-            var a = new double[size, size];
-            var b = new double[size];
-            for (int i = 0; i < n; i++)
+            // Solve [K P; P^T 0] [w; a] = [values; 0] with a linear term P = [1 x]; when the
+            // points make that singular (e.g. 3D points in one plane) retry with a constant only.
+            int n = points.Length;
+            foreach (int d in new[] { points[0].Length, 0 })
             {
-                for (int j = 0; j < n; j++)
+                int size = n + 1 + d;
+                var a = new double[size, size];
+                var b = new double[size];
+                for (int i = 0; i < n; i++)
                 {
-                    a[i, j] = Kernel(Distance(points[i], points[j]));
+                    for (int j = 0; j < n; j++)
+                    {
+                        a[i, j] = Kernel(Distance(points[i], points[j]));
+                    }
+                    a[i, n] = a[n, i] = 1;
+                    for (int k = 0; k < d; k++)
+                    {
+                        a[i, n + 1 + k] = a[n + 1 + k, i] = points[i][k];
+                    }
+                    b[i] = values[i];
                 }
-                a[i, n] = a[n, i] = 1;
-                for (int k = 0; k < d; k++)
+                _weights = Solve(a, b);
+                if (_weights != null)
                 {
-                    a[i, n + 1 + k] = a[n + 1 + k, i] = points[i][k];
+                    _linearTerms = d;
+                    return;
                 }
-                b[i] = values[i];
             }
-            _weights = Solve(a, b);
-            _singular = _weights == null;
+            _singular = true;
         }
 
         private double Kernel(double r)
