@@ -15,8 +15,8 @@ namespace RFC
     /// <item>the index, "name.idxExt": UTF-8 text, one line per section, fields separated by tabs:
     /// section name, subsection name (empty for a top-level section), byte offset of the section's
     /// data in the data file, then any number of tokens, one per field;</item>
-    /// <item>the data, "name.dataExt": little-endian binary values (Int32, IEEE double) read in order
-    /// from a section's offset. A gzip-compressed data file is uncompressed to a temporary file when
+    /// <item>the data, "name.dataExt": little-endian binary values (Int32, IEEE double, and strings
+    /// as an Int32 byte count followed by that many UTF-8 bytes) read in order from a section's offset. A gzip-compressed data file is uncompressed to a temporary file when
     /// opened.</item>
     /// </list>
     /// </summary>
@@ -217,6 +217,12 @@ namespace RFC
         public void Read(out int value)
         {
             value = _data.ReadInt32();
+        }
+
+        public void Read(out string value)
+        {
+            int count = _data.ReadInt32();
+            value = Encoding.UTF8.GetString(_data.ReadBytes(count));
         }
     }
 }
