@@ -207,16 +207,12 @@ namespace RFC
 
         public Entity MainInterpolation_(List<Point3D> points, bool extrapolate, Point3D min_point, Point3D max_point)
         {
-#if GRAPH_GEOMETRY
             List<Point3D> pts = points ?? new List<Point3D>();
             if (min_point != null && max_point != null)
             {
                 pts = pts.Where(p => p.X >= min_point.X && p.X <= max_point.X && p.Y >= min_point.Y && p.Y <= max_point.Y).ToList();
             }
             return new LinearPath(pts.ToArray());
-#else
-            return null;
-#endif
         }
     }
 }

@@ -231,7 +231,6 @@ namespace RFC
         /// <summary>The load point highest along the up direction (the origin when there are none).</summary>
         public static Point3D getMaximumElevationPtOnLoadPoints(Vector3D up, IEnumerable<LoadPoint> points)
         {
-#if GRAPH_GEOMETRY
             Point3D best = null;
             double bestElevation = double.MinValue;
             if (points != null)
@@ -248,9 +247,6 @@ namespace RFC
                 }
             }
             return best ?? new Point3D(0, 0, 0);
-#else
-            return null;
-#endif
         }
 
         /// <summary>
@@ -259,12 +255,8 @@ namespace RFC
         /// </summary>
         public static double getElevationMagnitude(double topMagnitude, double deltaPerUnitLength, Vector3D up, Point3D top, Point3D pt)
         {
-#if GRAPH_GEOMETRY
             double depth = (top.X - pt.X) * up.X + (top.Y - pt.Y) * up.Y + (top.Z - pt.Z) * up.Z;
             return topMagnitude + deltaPerUnitLength * depth;
-#else
-            return topMagnitude;
-#endif
         }
 
         /// <summary>
@@ -273,7 +265,6 @@ namespace RFC
         /// </summary>
         public static Vector3D getLoadDirection(LoadConditions conditions, Vector3D normal, bool inward)
         {
-#if GRAPH_GEOMETRY
             if (normal == null)
             {
                 return new Vector3D(0, 0, 0);
@@ -281,9 +272,6 @@ namespace RFC
             double len = Math.Sqrt(normal.X * normal.X + normal.Y * normal.Y + normal.Z * normal.Z);
             double s = (inward ? -1.0 : 1.0) / (len > 0 ? len : 1.0);
             return new Vector3D(normal.X * s, normal.Y * s, normal.Z * s);
-#else
-            return normal;
-#endif
         }
 
         public static Vector3D getLoadDirection(LoadConditions conditions, EntityPiece piece, bool inward)

@@ -185,11 +185,7 @@ namespace RFC
         private readonly NodeCollection _nodes = new NodeCollection();
         private readonly List<ICollectionView> _nodeViews = new List<ICollectionView>();
         private readonly Dictionary<string, PropertyData> _defaultProperties = new Dictionary<string, PropertyData>();
-#if GRAPH_GEOMETRY
         private Vector3D _globalOffset = new Vector3D(0, 0, 0);
-#else
-        private Vector3D _globalOffset = null;
-#endif
         private int _longOperationDepth;
         private PropertyData _defaultPropertyData;
 
@@ -202,10 +198,8 @@ namespace RFC
             TemporaryGeom = new TemporaryGeometry(project);
             NodeNames = new NodeNameRegistry();
             Magnitudes = new Dictionary<string, double>();
-#if GRAPH_GEOMETRY
             BoxMin = new Point3D(0, 0, 0);
             BoxMax = new Point3D(0, 0, 0);
-#endif
             load_leaf_nodes_when_changed = true;
         }
 
@@ -907,7 +901,6 @@ namespace RFC
         /// <summary>Recomputes BoxMin/BoxMax over the clean entities of the geometry nodes.</summary>
         public virtual void computeBoundingBox()
         {
-#if GRAPH_GEOMETRY
             bool any = false;
             double x0 = 0, y0 = 0, z0 = 0, x1 = 0, y1 = 0, z1 = 0;
             foreach (GeometryNode n in GeometryNodeEnumerator)
@@ -931,9 +924,6 @@ namespace RFC
             }
             BoxMin = new Point3D(x0, y0, z0);
             BoxMax = new Point3D(x1, y1, z1);
-#else
-            
-#endif
         }
 
         /// <summary>Offset between the stored coordinates and world coordinates.</summary>
@@ -943,11 +933,7 @@ namespace RFC
             set
             {
                 Vector3D old = _globalOffset;
-#if GRAPH_GEOMETRY
                 _globalOffset = value ?? new Vector3D(0, 0, 0);
-#else
-                _globalOffset = value;
-#endif
                 RaisePropertyChanged(GLOBAL_OFFSET, old, _globalOffset);
                 foreach (GeometryNode n in GeometryNodeEnumerator.ToList())
                 {
@@ -959,11 +945,7 @@ namespace RFC
         /// <summary>Sets the offset without raising change events (used while reading files).</summary>
         public void loadGlobalOffsetWithoutNotify(Vector3D offset)
         {
-#if GRAPH_GEOMETRY
             _globalOffset = offset ?? new Vector3D(0, 0, 0);
-#else
-            _globalOffset = offset;
-#endif
         }
 
         /// <summary>The entity moved into world coordinates (a copy when clone is true).</summary>
@@ -980,7 +962,6 @@ namespace RFC
 
         private Entity moveEntity(Entity ent, bool clone, double sign)
         {
-#if GRAPH_GEOMETRY
             if (ent == null)
             {
                 return null;
@@ -991,9 +972,6 @@ namespace RFC
                 e.Translate(sign * _globalOffset.X, sign * _globalOffset.Y, sign * _globalOffset.Z);
             }
             return e;
-#else
-            return ent;
-#endif
         }
 
         /// <summary>Recomputes the load glyph scale from the greatest magnitude.</summary>

@@ -114,12 +114,10 @@ namespace RFC
             WaterSurfaceByLocationNode n = new WaterSurfaceByLocationNode(Guid.NewGuid().ToString(), data.Name, surface, surface, null, this, false);
             n.ApplyPropertyForAllStages(data);
             _nodes.Add(n);
-#if GRAPH_GEOMETRY
             if (_external != null && _external.CleanEntity != null)
             {
                 n.UpdateIfExtendOn(_external.CleanEntity.BoxMin, _external.CleanEntity.BoxMax);
             }
-#endif
             return n;
         }
 

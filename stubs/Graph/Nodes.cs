@@ -341,7 +341,6 @@ namespace RFC
         {
             get
             {
-#if GRAPH_GEOMETRY
                 if (_cleanEntity == null || _cleanEntity.BoxMin == null || _cleanEntity.BoxMax == null)
                 {
                     return new Point3D(0, 0, 0);
@@ -349,25 +348,18 @@ namespace RFC
                 Point3D a = _cleanEntity.BoxMin;
                 Point3D b = _cleanEntity.BoxMax;
                 return new Point3D((a.X + b.X) / 2, (a.Y + b.Y) / 2, (a.Z + b.Z) / 2);
-#else
-                return null;
-#endif
             }
         }
 
         /// <summary>The point moved from model coordinates into world coordinates (by the graph's global offset).</summary>
         public Point3D getGloballyOffsetPoint(Point3D p)
         {
-#if GRAPH_GEOMETRY
             Vector3D o = GeomGraph?.GlobalOffset;
             if (p == null || o == null)
             {
                 return p;
             }
             return new Point3D(p.X + o.X, p.Y + o.Y, p.Z + o.Z);
-#else
-            return p;
-#endif
         }
 
         public virtual bool getShouldUseViewForExport()
@@ -380,17 +372,12 @@ namespace RFC
         {
         }
 
-        /// <summary>Ties a freshly read entity to the node that owns it.</summary>
+        /// <summary>
+        /// Ties a freshly read entity to the node that owns it (the entity's user data). Nothing
+        /// reads that tie back, so the stand-in keeps none.
+        /// </summary>
         public static void SetEntityData(Entity ent, GeometryNode node)
         {
-#if GRAPH_GEOMETRY
-            if (ent != null)
-            {
-                ent.EntityData = node;
-            }
-#else
-            
-#endif
         }
     }
 

@@ -58,7 +58,6 @@ namespace RFC
         /// </summary>
         public Vector3D GetNormal()
         {
-#if GRAPH_GEOMETRY
             Point3D[] v = Entity?.Vertices;
             if (v == null || v.Length < 3)
             {
@@ -71,9 +70,6 @@ namespace RFC
             double z = a.X * b.Y - a.Y * b.X;
             double len = Math.Sqrt(x * x + y * y + z * z);
             return len > 0 ? new Vector3D(x / len, y / len, z / len) : new Vector3D(0, 0, 0);
-#else
-            return null;
-#endif
         }
     }
 

@@ -174,7 +174,6 @@ namespace RFC
         /// </summary>
         public Transformation get_transformation3(int index, bool offset)
         {
-#if GRAPH_GEOMETRY
             double a = strike_degrees * Math.PI / 180.0;
             double dx = Math.Sin(a);
             double dy = Math.Cos(a);
@@ -189,9 +188,6 @@ namespace RFC
                 { 0, 0, 0, 1 },
             };
             return new Transformation(m);
-#else
-            return null;
-#endif
         }
 
         public override void copyProperties(PropertyData other)
