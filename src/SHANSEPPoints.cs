@@ -5,22 +5,18 @@ namespace Slide3
 {
     /// <summary>
     /// What the SHANSEP stress history table gives: the overconsolidation ratio or the
-    /// preconsolidation pressure. OCR is the same member as UNIFORM_OCR_RATIO under the name some
-    /// callers use.
+    /// preconsolidation pressure.
     /// </summary>
     public enum eStressHistoryType
     {
         [DescriptionWithFileLabel("OCR", "OCR")]
         UNIFORM_OCR_RATIO = 0,
-        [DescriptionWithFileLabel("OCR", "OCR")]
-        OCR = UNIFORM_OCR_RATIO,
         [DescriptionWithFileLabel("Pc", "Pc")]
         PRECONSOLIDATION_PRESSURE = 1,
     }
 
     /// <summary>
-    /// How the stress history table is located: not at all, by depth or by elevation. DEPTH_BASED
-    /// is the same member as DEPTH under the name some callers use.
+    /// How the stress history table is located: not at all, by depth or by elevation.
     /// </summary>
     public enum eStressHistoryTypeMethod
     {
@@ -28,8 +24,6 @@ namespace Slide3
         NONE = 0,
         [DescriptionWithFileLabel("Depth", "Depth")]
         DEPTH = 1,
-        [DescriptionWithFileLabel("Depth", "Depth")]
-        DEPTH_BASED = DEPTH,
         [DescriptionWithFileLabel("Elevation", "Elevation")]
         EFFECTIVE_STRESS_AS_FUNCTION_OF_ELEV = 2,
     }
