@@ -1,5 +1,5 @@
 // Stand-in for the framework's binary persistence of CAD entities (namespace RFC).
-//#define PERSIST_PHASE2
+#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;

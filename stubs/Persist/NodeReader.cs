@@ -1,5 +1,5 @@
 // Stand-in for the framework's reader of the model graph (namespace RFC): rebuilds the nodes saved by NodeWriter.
-//#define PERSIST_PHASE2
+#define PERSIST_PHASE2
 
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 // Stand-in for the framework's writer of the model graph (namespace RFC): one serialized object per node.
-//#define PERSIST_PHASE2
+#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;

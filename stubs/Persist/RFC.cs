@@ -1,5 +1,5 @@
 // Stand-in for the framework's persistence helpers used by the graph readers (namespace RFC).
-//#define PERSIST_PHASE2
+#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;
