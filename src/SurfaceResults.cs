@@ -260,7 +260,11 @@ namespace Slide3
                         for (int i = 0; i < num_diagrams; i++)
                         {
                             var diagram = new BoltForceDiagram();
-                            diagram.read(reader, globalOffset);
+                            if (!diagram.read(reader, globalOffset))
+                            {
+                                error = "Error reading the bolt force diagrams of surface " + section;
+                                return false;
+                            }
                             rspile_bfd.Add(diagram);
                         }
                     }
