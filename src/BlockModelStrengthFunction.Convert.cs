@@ -9,20 +9,15 @@ namespace Slide3
         /// <summary>
         /// Turns a block model read from a file older than block-model version 2.0 into the current
         /// representation. The old model is an unrotated grid that starts at its min corner, so the
-        /// new one gets that corner as origin offset and block sizes of twice the distance from the
-        /// min corner to the min centroid; each block keeps its index and material ID. Without
-        /// parameters the grid gets unit blocks at the origin.
+        /// new one gets that corner as origin offset and the same block sizes; each block keeps its
+        /// index and material ID. Without parameters the grid gets unit blocks at the origin.
         /// </summary>
         private static BlockModelNew ConvertOldToNew(BlockModel.BlockModelWithMaterial oldModel)
         {
             var parameters = oldModel.Parameters as BlockModelParameters;
             var coordinates = parameters == null
                 ? new BlockModelCoordinateSystemWithOffset(1, 1, 1, 0, Tuple.Create(0.0, 0.0, 0.0))
-                : new BlockModelCoordinateSystemWithOffset(
-                    2 * (parameters.MinCentroidX - parameters.MinCornerX),
-                    2 * (parameters.MinCentroidY - parameters.MinCornerY),
-                    2 * (parameters.MinCentroidZ - parameters.MinCornerZ),
-                    0,
+                : new BlockModelCoordinateSystemWithOffset(parameters.BlockSizeX, parameters.BlockSizeY, parameters.BlockSizeZ, 0,
                     Tuple.Create(parameters.MinCornerX, parameters.MinCornerY, parameters.MinCornerZ));
 
             var newModel = new BlockModelNew(coordinates);
