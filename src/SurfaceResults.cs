@@ -16,8 +16,9 @@ namespace Slide3
     /// miscellaneous surfaces), and its data is the surface record read by read_record. Unless only
     /// the outline is wanted, the sub-sections "columns" (the column grid) and "bolt force
     /// diagrams" of the same section are read too.
-    ///   global min file: "min fs" lists two tokens per minimum, the section holding it and its FS;
-    ///                    user-defined and miscellaneous surfaces are the sections "q&lt;id&gt;".
+    ///   global min file: "min fs" lists two tokens per minimum, the section holding it (such as
+    ///                    "min0"; never "q" and a digit) and its FS; user-defined and miscellaneous
+    ///                    surfaces are the sections "q&lt;id&gt;".
     ///   all min file:    computed surfaces are the sections "&lt;id&gt;", altered ones "alt&lt;id&gt;",
     ///                    and probabilistic queries "prob&lt;id&gt;"; the tokens of "max query id" give
     ///                    the number of query ids.
