@@ -38,4 +38,19 @@ namespace RFC
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
     }
+
+    /// <summary>Helpers for sequences.</summary>
+    public static partial class IEnumerableExtension
+    {
+        /// <summary>A list of count new instances of T.</summary>
+        public static List<T> CreateInstances<T>(int count) where T : new()
+        {
+            List<T> items = new List<T>(count);
+            for (int i = 0; i < count; i++)
+            {
+                items.Add(new T());
+            }
+            return items;
+        }
+    }
 }

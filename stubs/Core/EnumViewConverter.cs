@@ -16,7 +16,7 @@ namespace RFC
         }
 
         /// <summary>The file label of a member; its name when it has none.</summary>
-        public static string GetEnumFileLabel(Enum value)
+        public static string GetEnumFileLabel(this Enum value)
         {
             return MemberAttribute<DescriptionWithFileLabelAttribute>(value)?.FileLabel ?? value.ToString();
         }

@@ -12,13 +12,13 @@ namespace RFC
         void SetupLongAction(string title, bool canCancel, bool showProgress = false);
 
         /// <summary>Runs work with an RFCBackgroundWorker as sender; returns the worker's result.</summary>
-        object DoLongAction(DoWorkEventHandler work, object argument);
+        object DoLongAction(DoWorkEventHandler work, object argument = null);
 
         /// <summary>Runs an action on the GUI thread.</summary>
         void ExecOnGUI(Action action);
 
         /// <summary>Keeps the progress display alive for the given milliseconds.</summary>
-        void KeepAlive(long milliseconds);
+        void KeepAlive(long milliseconds = 1000);
     }
 
     /// <summary>The worker handed to a long action; reports progress and carries the result.</summary>
@@ -46,7 +46,7 @@ namespace RFC
             Title = title;
         }
 
-        public object DoLongAction(DoWorkEventHandler work, object argument)
+        public object DoLongAction(DoWorkEventHandler work, object argument = null)
         {
             RFCBackgroundWorker worker = new RFCBackgroundWorker(this);
             DoWorkEventArgs e = new DoWorkEventArgs(argument);
@@ -59,7 +59,7 @@ namespace RFC
             action();
         }
 
-        public void KeepAlive(long milliseconds)
+        public void KeepAlive(long milliseconds = 1000)
         {
         }
     }

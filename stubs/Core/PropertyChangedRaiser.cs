@@ -42,6 +42,12 @@ namespace RFC
             RaisePropertyChanged(propertyName, null, null, null);
         }
 
+        /// <summary>Raises the change of a property to a new value (old value unknown).</summary>
+        public virtual void RaisePropertyChanged(string propertyName, object newValue)
+        {
+            RaisePropertyChanged(propertyName, null, newValue, null);
+        }
+
         public virtual void RaisePropertyChanged(string propertyName, object oldValue, object newValue)
         {
             RaisePropertyChanged(propertyName, oldValue, newValue, null);

@@ -135,6 +135,20 @@ namespace RFC
             return AddNodeAsChild(parent, propertyName, new RFCPropertyFilter(filter));
         }
 
+        /// <summary>Attaches the top-level nodes of another tree (with their children) under a node of this tree.</summary>
+        public void AddSubTreeAsChild(int parent, RFCPropertyTree subTree)
+        {
+            if (subTree == null)
+            {
+                return;
+            }
+            foreach (RFCPropertyTreeNode node in subTree.Roots)
+            {
+                _nodes[parent].Children.Add(node);
+                Register(node);
+            }
+        }
+
         /// <summary>Attaches the top-level nodes of another tree (with their children) to the root.</summary>
         public void AddSubTreeToRoot(RFCPropertyTree subTree)
         {

@@ -29,7 +29,11 @@ namespace RFC
             Label = label;
         }
 
+        /// <summary>The label the object was written with.</summary>
         public string Label { get; }
+
+        /// <summary>The document this object belongs to (tracks the innermost open object).</summary>
+        internal SerialHierarchicalDocumentWithMetadata Document { get; set; }
 
         #region Writing
 
@@ -56,14 +60,16 @@ namespace RFC
         /// <summary>Starts a child object; values written to the returned object belong to it.</summary>
         public SerialHierarchicalObjectElement beginWriteNewObject(string label)
         {
-            SerialHierarchicalObjectElement child = new SerialHierarchicalObjectElement(label);
+            SerialHierarchicalObjectElement child = new SerialHierarchicalObjectElement(label) { Document = Document };
             _items.Add(child);
+            Document?.Enter(this, child);
             return child;
         }
 
         /// <summary>Closes the child object started last.</summary>
         public void endWriteNewObject()
         {
+            Document?.Leave(this);
         }
 
         #endregion
@@ -98,6 +104,12 @@ namespace RFC
         public char ReadChar() { return Convert.ToChar(Next(), CultureInfo.InvariantCulture); }
         public string ReadString() { return Convert.ToString(Next(), CultureInfo.InvariantCulture); }
 
+        /// <summary>Reads an enum value written by WriteEnum.</summary>
+        public T ReadEnum<T>() where T : struct
+        {
+            return (T)Enum.ToObject(typeof(T), ReadInt32());
+        }
+
         /// <summary>Reads count bytes: a byte array written in one piece, or count single bytes.</summary>
         public byte[] ReadBytes(int count)
         {
@@ -121,6 +133,8 @@ namespace RFC
             {
                 throw new InvalidDataException("Expected an object" + (label == null ? "" : " '" + label + "'") + " in '" + Label + "'.");
             }
+            child.Document = Document;
+            Document?.Enter(this, child);
             return child;
         }
 
@@ -201,6 +215,39 @@ namespace RFC
         private Stream _stream;
         private bool _ownsStream;
         private SerialHierarchicalObjectElement _root;
+        private readonly List<SerialHierarchicalObjectElement> _open = new List<SerialHierarchicalObjectElement>();
+
+        /// <summary>The innermost open object: the child begun or read last (values of the document-level helpers go there).</summary>
+        public SerialHierarchicalObjectElement CurrentObject
+        {
+            get { return _open.Count > 0 ? _open[_open.Count - 1] : null; }
+        }
+
+        /// <summary>Closes the objects opened inside parent, then opens child.</summary>
+        internal void Enter(SerialHierarchicalObjectElement parent, SerialHierarchicalObjectElement child)
+        {
+            Leave(parent);
+            _open.Add(child);
+        }
+
+        /// <summary>Closes the objects opened inside parent.</summary>
+        internal void Leave(SerialHierarchicalObjectElement parent)
+        {
+            int index = _open.LastIndexOf(parent);
+            if (index >= 0)
+            {
+                _open.RemoveRange(index + 1, _open.Count - index - 1);
+            }
+        }
+
+        private SerialHierarchicalObjectElement Open(SerialHierarchicalObjectElement root)
+        {
+            _root = root;
+            _root.Document = this;
+            _open.Clear();
+            _open.Add(_root);
+            return _root;
+        }
 
         public Dictionary<string, string> Metadata { get; } = new Dictionary<string, string>();
 
@@ -209,11 +256,11 @@ namespace RFC
             Metadata[label] = version.ToString(format, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The version stored under label, or 0 when there is none.</summary>
+        /// <summary>The version stored under label, or NaN when there is none.</summary>
         public double getVersionMetadata(string label)
         {
             return Metadata.TryGetValue(label, out string s)
-                && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : 0.0;
+                && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : double.NaN;
         }
 
         #region Saving
@@ -223,8 +270,7 @@ namespace RFC
         {
             _stream = stream;
             _ownsStream = false;
-            _root = new SerialHierarchicalObjectElement(rootLabel);
-            return _root;
+            return Open(new SerialHierarchicalObjectElement(rootLabel));
         }
 
         /// <summary>Starts writing to a file; returns the root object.</summary>
@@ -234,8 +280,7 @@ namespace RFC
             log = "";
             _stream = new FileStream(path, mode, access, share);
             _ownsStream = true;
-            _root = new SerialHierarchicalObjectElement(rootLabel);
-            return _root;
+            return Open(new SerialHierarchicalObjectElement(rootLabel));
         }
 
         /// <summary>Writes the metadata and the root object; a file opened by beginSaveToFile is closed.</summary>
@@ -291,7 +336,7 @@ namespace RFC
                         string key = r.ReadString();
                         Metadata[key] = r.ReadString();
                     }
-                    _root = SerialHierarchicalObjectElement.ReadFrom(r);
+                    Open(SerialHierarchicalObjectElement.ReadFrom(r));
                 }
             }
             catch (Exception ex) when (ex is IOException || ex is InvalidDataException || ex is FormatException)
@@ -325,5 +370,41 @@ namespace RFC
         }
 
         #endregion
+    }
+
+    /// <summary>Document-level helpers that write and read values at the innermost open object.</summary>
+    public static partial class SerialHierarchicalDocumentWithMetadataExtension
+    {
+        /// <summary>Writes a point as three doubles into the innermost open object.</summary>
+        public static void pointToBinary(this SerialHierarchicalDocumentWithMetadata doc, devDept.Geometry.Point3D pt)
+        {
+            SerialHierarchicalObjectElement current = doc.CurrentObject;
+            current.Write(pt.X);
+            current.Write(pt.Y);
+            current.Write(pt.Z);
+        }
+
+        /// <summary>Reads a point written by pointToBinary from the innermost open object.</summary>
+        public static devDept.Geometry.Point3D pointFromBinary(this SerialHierarchicalDocumentWithMetadata doc)
+        {
+            SerialHierarchicalObjectElement current = doc.CurrentObject;
+            double x = current.ReadDouble();
+            double y = current.ReadDouble();
+            double z = current.ReadDouble();
+            return new devDept.Geometry.Point3D(x, y, z);
+        }
+    }
+
+    /// <summary>Point helpers for plain binary readers (older files).</summary>
+    public static partial class BinaryReaderExtension
+    {
+        /// <summary>Reads a point stored as three doubles.</summary>
+        public static devDept.Geometry.Point3D pointFromBinary(this BinaryReader reader)
+        {
+            double x = reader.ReadDouble();
+            double y = reader.ReadDouble();
+            double z = reader.ReadDouble();
+            return new devDept.Geometry.Point3D(x, y, z);
+        }
     }
 }

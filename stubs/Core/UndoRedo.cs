@@ -10,12 +10,6 @@ namespace RFC
     /// </summary>
     public abstract partial class UndoableAction
     {
-        // Temporary: lets subclasses without a constructor build until they call base(name).
-        protected UndoableAction()
-            : this("")
-        {
-        }
-
         protected UndoableAction(string name)
         {
             Name = name;
@@ -127,8 +121,9 @@ namespace RFC
 
         private bool Run(UndoableAction action, bool undo)
         {
-            // TODO: call Project.DoPreActions(action) / DoPostActions(action) around this once the project declares them.
+            Project?.DoPreActions(action);
             bool ok = undo ? action.Undo() : action.Do();
+            Project?.DoPostActions(action);
             return ok;
         }
     }

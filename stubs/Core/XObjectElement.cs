@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
@@ -270,36 +271,22 @@ namespace RFC
             Metadata[label] = version.ToString(format, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The version stored under label, or 0 when there is none.</summary>
+        /// <summary>The version stored under label, or NaN when there is none.</summary>
         public double getVersionMetadata(string label)
         {
             return Metadata.TryGetValue(label, out string s)
-                && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : 0.0;
+                && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : double.NaN;
         }
 
-        /// <summary>Writes the metadata and the root element to a file.</summary>
-        public bool Save(string path, XObjectElement root, out string log)
+        private XDocument ToDocument(XObjectElement root)
         {
-            log = "";
-            try
-            {
-                XElement meta = new XElement("Metadata",
-                    Metadata.Select(kv => new XElement("Entry", new XAttribute("key", kv.Key), new XAttribute("value", kv.Value ?? ""))));
-                new XDocument(new XElement(RootName, meta, new XElement("Content", root.Element))).Save(path);
-                return true;
-            }
-            catch (Exception ex)
-            {
-                log = ex.Message;
-                return false;
-            }
+            XElement meta = new XElement("Metadata",
+                Metadata.Select(kv => new XElement("Entry", new XAttribute("key", kv.Key), new XAttribute("value", kv.Value ?? ""))));
+            return new XDocument(new XElement(RootName, meta, new XElement("Content", root.Element)));
         }
 
-        /// <summary>Reads a file written by Save; returns its root element, or null when the file has no metadata wrapper.</summary>
-        public XObjectElement Load(string path, out string log)
+        private XObjectElement FromDocument(XDocument doc)
         {
-            log = "";
-            XDocument doc = XDocument.Load(path);
             if (doc.Root == null || doc.Root.Name.LocalName != RootName)
             {
                 return null;
@@ -315,6 +302,52 @@ namespace RFC
             }
             XElement content = doc.Root.Element("Content")?.Elements().FirstOrDefault();
             return content == null ? null : new XObjectElement(content);
+        }
+
+        /// <summary>Writes the metadata and the root element to a file.</summary>
+        public bool Save(string path, XObjectElement root, out string log)
+        {
+            log = "";
+            try
+            {
+                ToDocument(root).Save(path);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                log = ex.Message;
+                return false;
+            }
+        }
+
+        /// <summary>Writes the metadata and the root element to a stream, which stays open.</summary>
+        public bool Save(Stream stream, XObjectElement root, out string log)
+        {
+            log = "";
+            try
+            {
+                ToDocument(root).Save(stream);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                log = ex.Message;
+                return false;
+            }
+        }
+
+        /// <summary>Reads a file written by Save; returns its root element, or null when the file has no metadata wrapper.</summary>
+        public XObjectElement Load(string path, out string log)
+        {
+            log = "";
+            return FromDocument(XDocument.Load(path));
+        }
+
+        /// <summary>Reads a stream written by Save; returns its root element, or null when it has no metadata wrapper.</summary>
+        public XObjectElement Load(Stream stream, out string log)
+        {
+            log = "";
+            return FromDocument(XDocument.Load(stream));
         }
     }
 }
