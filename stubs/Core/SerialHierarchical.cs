@@ -88,6 +88,7 @@ namespace RFC
             {
                 throw new EndOfStreamException("No more values in object '" + Label + "'.");
             }
+            Document?.Leave(this);
             return _items[_position++];
         }
 
@@ -217,10 +218,25 @@ namespace RFC
         private SerialHierarchicalObjectElement _root;
         private readonly List<SerialHierarchicalObjectElement> _open = new List<SerialHierarchicalObjectElement>();
 
-        /// <summary>The innermost open object: the child begun or read last (values of the document-level helpers go there).</summary>
+        private bool _loading;
+
+        /// <summary>
+        /// The innermost open object (values of the document-level helpers go there): when saving, the child begun
+        /// last and not ended; when loading, the child read last that still has values to read.
+        /// </summary>
         public SerialHierarchicalObjectElement CurrentObject
         {
-            get { return _open.Count > 0 ? _open[_open.Count - 1] : null; }
+            get
+            {
+                for (int i = _open.Count - 1; i > 0; i--)
+                {
+                    if (!_loading || !_open[i].getIsEndOfObject())
+                    {
+                        return _open[i];
+                    }
+                }
+                return _open.Count > 0 ? _open[0] : null;
+            }
         }
 
         /// <summary>Closes the objects opened inside parent, then opens child.</summary>
@@ -270,6 +286,7 @@ namespace RFC
         {
             _stream = stream;
             _ownsStream = false;
+            _loading = false;
             return Open(new SerialHierarchicalObjectElement(rootLabel));
         }
 
@@ -280,6 +297,7 @@ namespace RFC
             log = "";
             _stream = new FileStream(path, mode, access, share);
             _ownsStream = true;
+            _loading = false;
             return Open(new SerialHierarchicalObjectElement(rootLabel));
         }
 
@@ -337,6 +355,7 @@ namespace RFC
                         Metadata[key] = r.ReadString();
                     }
                     Open(SerialHierarchicalObjectElement.ReadFrom(r));
+                    _loading = true;
                 }
             }
             catch (Exception ex) when (ex is IOException || ex is InvalidDataException || ex is FormatException)
