@@ -240,7 +240,7 @@ namespace devDept.Geometry
         /// <summary>A new point at (0, 0).</summary>
         public static Point2D Origin => new Point2D(0, 0);
 
-        public double DistanceTo(Point2D other)
+        internal double DistanceTo(Point2D other)
         {
             double dx = X - other.X, dy = Y - other.Y;
             return Math.Sqrt(dx * dx + dy * dy);
@@ -299,7 +299,7 @@ namespace devDept.Geometry
         {
         }
 
-        public double Length => Math.Sqrt(X * X + Y * Y);
+        internal double Length => Math.Sqrt(X * X + Y * Y);
 
         /// <summary>Scales to unit length; returns false when the length is zero.</summary>
         public bool Normalize()
@@ -364,7 +364,7 @@ namespace devDept.Geometry
         public int V1 { get; set; }
         public int V2 { get; set; }
 
-        public IndexLine(int v1, int v2)
+        internal IndexLine(int v1, int v2)
         {
             V1 = v1;
             V2 = v2;
@@ -465,7 +465,7 @@ namespace devDept.Geometry
         }
 
         /// <summary>Signed distance from the plane along the normal.</summary>
-        public double DistanceTo(Point3D p)
+        internal double DistanceTo(Point3D p)
         {
             return Vector3D.Dot(new Vector3D(Origin, p), AxisZ);
         }
@@ -517,7 +517,7 @@ namespace devDept.Geometry
         }
 
         /// <summary>Transforms a point.</summary>
-        public void Apply(double x, double y, double z, out double rx, out double ry, out double rz)
+        internal void Apply(double x, double y, double z, out double rx, out double ry, out double rz)
         {
             rx = _m[0, 0] * x + _m[0, 1] * y + _m[0, 2] * z + _m[0, 3];
             ry = _m[1, 0] * x + _m[1, 1] * y + _m[1, 2] * z + _m[1, 3];
@@ -532,7 +532,7 @@ namespace devDept.Geometry
         }
 
         /// <summary>Transforms a direction (no translation).</summary>
-        public void ApplyToDirection(double x, double y, double z, out double rx, out double ry, out double rz)
+        internal void ApplyToDirection(double x, double y, double z, out double rx, out double ry, out double rz)
         {
             rx = _m[0, 0] * x + _m[0, 1] * y + _m[0, 2] * z;
             ry = _m[1, 0] * x + _m[1, 1] * y + _m[1, 2] * z;
@@ -569,7 +569,7 @@ namespace devDept.Geometry
     /// <summary>Plain 4x4 matrix helpers on double[4, 4] (row, column).</summary>
     public static partial class Matrix
     {
-        public static double[,] Identity4()
+        internal static double[,] Identity4()
         {
             return new double[4, 4] { { 1, 0, 0, 0 }, { 0, 1, 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } };
         }
