@@ -52,7 +52,7 @@ namespace devDept.Geometry
         }
 
         /// <summary>Applies the transformation to this point in place.</summary>
-        public virtual void TransformBy(Transformation t)
+        public void TransformBy(Transformation t)
         {
             t.Apply(X, Y, Z, out double x, out double y, out double z);
             X = x;
@@ -105,6 +105,12 @@ namespace devDept.Geometry
         public static Vector3D operator -(Point3D a, Point3D b)
         {
             return new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+        }
+
+        /// <summary>A point moved back by a vector is a point.</summary>
+        public static Point3D operator -(Point3D a, Vector3D b)
+        {
+            return new Point3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         }
 
         public static Point3D operator *(double s, Point3D a)
@@ -176,15 +182,6 @@ namespace devDept.Geometry
             X = -X;
             Y = -Y;
             Z = -Z;
-        }
-
-        /// <summary>Vectors ignore the translation part of a transformation.</summary>
-        public override void TransformBy(Transformation t)
-        {
-            t.ApplyToDirection(X, Y, Z, out double x, out double y, out double z);
-            X = x;
-            Y = y;
-            Z = z;
         }
 
         public static double Dot(Point3D a, Point3D b)
@@ -470,19 +467,24 @@ namespace devDept.Geometry
             return Vector3D.Dot(new Vector3D(Origin, p), AxisZ);
         }
 
+        /// <summary>Moves the plane: the origin as a point, the axes as directions (no translation).</summary>
         public void TransformBy(Transformation t)
         {
             Point3D o = (Point3D)Origin.Clone();
             o.TransformBy(t);
-            Vector3D x = (Vector3D)AxisX.Clone();
-            x.TransformBy(t);
-            x.Normalize();
-            Vector3D y = (Vector3D)AxisY.Clone();
-            y.TransformBy(t);
-            y.Normalize();
+            Vector3D x = Direction(t, AxisX);
+            Vector3D y = Direction(t, AxisY);
             Vector3D z = Vector3D.Cross(x, y);
             z.Normalize();
             Set(o, x, y, z);
+        }
+
+        private static Vector3D Direction(Transformation t, Vector3D v)
+        {
+            t.ApplyToDirection(v.X, v.Y, v.Z, out double x, out double y, out double z);
+            var d = new Vector3D(x, y, z);
+            d.Normalize();
+            return d;
         }
     }
 
