@@ -324,6 +324,7 @@ namespace RFC
             imprint_nodes = imprint_nodes_;
             bc_application_parameters = params_;
             Role = CAD3DGraph.BOUNDARY_ROLE;
+            FileLabel = "BoltOperationNode";
         }
 
         /// <summary>Bolt locations.</summary>
@@ -363,6 +364,7 @@ namespace RFC
                 BoltAppProps = op.BoltAppProps;
             }
             Role = CAD3DGraph.BOLT_ROLE;
+            FileLabel = "BoltGeometryNode";
         }
 
         public BoltGeometryNode(string uid, string name, Entity origEntity, Entity cleanEntity, EntityLevel appliedOn, List<int> idx, LabelModel label, CAD3DGraph graph, OperationNode parent, List<Point3D> startLocations, List<Point3D> endLocations, List<int> boltToFace, bool initializeLater)
@@ -376,6 +378,7 @@ namespace RFC
             _end_locations = endLocations ?? new List<Point3D>();
             _element_index_to_piece_index = boltToFace ?? new List<int>();
             Role = CAD3DGraph.BOLT_ROLE;
+            FileLabel = "BoltGeometryNode";
         }
 
         public BoltApplicationProperties BoltAppProps { get; set; }
