@@ -52,7 +52,7 @@ namespace devDept.Geometry
         }
 
         /// <summary>Applies the transformation to this point in place.</summary>
-        public virtual void TransformBy(Transformation t)
+        public void TransformBy(Transformation t)
         {
             t.Apply(X, Y, Z, out double x, out double y, out double z);
             X = x;
@@ -105,6 +105,12 @@ namespace devDept.Geometry
         public static Vector3D operator -(Point3D a, Point3D b)
         {
             return new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+        }
+
+        /// <summary>A point moved back by a vector is a point.</summary>
+        public static Point3D operator -(Point3D a, Vector3D b)
+        {
+            return new Point3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         }
 
         public static Point3D operator *(double s, Point3D a)
@@ -178,15 +184,6 @@ namespace devDept.Geometry
             Z = -Z;
         }
 
-        /// <summary>Vectors ignore the translation part of a transformation.</summary>
-        public override void TransformBy(Transformation t)
-        {
-            t.ApplyToDirection(X, Y, Z, out double x, out double y, out double z);
-            X = x;
-            Y = y;
-            Z = z;
-        }
-
         public static double Dot(Point3D a, Point3D b)
         {
             return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
@@ -240,7 +237,7 @@ namespace devDept.Geometry
         /// <summary>A new point at (0, 0).</summary>
         public static Point2D Origin => new Point2D(0, 0);
 
-        public double DistanceTo(Point2D other)
+        internal double DistanceTo(Point2D other)
         {
             double dx = X - other.X, dy = Y - other.Y;
             return Math.Sqrt(dx * dx + dy * dy);
@@ -299,7 +296,7 @@ namespace devDept.Geometry
         {
         }
 
-        public double Length => Math.Sqrt(X * X + Y * Y);
+        internal double Length => Math.Sqrt(X * X + Y * Y);
 
         /// <summary>Scales to unit length; returns false when the length is zero.</summary>
         public bool Normalize()
@@ -364,7 +361,7 @@ namespace devDept.Geometry
         public int V1 { get; set; }
         public int V2 { get; set; }
 
-        public IndexLine(int v1, int v2)
+        internal IndexLine(int v1, int v2)
         {
             V1 = v1;
             V2 = v2;
@@ -465,24 +462,29 @@ namespace devDept.Geometry
         }
 
         /// <summary>Signed distance from the plane along the normal.</summary>
-        public double DistanceTo(Point3D p)
+        internal double DistanceTo(Point3D p)
         {
             return Vector3D.Dot(new Vector3D(Origin, p), AxisZ);
         }
 
+        /// <summary>Moves the plane: the origin as a point, the axes as directions (no translation).</summary>
         public void TransformBy(Transformation t)
         {
             Point3D o = (Point3D)Origin.Clone();
             o.TransformBy(t);
-            Vector3D x = (Vector3D)AxisX.Clone();
-            x.TransformBy(t);
-            x.Normalize();
-            Vector3D y = (Vector3D)AxisY.Clone();
-            y.TransformBy(t);
-            y.Normalize();
+            Vector3D x = Direction(t, AxisX);
+            Vector3D y = Direction(t, AxisY);
             Vector3D z = Vector3D.Cross(x, y);
             z.Normalize();
             Set(o, x, y, z);
+        }
+
+        private static Vector3D Direction(Transformation t, Vector3D v)
+        {
+            t.ApplyToDirection(v.X, v.Y, v.Z, out double x, out double y, out double z);
+            var d = new Vector3D(x, y, z);
+            d.Normalize();
+            return d;
         }
     }
 
@@ -517,7 +519,7 @@ namespace devDept.Geometry
         }
 
         /// <summary>Transforms a point.</summary>
-        public void Apply(double x, double y, double z, out double rx, out double ry, out double rz)
+        internal void Apply(double x, double y, double z, out double rx, out double ry, out double rz)
         {
             rx = _m[0, 0] * x + _m[0, 1] * y + _m[0, 2] * z + _m[0, 3];
             ry = _m[1, 0] * x + _m[1, 1] * y + _m[1, 2] * z + _m[1, 3];
@@ -532,7 +534,7 @@ namespace devDept.Geometry
         }
 
         /// <summary>Transforms a direction (no translation).</summary>
-        public void ApplyToDirection(double x, double y, double z, out double rx, out double ry, out double rz)
+        internal void ApplyToDirection(double x, double y, double z, out double rx, out double ry, out double rz)
         {
             rx = _m[0, 0] * x + _m[0, 1] * y + _m[0, 2] * z;
             ry = _m[1, 0] * x + _m[1, 1] * y + _m[1, 2] * z;
@@ -569,7 +571,7 @@ namespace devDept.Geometry
     /// <summary>Plain 4x4 matrix helpers on double[4, 4] (row, column).</summary>
     public static partial class Matrix
     {
-        public static double[,] Identity4()
+        internal static double[,] Identity4()
         {
             return new double[4, 4] { { 1, 0, 0, 0 }, { 0, 1, 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } };
         }
