@@ -15,83 +15,129 @@ namespace RFC
     /// </summary>
     public enum BoltType
     {
+        [DescriptionWithFileLabel("End Anchored", "EndAnchored")]
         Default = 0,
+        [DescriptionWithFileLabel("End Anchored", "EndAnchored")]
         ENDBEARING_SOIL_NAIL = 0,
+        [DescriptionWithFileLabel("End Anchored", "EndAnchored")]
         GroutedTieback = 0,
 
+        [DescriptionWithFileLabel("Geotextile", "Geotextile")]
         GeoTextile = 1,
+        [DescriptionWithFileLabel("Geotextile", "Geotextile")]
         GEOTEXTILE = 1,
+        [DescriptionWithFileLabel("Geotextile", "Geotextile")]
         Geocomposite = 1,
+        [DescriptionWithFileLabel("Geotextile", "Geotextile")]
         GEOTEXTILE_STRIP = 1,
+        [DescriptionWithFileLabel("Geotextile", "Geotextile")]
         GEOTEXT_BAND = 1,
+        [DescriptionWithFileLabel("Geotextile", "Geotextile")]
         GEOTEXTILE_TYPE = 1,
 
+        [DescriptionWithFileLabel("Grouted Tieback", "GroutedTieback")]
         Cable = 2,
+        [DescriptionWithFileLabel("Grouted Tieback", "GroutedTieback")]
         REINFORCING_BAR = 2,
+        [DescriptionWithFileLabel("Grouted Tieback", "GroutedTieback")]
         Grouted = 2,
 
+        [DescriptionWithFileLabel("Grouted Tieback with Friction", "GroutedTiebackWithFriction")]
         Micropile = 3,
+        [DescriptionWithFileLabel("Grouted Tieback with Friction", "GroutedTiebackWithFriction")]
         STRUCTURAL_ELEMENT_N = 3,
+        [DescriptionWithFileLabel("Grouted Tieback with Friction", "GroutedTiebackWithFriction")]
         GroutedTiebackWithFriction = 3,
 
+        [DescriptionWithFileLabel("Micro Pile", "MicroPile")]
         Rockbolt = 4,
+        [DescriptionWithFileLabel("Micro Pile", "MicroPile")]
         MICRO_PILE = 4,
+        [DescriptionWithFileLabel("Micro Pile", "MicroPile")]
         MicroPile = 4,
 
+        [DescriptionWithFileLabel("Soil Nail", "SoilNail")]
         Soilnail = 5,
+        [DescriptionWithFileLabel("Soil Nail", "SoilNail")]
         SOIL_NAIL = 5,
+        [DescriptionWithFileLabel("Soil Nail", "SoilNail")]
         SoilNail = 5,
 
+        [DescriptionWithFileLabel("Pile (from file)", "RSPile")]
         RSPile = 6,
+        [DescriptionWithFileLabel("Pile (from file)", "RSPile")]
         RSPILE = 6,
+        [DescriptionWithFileLabel("Pile (from file)", "RSPile")]
         RSPILE_TYPE = 6,
 
+        [DescriptionWithFileLabel("User Defined", "UserDefined")]
         RockScrew = 7,
+        [DescriptionWithFileLabel("User Defined", "UserDefined")]
         USERDEF_BOLT = 7,
+        [DescriptionWithFileLabel("User Defined", "UserDefined")]
         UserDefined = 7,
     }
 
     public enum BoltForceOrientation
     {
+        [DescriptionWithFileLabel("Across Strip", "AcrossStrip")]
         ACROSS_STRIP,
+        [DescriptionWithFileLabel("Inline", "Inline")]
         INLINE,
+        [DescriptionWithFileLabel("Induced", "Induced")]
         INDUCED,
+        [DescriptionWithFileLabel("User Defined", "UserDefined")]
         USER_DEFINED,
+        [DescriptionWithFileLabel("Tension Only", "TensionOnly")]
         TENSION_ONLY,
     }
 
     public enum BoltShearStrengthModel
     {
+        [DescriptionWithFileLabel("Undefined", "Undefined")]
         Undefined,
+        [DescriptionWithFileLabel("Unconfined", "Unconfined")]
         Unconfined,
+        [DescriptionWithFileLabel("Smooth Bolt", "SmoothBolt")]
         SMOOTH_BOLT,
     }
 
     public enum GeosyntheticShearStrengthInputType
     {
+        [DescriptionWithFileLabel("Coefficient of Interaction", "Interaction")]
         Interaction,
+        [DescriptionWithFileLabel("Friction Angle", "FrictionAngle")]
         FrictionAngle,
+        [DescriptionWithFileLabel("Friction Factor", "FrictionFactor")]
         FrictionFactor,
+        [DescriptionWithFileLabel("Adhesion and Friction Angle", "Slide2D")]
         SLIDE_2D,
     }
 
     public enum GeosyntheticConnectionStrengthInput
     {
+        [DescriptionWithFileLabel("Constant", "Constant")]
         CONSTANT = 0,
+        [DescriptionWithFileLabel("Constant", "Constant")]
         Constant = 0,
+        [DescriptionWithFileLabel("Depth Dependent", "DepthDependent")]
         DEPTH_DEPENDENT = 1,
     }
 
     /// <summary>Whether a support's force is applied actively or mobilised passively.</summary>
     public enum eActiveApplicationType
     {
+        [DescriptionWithFileLabel("Passive", "Passive")]
         PASSIVE,
+        [DescriptionWithFileLabel("Active", "Active")]
         ACTIVE,
     }
 
     public enum MicroPileForceDirection
     {
+        [DescriptionWithFileLabel("Compressive", "Compressive")]
         Compressive,
+        [DescriptionWithFileLabel("Tensile", "Tensile")]
         Tensile,
     }
 
@@ -135,6 +181,19 @@ namespace RFC
         public double VerticalStress { get; set; }
 
         public double ConnectionStrength { get; set; }
+
+        public XObjectElement toXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            xPoint.Item("VerticalStress", VerticalStress);
+            xPoint.Item("ConnectionStrength", ConnectionStrength);
+            return xPoint;
+        }
+
+        public void fromXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            VerticalStress = xPoint.Item("VerticalStress", VerticalStress);
+            ConnectionStrength = xPoint.Item("ConnectionStrength", ConnectionStrength);
+        }
     }
 
     /// <summary>
@@ -175,19 +234,19 @@ namespace RFC
         public string CommonType
         {
             get { return _commonType; }
-            set { _commonType = value; }
+            set { SetField(ref _commonType, value, "CommonType"); }
         }
 
         public string ShortCommonType
         {
             get { return _shortCommonType; }
-            set { _shortCommonType = value; }
+            set { SetField(ref _shortCommonType, value, "ShortCommonType"); }
         }
 
         public string CommonTypeTooltip
         {
             get { return _commonTypeTooltip; }
-            set { _commonTypeTooltip = value; }
+            set { SetField(ref _commonTypeTooltip, value, "CommonTypeTooltip"); }
         }
 
         public abstract Bolt clone();
@@ -215,25 +274,51 @@ namespace RFC
         {
         }
 
+        /// <summary>Writes the kind's file label and the common-type strings.</summary>
         public virtual XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
         {
-            return xBoltData; // TODO(props-phase2)
+            xBoltData.Item("BoltTypeName", EnumViewConverter.GetEnumFileLabel(BoltType));
+            xBoltData.Item("CommonType", _commonType);
+            xBoltData.Item("ShortCommonType", _shortCommonType);
+            xBoltData.Item("CommonTypeTooltip", _commonTypeTooltip);
+            return xBoltData;
         }
 
         public virtual void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
         {
+            CommonType = xBoltData.Item("CommonType", _commonType);
+            ShortCommonType = xBoltData.Item("ShortCommonType", _shortCommonType);
+            CommonTypeTooltip = xBoltData.Item("CommonTypeTooltip", _commonTypeTooltip);
         }
 
-        /// <summary>The property tree of these settings.</summary>
+        /// <summary>The property tree of these settings: the catalogue type.</summary>
         public virtual RFCPropertyTree buildTree(IStagedProject proj)
         {
-            return null; // TODO(props-phase2)
+            RFCPropertyTree tree = new RFCPropertyTree(this);
+            tree.AddNodeToRoot("CommonType", eRFCPropertyTreeFilters.READ_ONLY);
+            return tree;
         }
 
         /// <summary>The general part of the tree; active tells whether the force is applied actively.</summary>
         public virtual RFCPropertyTree buildGeneralTree(IStagedProject proj, bool active)
         {
             return buildTree(proj);
+        }
+
+        /// <summary>Sets a field and raises the change (with old and new value) when the value differs.</summary>
+        protected void SetField<T>(ref T field, T value, string name)
+        {
+            if (!EqualityComparer<T>.Default.Equals(field, value))
+            {
+                T old = field;
+                field = value;
+                RaisePropertyChanged(name, old, value);
+            }
+        }
+
+        protected static double Convert(double value, Units oldUnit, Units newUnit, Unit.UnitType type)
+        {
+            return Units.SpecialConversions(value, oldUnit, newUnit, type, 4);
         }
     }
 
@@ -279,6 +364,83 @@ namespace RFC
             NutCapacityType = other.NutCapacityType;
             PlateCapacityType = other.PlateCapacityType;
         }
+
+        /// <summary>Defaults (reference units MN, m): 0.1 tensile, 0.1 plate, 0.02 shear and compression capacity.</summary>
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            ForceOrientation = BoltForceOrientation.INLINE;
+            TensileCapacity = units.convert(0.1, Unit.UnitType.FORCE, 4);
+            PlateCapacity = units.convert(0.1, Unit.UnitType.FORCE, 4);
+            MaterialDependent = false;
+            UseShearCapacity = false;
+            ShearCapacity = units.convert(0.02, Unit.UnitType.FORCE, 4);
+            UseCompressionCapacity = false;
+            CompressionCapacity = units.convert(0.02, Unit.UnitType.FORCE, 4);
+            NutCapacityType = string.Empty;
+            PlateCapacityType = string.Empty;
+        }
+
+        public override void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            base.ConvertToUnit(oldUnit, newUnit);
+            TensileCapacity = Convert(TensileCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            PlateCapacity = Convert(PlateCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            ShearCapacity = Convert(ShearCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            CompressionCapacity = Convert(CompressionCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("ForceOrientation", EnumViewConverter.GetEnumFileLabel(ForceOrientation));
+            xBoltData.Item("TensileCapacity", TensileCapacity);
+            xBoltData.Item("PlateCapacity", PlateCapacity);
+            xBoltData.Item("MaterialDependent", MaterialDependent);
+            xBoltData.Item("UseShearCapacity", UseShearCapacity);
+            xBoltData.Item("ShearCapacity", ShearCapacity);
+            xBoltData.Item("UseCompressionCapacity", UseCompressionCapacity);
+            xBoltData.Item("CompressionCapacity", CompressionCapacity);
+            xBoltData.Item("NutCapacityType", NutCapacityType);
+            xBoltData.Item("PlateCapacityType", PlateCapacityType);
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            string orientation = xBoltData.Item("ForceOrientation", EnumViewConverter.GetEnumFileLabel(ForceOrientation));
+            ForceOrientation = (BoltForceOrientation)EnumViewConverter.GetEnumValueFromFileLabel(typeof(BoltForceOrientation), orientation);
+            TensileCapacity = xBoltData.Item("TensileCapacity", TensileCapacity);
+            PlateCapacity = xBoltData.Item("PlateCapacity", PlateCapacity);
+            MaterialDependent = xBoltData.Item("MaterialDependent", MaterialDependent);
+            UseShearCapacity = xBoltData.Item("UseShearCapacity", UseShearCapacity);
+            ShearCapacity = xBoltData.Item("ShearCapacity", ShearCapacity);
+            UseCompressionCapacity = xBoltData.Item("UseCompressionCapacity", UseCompressionCapacity);
+            CompressionCapacity = xBoltData.Item("CompressionCapacity", CompressionCapacity);
+            NutCapacityType = xBoltData.Item("NutCapacityType", NutCapacityType);
+            PlateCapacityType = xBoltData.Item("PlateCapacityType", PlateCapacityType);
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = base.buildTree(proj);
+            tree.AddNodeToRoot("ForceOrientation");
+            int capacity = tree.AddNodeToRoot("Capacity");
+            tree.AddNodeAsChild(capacity, "TensileCapacity");
+            tree.AddNodeAsChild(capacity, "PlateCapacity");
+            tree.AddNodeAsChild(capacity, "UseShearCapacity");
+            if (UseShearCapacity)
+            {
+                tree.AddNodeAsChild(capacity, "ShearCapacity");
+            }
+            tree.AddNodeAsChild(capacity, "UseCompressionCapacity");
+            if (UseCompressionCapacity)
+            {
+                tree.AddNodeAsChild(capacity, "CompressionCapacity");
+            }
+            return tree;
+        }
     }
 
     /// <summary>A support anchored only at its ends.</summary>
@@ -307,6 +469,43 @@ namespace RFC
             }
             ForceOrientation = other.ForceOrientation;
             AnchorCapacity = other.AnchorCapacity;
+        }
+
+        /// <summary>Defaults: inline force, capacity 0.1 (base force unit).</summary>
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            ForceOrientation = BoltForceOrientation.INLINE;
+            AnchorCapacity = units.convert(0.1, Unit.UnitType.FORCE, 4);
+        }
+
+        public override void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            AnchorCapacity = Convert(AnchorCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("ForceOrientation", EnumViewConverter.GetEnumFileLabel(ForceOrientation));
+            xBoltData.Item("AnchorCapacity", AnchorCapacity);
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            string orientation = xBoltData.Item("ForceOrientation", EnumViewConverter.GetEnumFileLabel(ForceOrientation));
+            ForceOrientation = (BoltForceOrientation)EnumViewConverter.GetEnumValueFromFileLabel(typeof(BoltForceOrientation), orientation);
+            AnchorCapacity = xBoltData.Item("AnchorCapacity", AnchorCapacity);
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = base.buildTree(proj);
+            tree.AddNodeToRoot("ForceOrientation");
+            tree.AddNodeToRoot("AnchorCapacity");
+            return tree;
         }
     }
 
@@ -342,6 +541,56 @@ namespace RFC
             UsePercentOfLength = other.UsePercentOfLength;
             PercentOfLength = other.PercentOfLength;
             BondLength = other.BondLength;
+        }
+
+        /// <summary>Defaults: bond strength 0.1 (base force per length), bonded over 50 % of the length.</summary>
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            BondStrength = units.convert_force_per_length(0.1, 4);
+            UsePercentOfLength = true;
+            PercentOfLength = 50;
+            BondLength = units.convert(1, Unit.UnitType.LENGTH, 4);
+        }
+
+        public override void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            base.ConvertToUnit(oldUnit, newUnit);
+            BondStrength = Convert(BondStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH);
+            BondLength = Convert(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("BondStrength", BondStrength);
+            xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
+            xBoltData.Item("PercentOfLength", PercentOfLength);
+            xBoltData.Item("BondLength", BondLength);
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            BondStrength = xBoltData.Item("BondStrength", BondStrength);
+            UsePercentOfLength = xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
+            PercentOfLength = xBoltData.Item("PercentOfLength", PercentOfLength);
+            BondLength = xBoltData.Item("BondLength", BondLength);
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = base.buildTree(proj);
+            int bond = tree.AddNodeToRoot("Bond");
+            tree.AddNodeAsChild(bond, "MaterialDependent");
+            if (!MaterialDependent)
+            {
+                tree.AddNodeAsChild(bond, "BondStrength");
+            }
+            tree.AddNodeAsChild(bond, "UsePercentOfLength");
+            tree.AddNodeAsChild(bond, UsePercentOfLength ? "PercentOfLength" : "BondLength");
+            return tree;
         }
     }
 
@@ -387,6 +636,70 @@ namespace RFC
             GroutDiameter = other.GroutDiameter;
             ShearStrengthModel = other.ShearStrengthModel;
         }
+
+        /// <summary>Defaults: 50 % bonded, adhesion 0.005 (base pressure), 30 degrees friction, 0.1 grout diameter.</summary>
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            UsePercentOfLength = true;
+            PercentOfLength = 50;
+            BondLength = units.convert(1, Unit.UnitType.LENGTH, 4);
+            Adhesion = units.convert_pressure(0.005, 4);
+            FrictionAngle = 30;
+            GroutDiameter = units.convert(0.1, Unit.UnitType.LENGTH, 4);
+            ShearStrengthModel = BoltShearStrengthModel.Undefined;
+        }
+
+        public override void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            base.ConvertToUnit(oldUnit, newUnit);
+            BondLength = Convert(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
+            Adhesion = Convert(Adhesion, oldUnit, newUnit, Unit.UnitType.PRESSURE);
+            GroutDiameter = Convert(GroutDiameter, oldUnit, newUnit, Unit.UnitType.LENGTH);
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
+            xBoltData.Item("PercentOfLength", PercentOfLength);
+            xBoltData.Item("BondLength", BondLength);
+            xBoltData.Item("Adhesion", Adhesion);
+            xBoltData.Item("FrictionAngle", FrictionAngle);
+            xBoltData.Item("GroutDiameter", GroutDiameter);
+            xBoltData.Item("ShearStrengthModel", EnumViewConverter.GetEnumFileLabel(ShearStrengthModel));
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            UsePercentOfLength = xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
+            PercentOfLength = xBoltData.Item("PercentOfLength", PercentOfLength);
+            BondLength = xBoltData.Item("BondLength", BondLength);
+            Adhesion = xBoltData.Item("Adhesion", Adhesion);
+            FrictionAngle = xBoltData.Item("FrictionAngle", FrictionAngle);
+            GroutDiameter = xBoltData.Item("GroutDiameter", GroutDiameter);
+            string model = xBoltData.Item("ShearStrengthModel", EnumViewConverter.GetEnumFileLabel(ShearStrengthModel));
+            ShearStrengthModel = (BoltShearStrengthModel)EnumViewConverter.GetEnumValueFromFileLabel(typeof(BoltShearStrengthModel), model);
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = base.buildTree(proj);
+            int pullout = tree.AddNodeToRoot("Pullout");
+            tree.AddNodeAsChild(pullout, "MaterialDependent");
+            if (!MaterialDependent)
+            {
+                tree.AddNodeAsChild(pullout, "Adhesion");
+                tree.AddNodeAsChild(pullout, "FrictionAngle");
+            }
+            tree.AddNodeAsChild(pullout, "GroutDiameter");
+            tree.AddNodeAsChild(pullout, "ShearStrengthModel");
+            tree.AddNodeAsChild(pullout, "UsePercentOfLength");
+            tree.AddNodeAsChild(pullout, UsePercentOfLength ? "PercentOfLength" : "BondLength");
+            return tree;
+        }
     }
 
     /// <summary>A soil nail: bonded along its full length.</summary>
@@ -412,6 +725,44 @@ namespace RFC
                 return;
             }
             BondStrength = other.BondStrength;
+        }
+
+        /// <summary>Defaults: bond strength 0.1 (base force per length).</summary>
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            BondStrength = units.convert_force_per_length(0.1, 4);
+        }
+
+        public override void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            base.ConvertToUnit(oldUnit, newUnit);
+            BondStrength = Convert(BondStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH);
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("BondStrength", BondStrength);
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            BondStrength = xBoltData.Item("BondStrength", BondStrength);
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = base.buildTree(proj);
+            int bond = tree.AddNodeToRoot("Bond");
+            tree.AddNodeAsChild(bond, "MaterialDependent");
+            if (!MaterialDependent)
+            {
+                tree.AddNodeAsChild(bond, "BondStrength");
+            }
+            return tree;
         }
     }
 
@@ -441,6 +792,43 @@ namespace RFC
             }
             PileShearStrength = other.PileShearStrength;
             ForceDirection = other.ForceDirection;
+        }
+
+        /// <summary>Defaults: shear strength 0.02 (base force), compressive.</summary>
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            PileShearStrength = units.convert(0.02, Unit.UnitType.FORCE, 4);
+            ForceDirection = MicroPileForceDirection.Compressive;
+        }
+
+        public override void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            PileShearStrength = Convert(PileShearStrength, oldUnit, newUnit, Unit.UnitType.FORCE);
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("PileShearStrength", PileShearStrength);
+            xBoltData.Item("ForceDirection", EnumViewConverter.GetEnumFileLabel(ForceDirection));
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            PileShearStrength = xBoltData.Item("PileShearStrength", PileShearStrength);
+            string direction = xBoltData.Item("ForceDirection", EnumViewConverter.GetEnumFileLabel(ForceDirection));
+            ForceDirection = (MicroPileForceDirection)EnumViewConverter.GetEnumValueFromFileLabel(typeof(MicroPileForceDirection), direction);
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = base.buildTree(proj);
+            tree.AddNodeToRoot("PileShearStrength");
+            tree.AddNodeToRoot("ForceDirection");
+            return tree;
         }
     }
 
@@ -472,6 +860,37 @@ namespace RFC
             ForceOrientation = other.ForceOrientation;
             UserDefSupportID = other.UserDefSupportID;
         }
+
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            ForceOrientation = BoltForceOrientation.INLINE;
+            UserDefSupportID = string.Empty;
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("ForceOrientation", EnumViewConverter.GetEnumFileLabel(ForceOrientation));
+            xBoltData.Item("UserDefSupportID", UserDefSupportID);
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            string orientation = xBoltData.Item("ForceOrientation", EnumViewConverter.GetEnumFileLabel(ForceOrientation));
+            ForceOrientation = (BoltForceOrientation)EnumViewConverter.GetEnumValueFromFileLabel(typeof(BoltForceOrientation), orientation);
+            UserDefSupportID = xBoltData.Item("UserDefSupportID", UserDefSupportID);
+        }
+
+        public override RFCPropertyTree buildTree(IStagedProject proj)
+        {
+            RFCPropertyTree tree = base.buildTree(proj);
+            tree.AddNodeToRoot("ForceOrientation");
+            tree.AddNodeToRoot("UserDefSupportID");
+            return tree;
+        }
     }
 
     /// <summary>
@@ -479,6 +898,8 @@ namespace RFC
     /// </summary>
     public partial class BoltData : PropertyData
     {
+        public const string BOLT_STRING = "Bolt Property";
+
         private static readonly Color[] _DEFAULT_COLOURS =
         {
             Color.FromArgb(255, 0, 128, 0),
@@ -495,7 +916,7 @@ namespace RFC
         public static double BLEND_STEP_SIZE => 0.2;
 
         public BoltData(IStagedProject project, string name, Color colour)
-            : base(name, colour, "Bolt", project)
+            : base(name, colour, BOLT_STRING, project)
         {
         }
 
@@ -506,7 +927,7 @@ namespace RFC
         }
 
         public BoltData(IStagedProject project)
-            : base("Bolt", project)
+            : base(BOLT_STRING, project)
         {
         }
 
@@ -548,14 +969,30 @@ namespace RFC
         public BoltType BoltType
         {
             get { return _boltType; }
-            set { _boltType = value; }
+            set
+            {
+                if (_boltType != value)
+                {
+                    BoltType old = _boltType;
+                    _boltType = value;
+                    RaisePropertyChanged("BoltType", old, value);
+                    RaisePropertyChanged("BoltTypeProps");
+                }
+            }
         }
 
         /// <summary>True when the force is applied actively.</summary>
         public virtual bool ActiveApplication
         {
             get { return _activeApplication; }
-            set { _activeApplication = value; }
+            set
+            {
+                if (_activeApplication != value)
+                {
+                    _activeApplication = value;
+                    RaisePropertyChanged("ActiveApplication", !value, value);
+                }
+            }
         }
 
         /// <summary>Settings of the selected kind.</summary>
@@ -608,11 +1045,19 @@ namespace RFC
 
         /// <summary>
         /// Whether the pullout (false) or bond (true) strength of the selected kind depends on the
-        /// material; the base has no material-dependent kinds.
+        /// material: bond strengths for grouted tiebacks and soil nails, pullout strengths for
+        /// grouted tiebacks with friction.
         /// </summary>
         public virtual bool IsMaterialDependentPulloutStrength(bool bond_strengths)
         {
-            return false;
+            IMaterialDependent bolt = BoltTypeProps as IMaterialDependent;
+            if (bolt == null)
+            {
+                return false;
+            }
+            bool bondKind = BoltType == BoltType.Cable || BoltType == BoltType.Soilnail;
+            bool pulloutKind = BoltType == BoltType.Micropile;
+            return (bond_strengths ? bondKind : pulloutKind) && bolt.MaterialDependent;
         }
 
         /// <summary>Whether adhesion or friction angle inputs apply to the selected kind.</summary>
@@ -623,12 +1068,29 @@ namespace RFC
 
         public virtual RFCPropertyTree buildTree(IStagedProject proj)
         {
-            return null; // TODO(props-phase2)
+            RFCPropertyTree tree = new RFCPropertyTree(this);
+            tree.AddNodeToRoot("Name", eRFCPropertyTreeFilters.SummaryFilter);
+            tree.AddNodeToRoot("Colour", eRFCPropertyTreeFilters.GeneralFilter);
+            tree.AddNodeToRoot("BoltType", eRFCPropertyTreeFilters.GeneralFilter);
+            tree.AddNodeToRoot("ActiveApplication", eRFCPropertyTreeFilters.NoFilter);
+            Bolt bolt = BoltTypeProps;
+            if (bolt != null)
+            {
+                tree.AddSubTreeToRoot(bolt.buildGeneralTree(proj, ActiveApplication));
+            }
+            return tree;
         }
 
         public virtual RFCPropertyTree buildGeneralTree(IStagedProject proj)
         {
-            return null; // TODO(props-phase2)
+            RFCPropertyTree tree = new RFCPropertyTree(this);
+            tree.AddNodeToRoot("ActiveApplication", eRFCPropertyTreeFilters.NoFilter);
+            Bolt bolt = BoltTypeProps;
+            if (bolt != null)
+            {
+                tree.AddSubTreeToRoot(bolt.buildGeneralTree(proj, ActiveApplication));
+            }
+            return tree;
         }
 
         /// <summary>Hook called for each pile-file support read from XML, with its storage index.</summary>
@@ -679,6 +1141,91 @@ namespace RFC
             {
                 b?.ConvertToUnit(oldUnit, newUnit);
             }
+            foreach (AnchorPulloutStrength a in anchor_pullout_strengths)
+            {
+                a.bond_strength = Units.SpecialConversions(a.bond_strength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH, 4);
+                a.adhesion = Units.SpecialConversions(a.adhesion, oldUnit, newUnit, Unit.UnitType.PRESSURE, 4);
+            }
+        }
+
+        /// <summary>
+        /// Writes the base values, the selected kind, the force application, every kind's settings
+        /// (in DefaultBoltTypes order) and the per-material pullout strengths.
+        /// </summary>
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("BoltType", EnumViewConverter.GetEnumFileLabel(_boltType));
+            xBoltData.Item("ActiveApplication", _activeApplication);
+            XObjectElement xBolts = new XObjectElement("BoltTypes", typeof(Bolt[]));
+            foreach (Bolt b in _boltTypeList)
+            {
+                if (b != null)
+                {
+                    xBolts.Add(b.toXML(new XObjectElement("one_bolt", b.GetType()), xDoc));
+                }
+            }
+            xBoltData.Add(xBolts);
+            XObjectElement xStrengths = new XObjectElement("AnchorPulloutStrengths", typeof(List<AnchorPulloutStrength>));
+            foreach (AnchorPulloutStrength a in anchor_pullout_strengths)
+            {
+                XObjectElement xStrength = new XObjectElement("one_strength", typeof(AnchorPulloutStrength));
+                xStrength.Item("soilID", a.soilID);
+                xStrength.Item("bond_strength", a.bond_strength);
+                xStrength.Item("adhesion", a.adhesion);
+                xStrength.Item("friction_angle", a.friction_angle);
+                xStrengths.Add(xStrength);
+            }
+            xBoltData.Add(xStrengths);
+            return xBoltData;
+        }
+
+        /// <summary>Reads what toXML writes; missing values keep their current value.</summary>
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            if (xBoltData == null)
+            {
+                return;
+            }
+            base.fromXML(xBoltData, xDoc);
+            string type = xBoltData.Item("BoltType", EnumViewConverter.GetEnumFileLabel(_boltType));
+            _boltType = (BoltType)EnumViewConverter.GetEnumValueFromFileLabel(typeof(BoltType), type);
+            _activeApplication = xBoltData.Item("ActiveApplication", _activeApplication);
+            XObjectElement xBolts = xBoltData.ObjectElement("BoltTypes");
+            if (xBolts != null && !xBolts.Equals(xBoltData))
+            {
+                int si = 0;
+                foreach (XObjectElement xBolt in xBolts.ObjectElements())
+                {
+                    while (si < _boltTypeList.Length && _boltTypeList[si] == null)
+                    {
+                        si++;
+                    }
+                    if (si >= _boltTypeList.Length)
+                    {
+                        break;
+                    }
+                    _boltTypeList[si].fromXML(xBolt, xDoc);
+                    if (_boltTypeList[si].BoltType == BoltType.RSPILE)
+                    {
+                        fromXMLRSPileBolt(si, _boltTypeList[si]);
+                    }
+                    si++;
+                }
+            }
+            XObjectElement xStrengths = xBoltData.ObjectElement("AnchorPulloutStrengths");
+            if (xStrengths != null && !xStrengths.Equals(xBoltData))
+            {
+                anchor_pullout_strengths = new List<AnchorPulloutStrength>();
+                foreach (XObjectElement xStrength in xStrengths.ObjectElements())
+                {
+                    AnchorPulloutStrength a = new AnchorPulloutStrength(xStrength.Item("soilID", string.Empty));
+                    a.bond_strength = xStrength.Item("bond_strength", 0.0);
+                    a.adhesion = xStrength.Item("adhesion", 0.0);
+                    a.friction_angle = xStrength.Item("friction_angle", 0.0);
+                    anchor_pullout_strengths.Add(a);
+                }
+            }
         }
 
         private void CreateBolts()
@@ -703,28 +1250,76 @@ namespace RFC
             if (other != null)
             {
                 _flipOrientation = other._flipOrientation;
+                PrimaryPath = other.PrimaryPath;
+                SecondaryPath = other.SecondaryPath;
             }
         }
 
         public bool FlipOrientation
         {
             get { return _flipOrientation; }
-            set { _flipOrientation = value; }
+            set
+            {
+                if (_flipOrientation != value)
+                {
+                    _flipOrientation = value;
+                    RaisePropertyChanged("FlipOrientation", !value, value);
+                }
+            }
         }
 
-        /// <summary>Reads the settings from a legacy binary stream.</summary>
+        /// <summary>First edge of a band support (for example a geotextile), or null.</summary>
+        public devDept.Eyeshot.Entities.LinearPath PrimaryPath { get; set; }
+
+        /// <summary>Second edge of a band support, or null.</summary>
+        public devDept.Eyeshot.Entities.LinearPath SecondaryPath { get; set; }
+
+        /// <summary>Reads the settings from a legacy binary stream: the orientation flag.</summary>
         public virtual void fromSerialObject(BinaryReader reader, double version, Dictionary<string, object> idToObjectMap, bool is_rs3_file)
         {
             _flipOrientation = reader.ReadBoolean();
         }
 
+        /// <summary>Reads the orientation flag and the two edges; the reads follow toSerialObject's writes.</summary>
         public virtual void fromSerialObject(SerialHierarchicalObjectElement shObject, SerialHierarchicalDocumentWithMetadata shDoc)
         {
+            _flipOrientation = shObject.ReadBoolean();
+            PrimaryPath = ReadPath(shObject);
+            SecondaryPath = ReadPath(shObject);
         }
 
+        /// <summary>Writes the orientation flag, then each edge as a presence flag and its start and end points.</summary>
         public virtual SerialHierarchicalObjectElement toSerialObject(SerialHierarchicalObjectElement shObject, SerialHierarchicalDocumentWithMetadata shDoc)
         {
+            shObject.Write(_flipOrientation);
+            WritePath(shObject, PrimaryPath);
+            WritePath(shObject, SecondaryPath);
             return shObject;
+        }
+
+        private static void WritePath(SerialHierarchicalObjectElement shObject, devDept.Eyeshot.Entities.LinearPath path)
+        {
+            shObject.Write(path != null);
+            if (path != null)
+            {
+                foreach (devDept.Geometry.Point3D p in new[] { path.StartPoint, path.EndPoint })
+                {
+                    shObject.Write(p.X);
+                    shObject.Write(p.Y);
+                    shObject.Write(p.Z);
+                }
+            }
+        }
+
+        private static devDept.Eyeshot.Entities.LinearPath ReadPath(SerialHierarchicalObjectElement shObject)
+        {
+            if (!shObject.ReadBoolean())
+            {
+                return null;
+            }
+            devDept.Geometry.Point3D start = new devDept.Geometry.Point3D(shObject.ReadDouble(), shObject.ReadDouble(), shObject.ReadDouble());
+            devDept.Geometry.Point3D end = new devDept.Geometry.Point3D(shObject.ReadDouble(), shObject.ReadDouble(), shObject.ReadDouble());
+            return new devDept.Eyeshot.Entities.LinearPath(start, end);
         }
     }
 }

@@ -2,21 +2,32 @@
 
 using System;
 using System.Collections.Generic;
+using RFC;
 
 namespace DesignStandards
 {
     /// <summary>Which design code (and variant) a standard follows.</summary>
     public enum DesignStandardType
     {
+        [DescriptionWithFileLabel("Not Set", "NotSet")]
         NOT_SET,
+        [DescriptionWithFileLabel("Eurocode 7 - Design Approach 1, Combination 1", "EurocodeG1")]
         EUROCODE_G1,
+        [DescriptionWithFileLabel("Eurocode 7 - Design Approach 1, Combination 2", "EurocodeG2")]
         EUROCODE_G2,
+        [DescriptionWithFileLabel("Eurocode 7 - Design Approach 2", "EurocodeG3")]
         EUROCODE_G3,
+        [DescriptionWithFileLabel("Eurocode 7", "EurocodeGeneral")]
         EUROCODE_GENERAL,
+        [DescriptionWithFileLabel("Eurocode 7 - Custom", "EurocodeCustom")]
         EUROCODE_CUSTOM,
+        [DescriptionWithFileLabel("BS 8006", "BritishGeneral")]
         BRITISH_GENERAL,
+        [DescriptionWithFileLabel("BS 8006 - Permanent", "BritishPermanent")]
         BRITISH_PERMANENT,
+        [DescriptionWithFileLabel("BS 8006 - Temporary", "BritishTemporary")]
         BRITISH_TEMPORARY,
+        [DescriptionWithFileLabel("User Defined", "User")]
         User,
     }
 
@@ -63,6 +74,43 @@ namespace DesignStandards
         public double BondStrength { get; set; } = 1;
 
         public double SeismicCoefficient { get; set; } = 1;
+
+        public virtual XObjectElement toXML(XObjectElement xStandard, XDocumentWithMetadata xDoc)
+        {
+            xStandard.Item("GUID", GUID);
+            xStandard.Item("Name", Name);
+            xStandard.Item("editable", editable);
+            xStandard.Item("EffectiveCohesion", EffectiveCohesion);
+            xStandard.Item("UndrainedStrength", UndrainedStrength);
+            xStandard.Item("MaterialShearStrength", MaterialShearStrength);
+            xStandard.Item("EarthResistance", EarthResistance);
+            xStandard.Item("TensilePlateStrength", TensilePlateStrength);
+            xStandard.Item("AnchorageShearStrength", AnchorageShearStrength);
+            xStandard.Item("CompressiveStrength", CompressiveStrength);
+            xStandard.Item("BondStrength", BondStrength);
+            xStandard.Item("SeismicCoefficient", SeismicCoefficient);
+            return xStandard;
+        }
+
+        public virtual void fromXML(XObjectElement xStandard, XDocumentWithMetadata xDoc)
+        {
+            if (xStandard == null)
+            {
+                return;
+            }
+            GUID = xStandard.Item("GUID", GUID);
+            Name = xStandard.Item("Name", Name);
+            editable = xStandard.Item("editable", editable);
+            EffectiveCohesion = xStandard.Item("EffectiveCohesion", EffectiveCohesion);
+            UndrainedStrength = xStandard.Item("UndrainedStrength", UndrainedStrength);
+            MaterialShearStrength = xStandard.Item("MaterialShearStrength", MaterialShearStrength);
+            EarthResistance = xStandard.Item("EarthResistance", EarthResistance);
+            TensilePlateStrength = xStandard.Item("TensilePlateStrength", TensilePlateStrength);
+            AnchorageShearStrength = xStandard.Item("AnchorageShearStrength", AnchorageShearStrength);
+            CompressiveStrength = xStandard.Item("CompressiveStrength", CompressiveStrength);
+            BondStrength = xStandard.Item("BondStrength", BondStrength);
+            SeismicCoefficient = xStandard.Item("SeismicCoefficient", SeismicCoefficient);
+        }
     }
 
     /// <summary>Eurocode 7 partial factors.</summary>
@@ -85,6 +133,33 @@ namespace DesignStandards
         public double CoefficientShearingResistance { get; set; } = 1;
 
         public double WeightDensity { get; set; } = 1;
+
+        public override XObjectElement toXML(XObjectElement xStandard, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xStandard, xDoc);
+            xStandard.Item("PermanentFavourable", PermanentFavourable);
+            xStandard.Item("VariableFavourable", VariableFavourable);
+            xStandard.Item("PermanentUnfavourable", PermanentUnfavourable);
+            xStandard.Item("VariableUnfavourable", VariableUnfavourable);
+            xStandard.Item("CoefficientShearingResistance", CoefficientShearingResistance);
+            xStandard.Item("WeightDensity", WeightDensity);
+            return xStandard;
+        }
+
+        public override void fromXML(XObjectElement xStandard, XDocumentWithMetadata xDoc)
+        {
+            if (xStandard == null)
+            {
+                return;
+            }
+            base.fromXML(xStandard, xDoc);
+            PermanentFavourable = xStandard.Item("PermanentFavourable", PermanentFavourable);
+            VariableFavourable = xStandard.Item("VariableFavourable", VariableFavourable);
+            PermanentUnfavourable = xStandard.Item("PermanentUnfavourable", PermanentUnfavourable);
+            VariableUnfavourable = xStandard.Item("VariableUnfavourable", VariableUnfavourable);
+            CoefficientShearingResistance = xStandard.Item("CoefficientShearingResistance", CoefficientShearingResistance);
+            WeightDensity = xStandard.Item("WeightDensity", WeightDensity);
+        }
     }
 
     /// <summary>BS 8006 partial factors.</summary>
@@ -109,6 +184,35 @@ namespace DesignStandards
         public double SoilFavourable { get; set; } = 1;
 
         public double EffectiveFriction { get; set; } = 1;
+
+        public override XObjectElement toXML(XObjectElement xStandard, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xStandard, xDoc);
+            xStandard.Item("ExternalDeadFavourable", ExternalDeadFavourable);
+            xStandard.Item("ExternalLiveFavourable", ExternalLiveFavourable);
+            xStandard.Item("ExternalDeadUnfavourable", ExternalDeadUnfavourable);
+            xStandard.Item("ExternalLiveUnfavourable", ExternalLiveUnfavourable);
+            xStandard.Item("SoilUnfavourable", SoilUnfavourable);
+            xStandard.Item("SoilFavourable", SoilFavourable);
+            xStandard.Item("EffectiveFriction", EffectiveFriction);
+            return xStandard;
+        }
+
+        public override void fromXML(XObjectElement xStandard, XDocumentWithMetadata xDoc)
+        {
+            if (xStandard == null)
+            {
+                return;
+            }
+            base.fromXML(xStandard, xDoc);
+            ExternalDeadFavourable = xStandard.Item("ExternalDeadFavourable", ExternalDeadFavourable);
+            ExternalLiveFavourable = xStandard.Item("ExternalLiveFavourable", ExternalLiveFavourable);
+            ExternalDeadUnfavourable = xStandard.Item("ExternalDeadUnfavourable", ExternalDeadUnfavourable);
+            ExternalLiveUnfavourable = xStandard.Item("ExternalLiveUnfavourable", ExternalLiveUnfavourable);
+            SoilUnfavourable = xStandard.Item("SoilUnfavourable", SoilUnfavourable);
+            SoilFavourable = xStandard.Item("SoilFavourable", SoilFavourable);
+            EffectiveFriction = xStandard.Item("EffectiveFriction", EffectiveFriction);
+        }
     }
 
     /// <summary>Builds the built-in design standards.</summary>

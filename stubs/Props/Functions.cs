@@ -5,7 +5,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
+using devDept.Geometry;
 using RFC.PropertyDefinitions;
+using RFCInterpolation;
 
 namespace RFC
 {
@@ -20,13 +22,29 @@ namespace RFC
         public string UUID
         {
             get { return _uuid; }
-            set { _uuid = value; }
+            set
+            {
+                if (_uuid != value)
+                {
+                    string old = _uuid;
+                    _uuid = value;
+                    RaisePropertyChanged("UUID", old, value);
+                }
+            }
         }
 
         public string Name
         {
             get { return _name; }
-            set { _name = value; }
+            set
+            {
+                if (_name != value)
+                {
+                    string old = _name;
+                    _name = value;
+                    RaisePropertyChanged("Name", old, value);
+                }
+            }
         }
 
         public abstract FunctionData clone();
@@ -102,6 +120,51 @@ namespace RFC
         {
             return (DiscreteFunctionPoints)MemberwiseClone();
         }
+
+        public Point3D GetAsPoint()
+        {
+            return new Point3D(X, Y, Z);
+        }
+
+        public XObjectElement toXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            xPoint.Item("X", X);
+            xPoint.Item("Y", Y);
+            xPoint.Item("Z", Z);
+            xPoint.Item("C", C);
+            xPoint.Item("Phi", Phi);
+            xPoint.Item("Cu", Cu);
+            xPoint.Item("Gsi", Gsi);
+            xPoint.Item("Mi", Mi);
+            xPoint.Item("D", D);
+            xPoint.Item("UCS", UCS);
+            return xPoint;
+        }
+
+        public void fromXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            X = xPoint.Item("X", X);
+            Y = xPoint.Item("Y", Y);
+            Z = xPoint.Item("Z", Z);
+            C = xPoint.Item("C", C);
+            Phi = xPoint.Item("Phi", Phi);
+            Cu = xPoint.Item("Cu", Cu);
+            Gsi = xPoint.Item("Gsi", Gsi);
+            Mi = xPoint.Item("Mi", Mi);
+            D = xPoint.Item("D", D);
+            UCS = xPoint.Item("UCS", UCS);
+        }
+
+        /// <summary>Converts coordinates as lengths and the cohesions and UCS as pressures.</summary>
+        public void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            X = Units.SpecialConversions(X, oldUnit, newUnit, Unit.UnitType.LENGTH, 4);
+            Y = Units.SpecialConversions(Y, oldUnit, newUnit, Unit.UnitType.LENGTH, 4);
+            Z = Units.SpecialConversions(Z, oldUnit, newUnit, Unit.UnitType.LENGTH, 4);
+            C = Units.SpecialConversions(C, oldUnit, newUnit, Unit.UnitType.PRESSURE, 4);
+            Cu = Units.SpecialConversions(Cu, oldUnit, newUnit, Unit.UnitType.PRESSURE, 4);
+            UCS = Units.SpecialConversions(UCS, oldUnit, newUnit, Unit.UnitType.PRESSURE, 4);
+        }
     }
 
     /// <summary>
@@ -112,11 +175,16 @@ namespace RFC
         /// <summary>Which strength values the points carry.</summary>
         public enum eDiscreteFunctionType
         {
-            COHESION_PHI,
-            MOHR_COULOMB = COHESION_PHI,
-            UCS,
-            COHESION = UCS,
-            HOEK_BROWN,
+            [DescriptionWithFileLabel("Cohesion and Phi", "CohesionPhi")]
+            COHESION_PHI = 0,
+            [DescriptionWithFileLabel("Cohesion and Phi", "CohesionPhi")]
+            MOHR_COULOMB = 0,
+            [DescriptionWithFileLabel("Undrained Cohesion", "Cohesion")]
+            UCS = 1,
+            [DescriptionWithFileLabel("Undrained Cohesion", "Cohesion")]
+            COHESION = 1,
+            [DescriptionWithFileLabel("Hoek-Brown", "HoekBrown")]
+            HOEK_BROWN = 2,
         }
 
         public DiscreteFunctionStrengthFunction()
@@ -147,6 +215,11 @@ namespace RFC
         /// <summary>True for points in 3D; false for points in a vertical 2D plane.</summary>
         public bool Is3D { get; set; }
 
+        /// <summary>The vertical plane of 2D points.</summary>
+        public Plane2DType Plane2D_type { get; set; }
+
+        public RFCInterpolationType InterpolationMethod { get; set; }
+
         /// <summary>Names of the columns a table import may fill.</summary>
         public virtual List<string> AllowedEntries
         {
@@ -169,10 +242,66 @@ namespace RFC
             DiscreteFunctionType = other.DiscreteFunctionType;
             PointColor = other.PointColor;
             Is3D = other.Is3D;
+            Plane2D_type = other.Plane2D_type;
+            InterpolationMethod = other.InterpolationMethod;
             DataPoints = new DelayedObservableCollection<DiscreteFunctionPoints>();
             foreach (DiscreteFunctionPoints p in other.DataPoints)
             {
                 DataPoints.Add(p.clone());
+            }
+        }
+
+        public XObjectElement toXML(XObjectElement xFunction, XDocumentWithMetadata xDoc)
+        {
+            xFunction.Item("UUID", UUID);
+            xFunction.Item("Name", Name);
+            xFunction.Item("DiscreteFunctionType", EnumViewConverter.GetEnumFileLabel(DiscreteFunctionType));
+            xFunction.Item("InterpolationMethod", (int)InterpolationMethod);
+            xFunction.Item("Is3D", Is3D);
+            xFunction.Item("Plane2D_type", (int)Plane2D_type);
+            xFunction.Item("PointColor", (PointColor.A << 24) | (PointColor.R << 16) | (PointColor.G << 8) | PointColor.B);
+            XObjectElement xPoints = new XObjectElement("DataPoints", typeof(List<DiscreteFunctionPoints>));
+            foreach (DiscreteFunctionPoints p in DataPoints)
+            {
+                xPoints.Add(p.toXML(new XObjectElement("one_data_point", p.GetType()), xDoc));
+            }
+            xFunction.Add(xPoints);
+            return xFunction;
+        }
+
+        public void fromXML(XObjectElement xFunction, XDocumentWithMetadata xDoc)
+        {
+            if (xFunction == null)
+            {
+                return;
+            }
+            UUID = xFunction.Item("UUID", UUID);
+            Name = xFunction.Item("Name", Name);
+            string type = xFunction.Item("DiscreteFunctionType", EnumViewConverter.GetEnumFileLabel(DiscreteFunctionType));
+            DiscreteFunctionType = (eDiscreteFunctionType)EnumViewConverter.GetEnumValueFromFileLabel(typeof(eDiscreteFunctionType), type);
+            InterpolationMethod = (RFCInterpolationType)xFunction.Item("InterpolationMethod", (int)InterpolationMethod);
+            Is3D = xFunction.Item("Is3D", Is3D);
+            Plane2D_type = (Plane2DType)xFunction.Item("Plane2D_type", (int)Plane2D_type);
+            int argb = xFunction.Item("PointColor", (PointColor.A << 24) | (PointColor.R << 16) | (PointColor.G << 8) | PointColor.B);
+            PointColor = Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
+            XObjectElement xPoints = xFunction.ObjectElement("DataPoints");
+            if (xPoints != null && !xPoints.Equals(xFunction))
+            {
+                DataPoints = new DelayedObservableCollection<DiscreteFunctionPoints>();
+                foreach (XObjectElement xPoint in xPoints.ObjectElements())
+                {
+                    DiscreteFunctionPoints p = new DiscreteFunctionPoints();
+                    p.fromXML(xPoint, xDoc);
+                    DataPoints.Add(p);
+                }
+            }
+        }
+
+        public void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            foreach (DiscreteFunctionPoints p in DataPoints)
+            {
+                p.ConvertToUnit(oldUnit, newUnit);
             }
         }
     }
@@ -191,6 +320,19 @@ namespace RFC
         public UserDefSupportPoints clone()
         {
             return (UserDefSupportPoints)MemberwiseClone();
+        }
+
+        public XObjectElement toXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            xPoint.Item("Distance", Distance);
+            xPoint.Item("Capacity", Capacity);
+            return xPoint;
+        }
+
+        public void fromXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            Distance = xPoint.Item("Distance", Distance);
+            Capacity = xPoint.Item("Capacity", Capacity);
         }
     }
 
@@ -236,6 +378,50 @@ namespace RFC
             foreach (UserDefSupportPoints p in other.DataPoints)
             {
                 DataPoints.Add(p.clone());
+            }
+        }
+
+        public XObjectElement toXML(XObjectElement xFunction, XDocumentWithMetadata xDoc)
+        {
+            xFunction.Item("UUID", UUID);
+            xFunction.Item("Name", Name);
+            XObjectElement xPoints = new XObjectElement("DataPoints", typeof(List<UserDefSupportPoints>));
+            foreach (UserDefSupportPoints p in DataPoints)
+            {
+                xPoints.Add(p.toXML(new XObjectElement("one_data_point", p.GetType()), xDoc));
+            }
+            xFunction.Add(xPoints);
+            return xFunction;
+        }
+
+        public void fromXML(XObjectElement xFunction, XDocumentWithMetadata xDoc)
+        {
+            if (xFunction == null)
+            {
+                return;
+            }
+            UUID = xFunction.Item("UUID", UUID);
+            Name = xFunction.Item("Name", Name);
+            XObjectElement xPoints = xFunction.ObjectElement("DataPoints");
+            if (xPoints != null && !xPoints.Equals(xFunction))
+            {
+                DataPoints = new DelayedObservableCollection<UserDefSupportPoints>();
+                foreach (XObjectElement xPoint in xPoints.ObjectElements())
+                {
+                    UserDefSupportPoints p = new UserDefSupportPoints();
+                    p.fromXML(xPoint, xDoc);
+                    DataPoints.Add(p);
+                }
+            }
+        }
+
+        /// <summary>Converts distances as lengths and capacities as forces.</summary>
+        public void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            foreach (UserDefSupportPoints p in DataPoints)
+            {
+                p.Distance = Units.SpecialConversions(p.Distance, oldUnit, newUnit, Unit.UnitType.LENGTH, 4);
+                p.Capacity = Units.SpecialConversions(p.Capacity, oldUnit, newUnit, Unit.UnitType.FORCE, 4);
             }
         }
     }
@@ -286,6 +472,18 @@ namespace RFC
 
         public string MaterialName { get; set; }
 
+        /// <summary>Sets the stored (standard) dip value.</summary>
+        public void SetDip(double dip)
+        {
+            _dipStandardProvider.Value = dip;
+        }
+
+        /// <summary>Sets the stored (standard) dip direction value.</summary>
+        public void SetDipDirection(double dipDirection)
+        {
+            _dipDirectionStandardProvider.Value = dipDirection;
+        }
+
         /// <summary>The dip property with its provider set; the base always uses the stored value.</summary>
         protected virtual DynamicProperty<double> GetCurrentDipProvider()
         {
@@ -334,10 +532,34 @@ namespace RFC
 
         public virtual void fromXML(XObjectElement xStageFactors, XDocumentWithMetadata xDoc)
         {
+            if (xStageFactors == null)
+            {
+                return;
+            }
+            _dipStandardProvider.Value = xStageFactors.Item("Dip", _dipStandardProvider.Value);
+            _dipDirectionStandardProvider.Value = xStageFactors.Item("DipDir", _dipDirectionStandardProvider.Value);
+            A1 = xStageFactors.Item("A1", A1);
+            A2 = xStageFactors.Item("A2", A2);
+            B1 = xStageFactors.Item("B1", B1);
+            B2 = xStageFactors.Item("B2", B2);
+            SurfaceID = xStageFactors.Item("SurfaceID", SurfaceID);
+            SurfaceName = xStageFactors.Item("SurfaceName", SurfaceName);
+            MaterialID = xStageFactors.Item("MaterialID", MaterialID);
+            MaterialName = xStageFactors.Item("MaterialName", MaterialName);
         }
 
         public virtual XObjectElement toXML(XObjectElement xStageFactors, XDocumentWithMetadata xDoc)
         {
+            xStageFactors.Item("Dip", _dipStandardProvider.Value);
+            xStageFactors.Item("DipDir", _dipDirectionStandardProvider.Value);
+            xStageFactors.Item("A1", A1);
+            xStageFactors.Item("A2", A2);
+            xStageFactors.Item("B1", B1);
+            xStageFactors.Item("B2", B2);
+            xStageFactors.Item("SurfaceID", SurfaceID);
+            xStageFactors.Item("SurfaceName", SurfaceName);
+            xStageFactors.Item("MaterialID", MaterialID);
+            xStageFactors.Item("MaterialName", MaterialName);
             return xStageFactors;
         }
 

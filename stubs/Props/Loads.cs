@@ -27,6 +27,21 @@ namespace RFC
         public Point3D Point { get; set; }
 
         public double Magnitude { get; set; }
+
+        public XObjectElement toXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            xPoint.Item("X", Point == null ? 0.0 : Point.X);
+            xPoint.Item("Y", Point == null ? 0.0 : Point.Y);
+            xPoint.Item("Z", Point == null ? 0.0 : Point.Z);
+            xPoint.Item("Magnitude", Magnitude);
+            return xPoint;
+        }
+
+        public void fromXML(XObjectElement xPoint, XDocumentWithMetadata xDoc)
+        {
+            Point = new Point3D(xPoint.Item("X", 0.0), xPoint.Item("Y", 0.0), xPoint.Item("Z", 0.0));
+            Magnitude = xPoint.Item("Magnitude", Magnitude);
+        }
     }
 
     /// <summary>A load of one magnitude everywhere.</summary>
@@ -37,6 +52,21 @@ namespace RFC
         public void copyFrom(UniformLoad other)
         {
             Magnitude = other.Magnitude;
+        }
+
+        public XObjectElement toXML(XObjectElement xLoad, XDocumentWithMetadata xDoc)
+        {
+            xLoad.Item("Magnitude", Magnitude);
+            return xLoad;
+        }
+
+        public void fromXML(XObjectElement xLoad, XDocumentWithMetadata xDoc)
+        {
+            if (xLoad == null)
+            {
+                return;
+            }
+            Magnitude = xLoad.Item("Magnitude", Magnitude);
         }
     }
 
@@ -52,6 +82,37 @@ namespace RFC
         {
             Points = new ObservableCollection<LoadPoint>(other.Points.Select(p => new LoadPoint(p.Point, p.Magnitude)));
             interpolated = new Dictionary<Point3D, double>(other.interpolated);
+        }
+
+        /// <summary>Writes the load points; the interpolated values are derived and not stored.</summary>
+        public virtual XObjectElement toXML(XObjectElement xLoad, XDocumentWithMetadata xDoc)
+        {
+            XObjectElement xPoints = new XObjectElement("Points", typeof(List<LoadPoint>));
+            foreach (LoadPoint p in Points)
+            {
+                xPoints.Add(p.toXML(new XObjectElement("one_point", typeof(LoadPoint)), xDoc));
+            }
+            xLoad.Add(xPoints);
+            return xLoad;
+        }
+
+        public virtual void fromXML(XObjectElement xLoad, XDocumentWithMetadata xDoc)
+        {
+            if (xLoad == null)
+            {
+                return;
+            }
+            XObjectElement xPoints = xLoad.ObjectElement("Points");
+            if (xPoints != null && !xPoints.Equals(xLoad))
+            {
+                Points = new ObservableCollection<LoadPoint>();
+                foreach (XObjectElement xPoint in xPoints.ObjectElements())
+                {
+                    LoadPoint p = new LoadPoint();
+                    p.fromXML(xPoint, xDoc);
+                    Points.Add(p);
+                }
+            }
         }
     }
 
@@ -73,6 +134,25 @@ namespace RFC
                 TopElevationMagnitude = e.TopElevationMagnitude;
                 DeltaElevationPerUnitLength = e.DeltaElevationPerUnitLength;
             }
+        }
+
+        public override XObjectElement toXML(XObjectElement xLoad, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xLoad, xDoc);
+            xLoad.Item("TopElevationMagnitude", TopElevationMagnitude);
+            xLoad.Item("DeltaElevationPerUnitLength", DeltaElevationPerUnitLength);
+            return xLoad;
+        }
+
+        public override void fromXML(XObjectElement xLoad, XDocumentWithMetadata xDoc)
+        {
+            if (xLoad == null)
+            {
+                return;
+            }
+            base.fromXML(xLoad, xDoc);
+            TopElevationMagnitude = xLoad.Item("TopElevationMagnitude", TopElevationMagnitude);
+            DeltaElevationPerUnitLength = xLoad.Item("DeltaElevationPerUnitLength", DeltaElevationPerUnitLength);
         }
     }
 
@@ -118,9 +198,13 @@ namespace RFC
         /// <summary>Design action of a load (for partial factors).</summary>
         public enum eLoadAction
         {
+            [DescriptionWithFileLabel("Permanent Unfavourable", "PermanentUnfavourable")]
             PERMANENT_UNFAVOURABLE,
+            [DescriptionWithFileLabel("Permanent Favourable", "PermanentFavourable")]
             PERMANENT_FAVOURABLE,
+            [DescriptionWithFileLabel("Variable Unfavourable", "VariableUnfavourable")]
             VARIABLE_UNFAVOURABLE,
+            [DescriptionWithFileLabel("Variable Favourable", "VariableFavourable")]
             VARIABLE_FAVOURABLE,
         }
 
@@ -139,77 +223,168 @@ namespace RFC
             : base(name, Color.FromArgb(255, 255, 0, 0), LOAD_CONDITIONS_STRING, project)
         {
             _loadAttachment = attachment;
+            Subscribe();
         }
 
         public LoadConditions(IStagedProject project)
             : base(LOAD_CONDITIONS_STRING, project)
         {
+            Subscribe();
         }
 
         public LoadConditions(LoadConditions other, IStagedProject project)
             : base(other.Name, other.Colour, other.PropertyType, project)
         {
             copyFrom(other);
+            Subscribe();
+        }
+
+        private void Subscribe()
+        {
+            if (StagedProject != null)
+            {
+                StagedProject.PreviewStageCollectionChange += OnPreviewStagesChange;
+            }
         }
 
         public LoadType LoadTypeIndex
         {
             get { return _loadTypeIndex; }
-            set { _loadTypeIndex = value; }
+            set
+            {
+                if (_loadTypeIndex != value)
+                {
+                    LoadType old = _loadTypeIndex;
+                    _loadTypeIndex = value;
+                    RaisePropertyChanged("LoadTypeIndex", old, value);
+                }
+            }
         }
 
         public LoadAttachmentType LoadAttachment
         {
             get { return _loadAttachment; }
-            set { _loadAttachment = value; }
+            set
+            {
+                if (_loadAttachment != value)
+                {
+                    LoadAttachmentType old = _loadAttachment;
+                    _loadAttachment = value;
+                    RaisePropertyChanged("LoadAttachment", old, value);
+                }
+            }
         }
 
         public LoadOrientationType OrientationType
         {
             get { return _orientationType; }
-            set { _orientationType = value; }
+            set
+            {
+                if (_orientationType != value)
+                {
+                    LoadOrientationType old = _orientationType;
+                    _orientationType = value;
+                    RaisePropertyChanged("OrientationType", old, value);
+                }
+            }
         }
 
         public bool FlipOrientation
         {
             get { return _flipOrientation; }
-            set { _flipOrientation = value; }
+            set
+            {
+                if (_flipOrientation != value)
+                {
+                    bool old = _flipOrientation;
+                    _flipOrientation = value;
+                    RaisePropertyChanged("FlipOrientation", old, value);
+                }
+            }
         }
 
         public double VectorX
         {
             get { return _vectorX; }
-            set { _vectorX = value; }
+            set
+            {
+                if (_vectorX != value)
+                {
+                    double old = _vectorX;
+                    _vectorX = value;
+                    RaisePropertyChanged("VectorX", old, value);
+                }
+            }
         }
 
         public double VectorY
         {
             get { return _vectorY; }
-            set { _vectorY = value; }
+            set
+            {
+                if (_vectorY != value)
+                {
+                    double old = _vectorY;
+                    _vectorY = value;
+                    RaisePropertyChanged("VectorY", old, value);
+                }
+            }
         }
 
         public double VectorZ
         {
             get { return _vectorZ; }
-            set { _vectorZ = value; }
+            set
+            {
+                if (_vectorZ != value)
+                {
+                    double old = _vectorZ;
+                    _vectorZ = value;
+                    RaisePropertyChanged("VectorZ", old, value);
+                }
+            }
         }
 
         public double Trend
         {
             get { return _trend; }
-            set { _trend = value; }
+            set
+            {
+                if (_trend != value)
+                {
+                    double old = _trend;
+                    _trend = value;
+                    RaisePropertyChanged("Trend", old, value);
+                }
+            }
         }
 
         public double Plunge
         {
             get { return _plunge; }
-            set { _plunge = value; }
+            set
+            {
+                if (_plunge != value)
+                {
+                    double old = _plunge;
+                    _plunge = value;
+                    RaisePropertyChanged("Plunge", old, value);
+                }
+            }
         }
 
         public bool IsLoadExcessPP
         {
             get { return _isLoadExcessPP; }
-            set { _isLoadExcessPP = value; }
+            set
+            {
+                if (_isLoadExcessPP != value)
+                {
+                    bool old = _isLoadExcessPP;
+                    _isLoadExcessPP = value;
+                    RaisePropertyChanged("IsLoadExcessPP", old, value);
+                }
+            }
         }
 
         public UniformLoad UniformLoad { get; private set; } = new UniformLoad();
@@ -317,18 +492,45 @@ namespace RFC
     {
         public SeismicLoadingStageFactors()
         {
+            _stage = Stage.BEFORE_FIRST;
             SeismicCoefficientFactor = 1.0;
         }
 
         /// <summary>Multiplier of the seismic coefficient at this stage.</summary>
         public double SeismicCoefficientFactor { get; set; }
 
+        /// <summary>Reads the stage (by UID, resolved through the document's ArbitraryData) and the factor.</summary>
         public override void fromXML(XObjectElement xStageFactors, XDocumentWithMetadata xDoc)
         {
+            if (xStageFactors == null)
+            {
+                return;
+            }
+            string stageUID = xStageFactors.Item("Stage", _stage?.UID ?? string.Empty);
+            object stage;
+            if (stageUID == Stage.BEFORE_FIRST.UID)
+            {
+                _stage = Stage.BEFORE_FIRST;
+            }
+            else if (stageUID == Stage.AFTER_LAST.UID)
+            {
+                _stage = Stage.AFTER_LAST;
+            }
+            else if (xDoc != null && xDoc.ArbitraryData.TryGetValue(stageUID, out stage) && stage is Stage)
+            {
+                _stage = (Stage)stage;
+            }
+            else
+            {
+                _stage = null;
+            }
+            SeismicCoefficientFactor = xStageFactors.Item("SeismicCoefficientFactor", SeismicCoefficientFactor);
         }
 
         public override XObjectElement toXML(XObjectElement xStageFactors, XDocumentWithMetadata xDoc)
         {
+            xStageFactors.Item("Stage", _stage?.UID ?? string.Empty);
+            xStageFactors.Item("SeismicCoefficientFactor", SeismicCoefficientFactor);
             return xStageFactors;
         }
     }
@@ -342,19 +544,33 @@ namespace RFC
         protected double _seismicCoefficient;
         protected bool _useStageFactors;
 
+        /// <summary>The project's seismic loading; it follows the project's stage changes.</summary>
         public SeismicLoading(IStagedProject project)
         {
             StagedProject = project;
+            _startStage = Stage.BEFORE_FIRST;
             StageFactors = new StageDictionary<SeismicLoadingStageFactors>(project, new SeismicLoadingStageFactors());
+            Orientation = new LinearDirection();
+            if (project != null)
+            {
+                project.PreviewStageCollectionChange += OnPreviewStagesChange;
+            }
         }
 
+        /// <summary>A dormant copy (for example an undo snapshot): it does not follow stage changes.</summary>
         public SeismicLoading(SeismicLoading other)
         {
             StagedProject = other.StagedProject;
+            IsDormant = true;
             StageFactors = new StageDictionary<SeismicLoadingStageFactors>(other.StagedProject, new SeismicLoadingStageFactors());
+            Orientation = new LinearDirection();
+            copyFrom(other);
         }
 
         public IStagedProject StagedProject { get; }
+
+        /// <summary>Direction of the seismic force.</summary>
+        public LinearDirection Orientation { get; private set; }
 
         /// <summary>A dormant object ignores stage changes.</summary>
         public bool IsDormant { get; set; }
@@ -362,19 +578,42 @@ namespace RFC
         public double SeismicCoefficient
         {
             get { return _seismicCoefficient; }
-            set { _seismicCoefficient = value; }
+            set
+            {
+                if (_seismicCoefficient != value)
+                {
+                    double old = _seismicCoefficient;
+                    _seismicCoefficient = value;
+                    RaisePropertyChanged("SeismicCoefficient", old, value);
+                }
+            }
         }
 
         public Stage StartStage
         {
             get { return _startStage; }
-            set { _startStage = value; }
+            set
+            {
+                if (_startStage != value)
+                {
+                    Stage old = _startStage;
+                    _startStage = value;
+                    RaisePropertyChanged("StartStage", old, value);
+                }
+            }
         }
 
         public bool UseStageFactors
         {
             get { return _useStageFactors; }
-            set { _useStageFactors = value; }
+            set
+            {
+                if (_useStageFactors != value)
+                {
+                    _useStageFactors = value;
+                    RaisePropertyChanged("UseStageFactors", !value, value);
+                }
+            }
         }
 
         public StageDictionary<SeismicLoadingStageFactors> StageFactors { get; }
@@ -388,7 +627,7 @@ namespace RFC
             _startStage = other._startStage;
             _seismicCoefficient = other._seismicCoefficient;
             _useStageFactors = other._useStageFactors;
-            IsDormant = other.IsDormant;
+            Orientation = new LinearDirection(other.Orientation);
             StageFactors.Clear();
             foreach (KeyValuePair<Stage, SeismicLoadingStageFactors> kv in other.StageFactors.StageValues)
             {
@@ -398,17 +637,45 @@ namespace RFC
 
         public virtual void restoreDefaults(Units units)
         {
+            _startStage = Stage.BEFORE_FIRST;
             _seismicCoefficient = 0;
             _useStageFactors = false;
+            Orientation = new LinearDirection();
             StageFactors.Clear();
         }
 
+        /// <summary>Reads the base values (start stage by UID, coefficient, orientation, stage-factor use).</summary>
         public virtual void fromXML(XObjectElement xSeismicLoading, XDocumentWithMetadata xDoc)
         {
+            if (xSeismicLoading == null)
+            {
+                return;
+            }
+            string stageUID = xSeismicLoading.Item("StartStage", _startStage?.UID ?? string.Empty);
+            object stage;
+            if (stageUID == Stage.BEFORE_FIRST.UID)
+            {
+                _startStage = Stage.BEFORE_FIRST;
+            }
+            else if (stageUID == Stage.AFTER_LAST.UID)
+            {
+                _startStage = Stage.AFTER_LAST;
+            }
+            else if (xDoc != null && xDoc.ArbitraryData.TryGetValue(stageUID, out stage) && stage is Stage)
+            {
+                _startStage = (Stage)stage;
+            }
+            _seismicCoefficient = xSeismicLoading.Item("SeismicCoefficient", _seismicCoefficient);
+            _useStageFactors = xSeismicLoading.Item("UseStageFactors", _useStageFactors);
+            Orientation.fromXML(xSeismicLoading.ObjectElement("Orientation"), xDoc);
         }
 
         public virtual XObjectElement toXML(XObjectElement xSeismicLoading, XDocumentWithMetadata xDoc)
         {
+            xSeismicLoading.Item("StartStage", _startStage?.UID ?? string.Empty);
+            xSeismicLoading.Item("SeismicCoefficient", _seismicCoefficient);
+            xSeismicLoading.Item("UseStageFactors", _useStageFactors);
+            xSeismicLoading.Add(Orientation.toXML(new XObjectElement("Orientation", Orientation.GetType()), xDoc));
             return xSeismicLoading;
         }
 

@@ -51,13 +51,29 @@ namespace RFC
         public string Name
         {
             get { return _name; }
-            set { _name = value; }
+            set
+            {
+                if (_name != value)
+                {
+                    string old = _name;
+                    _name = value;
+                    RaisePropertyChanged("Name", old, value);
+                }
+            }
         }
 
         public Color Colour
         {
             get { return _colour; }
-            set { _colour = value; }
+            set
+            {
+                if (_colour != value)
+                {
+                    Color old = _colour;
+                    _colour = value;
+                    RaisePropertyChanged("Colour", old, value);
+                }
+            }
         }
 
         /// <summary>Type text of the property (for example "Material").</summary>
@@ -65,6 +81,9 @@ namespace RFC
 
         /// <summary>Label written to files to identify the kind of property.</summary>
         public string FileLabel { get; set; }
+
+        /// <summary>Position of the property in its library's list view.</summary>
+        public int ViewOrder { get; set; }
 
         /// <summary>The project that owns this property; may be null.</summary>
         public IStagedProject StagedProject { get; protected set; }
@@ -81,6 +100,7 @@ namespace RFC
             _colour = other._colour;
             PropertyType = other.PropertyType;
             FileLabel = other.FileLabel;
+            ViewOrder = other.ViewOrder;
         }
 
         /// <summary>Copies the values of a subclass; the base has none.</summary>
@@ -103,12 +123,39 @@ namespace RFC
         /// <summary>Writes the base values into the element and returns it.</summary>
         public virtual XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
         {
-            return xPropertyData; // TODO(props-phase2)
+            xPropertyData.Item("ID", _id);
+            xPropertyData.Item("Name", _name);
+            xPropertyData.Item("Colour", ColourToInt(_colour));
+            xPropertyData.Item("PropertyType", PropertyType);
+            xPropertyData.Item("FileLabel", FileLabel);
+            xPropertyData.Item("ViewOrder", ViewOrder);
+            return xPropertyData;
         }
 
         /// <summary>Reads the base values from the element; missing values keep their current value.</summary>
         public virtual void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
         {
+            if (xPropertyData == null)
+            {
+                return;
+            }
+            _id = xPropertyData.Item("ID", _id);
+            _name = xPropertyData.Item("Name", _name);
+            _colour = IntToColour(xPropertyData.Item("Colour", ColourToInt(_colour)));
+            PropertyType = xPropertyData.Item("PropertyType", PropertyType);
+            FileLabel = xPropertyData.Item("FileLabel", FileLabel);
+            ViewOrder = xPropertyData.Item("ViewOrder", ViewOrder);
+        }
+
+        /// <summary>Packs a colour as 0xAARRGGBB.</summary>
+        protected static int ColourToInt(Color c)
+        {
+            return (c.A << 24) | (c.R << 16) | (c.G << 8) | c.B;
+        }
+
+        protected static Color IntToColour(int argb)
+        {
+            return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
         }
 
         public virtual string GetContextIndependentIconPath()
@@ -127,11 +174,53 @@ namespace RFC
         }
     }
 
+    /// <summary>What a material represents.</summary>
+    public enum MaterialType
+    {
+        SOIL,
+        CAD3D,
+        CAD2D,
+    }
+
     /// <summary>
     /// Base of material properties.
     /// </summary>
     public partial class MaterialProperty : PropertyData
     {
+        public MaterialType material_type { get; set; }
+
+        /// <summary>True for the material that stands for "derive the material from the geometry".</summary>
+        public bool isDerivedMaterial { get; set; }
+
+        /// <summary>Copies the material type and derived flag as well as the base values.</summary>
+        public override void copyFrom(PropertyData other)
+        {
+            MaterialProperty m = other as MaterialProperty;
+            if (m != null)
+            {
+                material_type = m.material_type;
+                isDerivedMaterial = m.isDerivedMaterial;
+            }
+            base.copyFrom(other);
+        }
+
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            xPropertyData.Item("isDerivedMaterial", isDerivedMaterial);
+            return xPropertyData;
+        }
+
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            if (xPropertyData == null)
+            {
+                return;
+            }
+            base.fromXML(xPropertyData, xDoc);
+            isDerivedMaterial = xPropertyData.Item("isDerivedMaterial", isDerivedMaterial);
+        }
+
         public MaterialProperty(string name, Color colour, string propertyType, IStagedProject project)
             : base(name, colour, propertyType, project)
         {
@@ -184,6 +273,12 @@ namespace RFC
             {
                 Add(p);
             }
+        }
+
+        /// <summary>Adds an element taken from an untyped view of a property library.</summary>
+        public void Add(object property)
+        {
+            Add((PropertyData)property);
         }
 
         /// <summary>The property with the given ID, or null.</summary>

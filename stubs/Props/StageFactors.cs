@@ -34,6 +34,15 @@ namespace RFC.StageFactors
 
         public int Count => _entries.Count;
 
+        /// <summary>The entries saved by the last Arxive call (empty before the first).</summary>
+        public IReadOnlyList<KeyValuePair<Stage, T>> ArchivedStageValues { get; private set; } = new List<KeyValuePair<Stage, T>>();
+
+        /// <summary>Saves the current entries as the archived state (done after a node is read from file).</summary>
+        public void Arxive()
+        {
+            ArchivedStageValues = _entries.ToList();
+        }
+
         /// <summary>The explicit entries, in the order they were added.</summary>
         public IEnumerable<KeyValuePair<Stage, T>> StageValues => _entries;
 
@@ -158,7 +167,14 @@ namespace RFC.StageFactors
         /// <summary>The project's stages in order, led by the stage before the first one.</summary>
         private List<Stage> ProjectStages()
         {
-            List<Stage> stages = new List<Stage>();
+            List<Stage> stages = new List<Stage> { Stage.BEFORE_FIRST };
+            if (Project?.Stages != null)
+            {
+                foreach (Stage s in Project.Stages)
+                {
+                    stages.Add(s);
+                }
+            }
             return stages;
         }
     }
@@ -193,7 +209,15 @@ namespace RFC
         public Stage Stage
         {
             get { return _stage; }
-            set { _stage = value; }
+            set
+            {
+                if (_stage != value)
+                {
+                    Stage old = _stage;
+                    _stage = value;
+                    RaisePropertyChanged("Stage", old, value);
+                }
+            }
         }
 
         public abstract void fromXML(XObjectElement xStageFactors, XDocumentWithMetadata xDoc);

@@ -1,32 +1,43 @@
 // Stand-in for the framework's groundwater and surface properties (namespace RFC): water surfaces, pore-pressure point sets, boreholes and anisotropic surfaces.
 
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Media;
 using devDept.Geometry;
+using RFCInterpolation;
 
 namespace RFC
 {
     /// <summary>Interpolation used to build a surface from points.</summary>
     public enum SurfaceInterpolationMethod
     {
+        [DescriptionWithFileLabel("Linear", "Linear")]
         LINEAR,
+        [DescriptionWithFileLabel("Linear Least Squares", "LinearLSQStat")]
         I_LINEAR_LSQ_STAT,
     }
 
     /// <summary>How finely a surface built from points is resolved.</summary>
     public enum SurfaceResolutionType
     {
+        [DescriptionWithFileLabel("Low", "Low")]
         LOW,
+        [DescriptionWithFileLabel("Medium", "Medium")]
         MED,
+        [DescriptionWithFileLabel("High", "High")]
         HIGH,
+        [DescriptionWithFileLabel("Cell Size", "CellSize")]
         CELL_SIZE,
     }
 
     /// <summary>What the values of a pore-pressure point set mean.</summary>
     public enum PWPPointSetType
     {
+        [DescriptionWithFileLabel("Total Head", "TotalHead")]
         TOTAL_HEAD,
+        [DescriptionWithFileLabel("Pore Pressure", "PorePressure")]
         PORE_PRESSURE,
+        [DescriptionWithFileLabel("Pressure Head", "PressureHead")]
         PRESSURE_HEAD,
     }
 
@@ -109,6 +120,25 @@ namespace RFC
         {
             return new WaterSurfaceData(this);
         }
+
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            xPropertyData.Item("role_sub_type", role_sub_type);
+            xPropertyData.Item("is_borehole_setting", is_borehole_setting);
+            return xPropertyData;
+        }
+
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            if (xPropertyData == null)
+            {
+                return;
+            }
+            base.fromXML(xPropertyData, xDoc);
+            role_sub_type = xPropertyData.Item("role_sub_type", role_sub_type);
+            is_borehole_setting = xPropertyData.Item("is_borehole_setting", is_borehole_setting);
+        }
     }
 
     /// <summary>A water surface built from located points.</summary>
@@ -141,6 +171,54 @@ namespace RFC
         {
             return new WaterSurfaceByLocationData(this);
         }
+
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            xPropertyData.Add(PointsToXML(points));
+            return xPropertyData;
+        }
+
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            if (xPropertyData == null)
+            {
+                return;
+            }
+            base.fromXML(xPropertyData, xDoc);
+            points = PointsFromXML(xPropertyData, points);
+        }
+
+        /// <summary>Writes points as a "points" element of "one_point" children with X, Y and Z.</summary>
+        internal static XObjectElement PointsToXML(IEnumerable<Point3D> pts)
+        {
+            XObjectElement xPoints = new XObjectElement("points", typeof(List<Point3D>));
+            foreach (Point3D p in pts)
+            {
+                XObjectElement xPoint = new XObjectElement("one_point", typeof(Point3D));
+                xPoint.Item("X", p.X);
+                xPoint.Item("Y", p.Y);
+                xPoint.Item("Z", p.Z);
+                xPoints.Add(xPoint);
+            }
+            return xPoints;
+        }
+
+        /// <summary>Reads what PointsToXML writes from the parent's "points" child, or returns current when there is none.</summary>
+        internal static ObservableCollection<Point3D> PointsFromXML(XObjectElement xParent, ObservableCollection<Point3D> current)
+        {
+            XObjectElement xPoints = xParent.ObjectElement("points");
+            if (xPoints == null || xPoints.Equals(xParent))
+            {
+                return current;
+            }
+            ObservableCollection<Point3D> result = new ObservableCollection<Point3D>();
+            foreach (XObjectElement xPoint in xPoints.ObjectElements())
+            {
+                result.Add(new Point3D(xPoint.Item("X", 0.0), xPoint.Item("Y", 0.0), xPoint.Item("Z", 0.0)));
+            }
+            return result;
+        }
     }
 
     /// <summary>A set of points carrying pore pressure (or head) values.</summary>
@@ -164,8 +242,16 @@ namespace RFC
         /// <summary>True for points in 3D; false for points in a vertical plane.</summary>
         public bool Is3D { get; set; } = true;
 
+        /// <summary>The vertical plane of 2D points.</summary>
+        public Plane2DType Plane2D_type { get; set; }
+
+        public RFCInterpolationType InterpolationMethod { get; set; }
+
         /// <summary>Whether water above the ground surface is applied as ponded water.</summary>
         public bool ApplyPondedWater { get; set; }
+
+        /// <summary>The points and their values (head or pressure, as Type says).</summary>
+        public ObservableCollection<InterpolationPoint> points { get; set; } = new ObservableCollection<InterpolationPoint>();
 
         public override void copyProperties(PropertyData other)
         {
@@ -176,24 +262,95 @@ namespace RFC
             }
             Type = o.Type;
             Is3D = o.Is3D;
+            Plane2D_type = o.Plane2D_type;
+            InterpolationMethod = o.InterpolationMethod;
             ApplyPondedWater = o.ApplyPondedWater;
+            points = new ObservableCollection<InterpolationPoint>();
+            foreach (InterpolationPoint p in o.points)
+            {
+                points.Add(new InterpolationPoint(new Point3D(p.X, p.Y, p.Z), p.CommonValue));
+            }
         }
 
         public override object Clone()
         {
             return new PWPPointSetData(this);
         }
+
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            xPropertyData.Item("Type", EnumViewConverter.GetEnumFileLabel(Type));
+            xPropertyData.Item("Is3D", Is3D);
+            xPropertyData.Item("Plane2D_type", (int)Plane2D_type);
+            xPropertyData.Item("InterpolationMethod", (int)InterpolationMethod);
+            xPropertyData.Item("ApplyPondedWater", ApplyPondedWater);
+            XObjectElement xPoints = new XObjectElement("points", typeof(List<InterpolationPoint>));
+            foreach (InterpolationPoint p in points)
+            {
+                XObjectElement xPoint = new XObjectElement("one_point", typeof(InterpolationPoint));
+                xPoint.Item("X", p.X);
+                xPoint.Item("Y", p.Y);
+                xPoint.Item("Z", p.Z);
+                xPoint.Item("Value", p.CommonValue);
+                xPoints.Add(xPoint);
+            }
+            xPropertyData.Add(xPoints);
+            return xPropertyData;
+        }
+
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            if (xPropertyData == null)
+            {
+                return;
+            }
+            base.fromXML(xPropertyData, xDoc);
+            string type = xPropertyData.Item("Type", EnumViewConverter.GetEnumFileLabel(Type));
+            Type = (PWPPointSetType)EnumViewConverter.GetEnumValueFromFileLabel(typeof(PWPPointSetType), type);
+            Is3D = xPropertyData.Item("Is3D", Is3D);
+            Plane2D_type = (Plane2DType)xPropertyData.Item("Plane2D_type", (int)Plane2D_type);
+            InterpolationMethod = (RFCInterpolationType)xPropertyData.Item("InterpolationMethod", (int)InterpolationMethod);
+            ApplyPondedWater = xPropertyData.Item("ApplyPondedWater", ApplyPondedWater);
+            XObjectElement xPoints = xPropertyData.ObjectElement("points");
+            if (xPoints != null && !xPoints.Equals(xPropertyData))
+            {
+                points = new ObservableCollection<InterpolationPoint>();
+                foreach (XObjectElement xPoint in xPoints.ObjectElements())
+                {
+                    Point3D p = new Point3D(xPoint.Item("X", 0.0), xPoint.Item("Y", 0.0), xPoint.Item("Z", 0.0));
+                    points.Add(new InterpolationPoint(p, xPoint.Item("Value", 0.0)));
+                }
+            }
+        }
     }
 
     /// <summary>One material layer of a borehole.</summary>
     public partial class BoreholeLayer
     {
+        private PropertyData _material;
+
         public BoreholeLayer(PropertyData material)
         {
             Material = material;
         }
 
-        public PropertyData Material { get; set; }
+        /// <summary>The layer's material; null when read from a file whose material was not found.</summary>
+        public PropertyData Material
+        {
+            get { return _material; }
+            set
+            {
+                _material = value;
+                if (value != null)
+                {
+                    MaterialID = value.ID;
+                }
+            }
+        }
+
+        /// <summary>ID of the layer's material (kept when the material itself is not found).</summary>
+        public string MaterialID { get; set; }
     }
 
     /// <summary>A borehole property: its material layers and the water settings it uses.</summary>
@@ -226,7 +383,7 @@ namespace RFC
             BoreholeLayers = new ObservableCollection<BoreholeLayer>();
             foreach (BoreholeLayer layer in o.BoreholeLayers)
             {
-                BoreholeLayers.Add(new BoreholeLayer(layer.Material));
+                BoreholeLayers.Add(new BoreholeLayer(layer.Material) { MaterialID = layer.MaterialID });
             }
             water_settings = o.water_settings;
         }
@@ -234,6 +391,44 @@ namespace RFC
         public override object Clone()
         {
             return new BoreholeData(this);
+        }
+
+        /// <summary>Writes the layers by material ID; the water settings are set by the project after loading.</summary>
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            XObjectElement xLayers = new XObjectElement("BoreholeLayers", typeof(List<BoreholeLayer>));
+            foreach (BoreholeLayer layer in BoreholeLayers)
+            {
+                XObjectElement xLayer = new XObjectElement("one_layer", typeof(BoreholeLayer));
+                xLayer.Item("MaterialID", layer.MaterialID ?? string.Empty);
+                xLayers.Add(xLayer);
+            }
+            xPropertyData.Add(xLayers);
+            return xPropertyData;
+        }
+
+        /// <summary>Reads the layers; a material is found through the document's ArbitraryData by ID when it is registered there.</summary>
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            if (xPropertyData == null)
+            {
+                return;
+            }
+            base.fromXML(xPropertyData, xDoc);
+            XObjectElement xLayers = xPropertyData.ObjectElement("BoreholeLayers");
+            if (xLayers == null || xLayers.Equals(xPropertyData))
+            {
+                return;
+            }
+            BoreholeLayers = new ObservableCollection<BoreholeLayer>();
+            foreach (XObjectElement xLayer in xLayers.ObjectElements())
+            {
+                string id = xLayer.Item("MaterialID", string.Empty);
+                object material = null;
+                xDoc?.ArbitraryData.TryGetValue(id, out material);
+                BoreholeLayers.Add(new BoreholeLayer(material as PropertyData) { MaterialID = id });
+            }
         }
     }
 
@@ -302,6 +497,23 @@ namespace RFC
             {
                 points = new ObservableCollection<Point3D>(o.points);
             }
+        }
+
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            xPropertyData.Add(WaterSurfaceByLocationData.PointsToXML(points));
+            return xPropertyData;
+        }
+
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            if (xPropertyData == null)
+            {
+                return;
+            }
+            base.fromXML(xPropertyData, xDoc);
+            points = WaterSurfaceByLocationData.PointsFromXML(xPropertyData, points);
         }
 
         public override object Clone()
