@@ -243,7 +243,7 @@ namespace RFC
         }
 
         /// <summary>Size of the system's force unit in newtons.</summary>
-        public double ForceFactor
+        private double ForceFactor
         {
             get
             {
@@ -260,13 +260,13 @@ namespace RFC
         }
 
         /// <summary>Size of the system's length unit in metres.</summary>
-        public double LengthFactor
+        private double LengthFactor
         {
             get { return IsMetric ? 1.0 : Foot; }
         }
 
         /// <summary>Size of the system's small length unit (mm or in) in metres.</summary>
-        public double SmallLengthFactor
+        private double SmallLengthFactor
         {
             get { return IsMetric ? 0.001 : Inch; }
         }
@@ -304,7 +304,7 @@ namespace RFC
         }
 
         /// <summary>Converts a value given in the reference system (MN, m, MPa) into this system, rounded to the given decimals.</summary>
-        public double convert(double referenceValue, Unit.UnitType type, int decimals)
+        private double convert(double referenceValue, Unit.UnitType type, int decimals)
         {
             return Math.Round(referenceValue * Reference.Factor(type) / Factor(type), decimals);
         }
@@ -393,11 +393,6 @@ namespace RFC
         public string joint_stiffness(LabelLength l = LabelLength.SHORT)
         {
             return pressure(l) + "/" + length(l);
-        }
-
-        public string unit_weight(LabelLength l = LabelLength.SHORT)
-        {
-            return ForceLabel(l) + "/" + length(l) + "3";
         }
 
         /// <summary>Label of a unit type in the given unit system; empty for unitless types.</summary>
