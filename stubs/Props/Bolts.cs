@@ -316,6 +316,12 @@ namespace RFC
             }
         }
 
+        /// <summary>Converts a value given in the reference system (MN, m, MPa) into the given units.</summary>
+        protected static double FromReference(Units units, double value, Unit.UnitType type)
+        {
+            return Units.SpecialConversions(value, new Units(Units.UnitSystem.SI), units, type, 4);
+        }
+
         protected static double Convert(double value, Units oldUnit, Units newUnit, Unit.UnitType type)
         {
             return Units.SpecialConversions(value, oldUnit, newUnit, type, 4);
@@ -370,13 +376,13 @@ namespace RFC
         {
             base.restoreDefaults(units);
             ForceOrientation = BoltForceOrientation.INLINE;
-            TensileCapacity = units.convert(0.1, Unit.UnitType.FORCE, 4);
-            PlateCapacity = units.convert(0.1, Unit.UnitType.FORCE, 4);
+            TensileCapacity = FromReference(units, 0.1, Unit.UnitType.FORCE);
+            PlateCapacity = FromReference(units, 0.1, Unit.UnitType.FORCE);
             MaterialDependent = false;
             UseShearCapacity = false;
-            ShearCapacity = units.convert(0.02, Unit.UnitType.FORCE, 4);
+            ShearCapacity = FromReference(units, 0.02, Unit.UnitType.FORCE);
             UseCompressionCapacity = false;
-            CompressionCapacity = units.convert(0.02, Unit.UnitType.FORCE, 4);
+            CompressionCapacity = FromReference(units, 0.02, Unit.UnitType.FORCE);
             NutCapacityType = string.Empty;
             PlateCapacityType = string.Empty;
         }
@@ -476,7 +482,7 @@ namespace RFC
         {
             base.restoreDefaults(units);
             ForceOrientation = BoltForceOrientation.INLINE;
-            AnchorCapacity = units.convert(0.1, Unit.UnitType.FORCE, 4);
+            AnchorCapacity = FromReference(units, 0.1, Unit.UnitType.FORCE);
         }
 
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
@@ -550,7 +556,7 @@ namespace RFC
             BondStrength = units.convert_force_per_length(0.1, 4);
             UsePercentOfLength = true;
             PercentOfLength = 50;
-            BondLength = units.convert(1, Unit.UnitType.LENGTH, 4);
+            BondLength = FromReference(units, 1, Unit.UnitType.LENGTH);
         }
 
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
@@ -643,10 +649,10 @@ namespace RFC
             base.restoreDefaults(units);
             UsePercentOfLength = true;
             PercentOfLength = 50;
-            BondLength = units.convert(1, Unit.UnitType.LENGTH, 4);
+            BondLength = FromReference(units, 1, Unit.UnitType.LENGTH);
             Adhesion = units.convert_pressure(0.005, 4);
             FrictionAngle = 30;
-            GroutDiameter = units.convert(0.1, Unit.UnitType.LENGTH, 4);
+            GroutDiameter = FromReference(units, 0.1, Unit.UnitType.LENGTH);
             ShearStrengthModel = BoltShearStrengthModel.Undefined;
         }
 
@@ -798,7 +804,7 @@ namespace RFC
         public override void restoreDefaults(Units units)
         {
             base.restoreDefaults(units);
-            PileShearStrength = units.convert(0.02, Unit.UnitType.FORCE, 4);
+            PileShearStrength = FromReference(units, 0.02, Unit.UnitType.FORCE);
             ForceDirection = MicroPileForceDirection.Compressive;
         }
 

@@ -315,6 +315,8 @@ namespace RFC
     /// <summary>An object that carries statistical (probabilistic) inputs.</summary>
     public partial interface IRFCStatsProperty
     {
+        /// <summary>The statistical distributions of the object's inputs, by property name.</summary>
+        StatsDictionary GetStatsMap();
     }
 
     /// <summary>A property shown under a group heading.</summary>
