@@ -111,7 +111,8 @@ namespace RFC.StageFactors
 
         /// <summary>
         /// The value in effect at the stage: its own entry, else the entry of the closest earlier
-        /// project stage, else the default value. Returns false when only the default applies.
+        /// project stage (a stage outside the project takes the entry before the first stage),
+        /// else the default value. Returns false when only the default applies.
         /// </summary>
         public bool TryGetValue(Stage stage, out T value)
         {
@@ -131,6 +132,12 @@ namespace RFC.StageFactors
                     value = _entries[e].Value;
                     return true;
                 }
+            }
+            int first = IndexOf(Stage.BEFORE_FIRST);
+            if (first >= 0 && position < 0)
+            {
+                value = _entries[first].Value;
+                return true;
             }
             value = DefaultValue;
             return false;
