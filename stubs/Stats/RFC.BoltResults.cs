@@ -13,8 +13,8 @@ namespace RFC
     public class BoltForceDiagram
     {
         public string UID = "";
-        public Point3D bolt_start;
-        public Point3D bolt_end;
+        public Point3D bolt_start = new Point3D();
+        public Point3D bolt_end = new Point3D();
         public List<Tuple<double, double>> forces = new List<Tuple<double, double>>();
 
         /// <summary>
@@ -23,9 +23,6 @@ namespace RFC
         /// </summary>
         public bool read(BinIdxReader reader, Vector3D offset)
         {
-#if !STATS_PHASE2
-            throw new NotImplementedException("pending the reader members");
-#else
             try
             {
                 reader.Read(out UID);
@@ -47,10 +44,8 @@ namespace RFC
             {
                 return false;
             }
-#endif
         }
 
-#if STATS_PHASE2
         private static Point3D ReadPoint(BinIdxReader reader, Vector3D offset)
         {
             double x, y, z;
@@ -59,7 +54,6 @@ namespace RFC
             reader.Read(out z);
             return new Point3D(x - offset.X, y - offset.Y, z - offset.Z);
         }
-#endif
     }
 
     /// <summary>
@@ -81,9 +75,6 @@ namespace RFC
         /// </summary>
         public void read_bolt_force_diagrams(BinIdxReader reader, Vector3D offset)
         {
-#if !STATS_PHASE2
-            throw new NotImplementedException("pending the reader members");
-#else
             bolt_force_diagrams.Clear();
             int count;
             reader.Read(out count);
@@ -96,7 +87,6 @@ namespace RFC
                 }
                 bolt_force_diagrams.Add(diagram);
             }
-#endif
         }
 
         /// <summary>
@@ -105,9 +95,6 @@ namespace RFC
         /// </summary>
         public void assign_bolt_force_diagram(CAD3DGraph graph)
         {
-#if !STATS_PHASE2
-            throw new NotImplementedException("pending the graph and support node members");
-#else
             foreach (var node in graph.Nodes.OfType<BoltForceDiagramGeometryNode>().ToList())
             {
                 var mine = bolt_force_diagrams.Where(d => d.UID == node.UID).ToList();
@@ -129,7 +116,6 @@ namespace RFC
                 }
                 node.UpdateBoltForceDiagramView();
             }
-#endif
         }
     }
 }

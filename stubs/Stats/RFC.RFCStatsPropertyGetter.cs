@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace RFC
@@ -53,12 +54,11 @@ namespace RFC
                     }
                     d.prop_name = p.Name;
                     d.backing_class = obj;
-#if STATS_PHASE2
-                    foreach (var attr in p.GetCustomAttributes(typeof(DisplayPropertyAttribute), true))
+                    var display = p.GetCustomAttributes<DisplayPropertyAttribute>(true).FirstOrDefault();
+                    if (display != null)
                     {
-                        d.unitType = UnitTypeOf(attr, d.unitType);
+                        d.unitType = display.unitType;
                     }
-#endif
                     if (p.PropertyType == typeof(double))
                     {
                         d.mean = (double)p.GetValue(obj);
@@ -76,26 +76,5 @@ namespace RFC
             }
         }
 
-#if STATS_PHASE2
-        /// <summary>The unit type an attribute carries in a field or property, else the fallback.</summary>
-        private static Unit.UnitType UnitTypeOf(object attr, Unit.UnitType fallback)
-        {
-            foreach (FieldInfo f in attr.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-            {
-                if (f.FieldType == typeof(Unit.UnitType))
-                {
-                    return (Unit.UnitType)f.GetValue(attr);
-                }
-            }
-            foreach (PropertyInfo p in attr.GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-            {
-                if (p.PropertyType == typeof(Unit.UnitType) && p.CanRead && p.GetIndexParameters().Length == 0)
-                {
-                    return (Unit.UnitType)p.GetValue(attr);
-                }
-            }
-            return fallback;
-        }
-#endif
     }
 }

@@ -13,14 +13,23 @@ namespace RFC
     {
         public enum StatsDistributionType
         {
+            [DescriptionWithFileLabel("Normal", "normal")]
             NORMAL,
+            [DescriptionWithFileLabel("Uniform", "uniform")]
             UNIFORM,
+            [DescriptionWithFileLabel("Triangular", "triangular")]
             TRIANGLE,
+            [DescriptionWithFileLabel("Lognormal", "lognormal")]
             LOGNORMAL,
+            [DescriptionWithFileLabel("Alternate Uniform", "alt_uniform")]
             ALT_UNIFORM,
+            [DescriptionWithFileLabel("POFS", "pofs")]
             POFS,
+            [DescriptionWithFileLabel("Constant", "constant")]
             CONSTANT,
+            [DescriptionWithFileLabel("None", "none")]
             NONE,
+            [DescriptionWithFileLabel("None", "none")]
             SDT_none = NONE,
         }
 
@@ -31,9 +40,7 @@ namespace RFC
         public object backing_class;
 
         public StatsDistributionType dist = StatsDistributionType.CONSTANT;
-#if STATS_PHASE2
         public Unit.UnitType unitType;
-#endif
         public bool isInUse;
         public double mean;
         public double stdv;
@@ -49,9 +56,7 @@ namespace RFC
             prop_name = other.prop_name;
             backing_class = other.backing_class;
             dist = other.dist;
-#if STATS_PHASE2
             unitType = other.unitType;
-#endif
             isInUse = other.isInUse;
             mean = other.mean;
             stdv = other.stdv;
@@ -96,9 +101,6 @@ namespace RFC
         /// </summary>
         public XObjectElement toXML(XObjectElement xStats, XDocumentWithMetadata xDoc, string tag)
         {
-#if !STATS_PHASE2
-            throw new NotImplementedException("pending the XML element members");
-#else
             xStats.Item(tag + "_count", Count);
             int index = 0;
             foreach (var pair in this)
@@ -118,7 +120,6 @@ namespace RFC
                 index++;
             }
             return xStats;
-#endif
         }
 
         /// <summary>
@@ -126,9 +127,6 @@ namespace RFC
         /// </summary>
         public void fromXML(XObjectElement xStats, XDocumentWithMetadata xDoc, string tag)
         {
-#if !STATS_PHASE2
-            throw new NotImplementedException("pending the XML element members");
-#else
             int count = xStats.Item(tag + "_count", 0);
             for (int i = 0; i < count; i++)
             {
@@ -149,7 +147,6 @@ namespace RFC
                 d.relative_max = x.Item("relative_max", d.relative_max);
                 this[key] = d;
             }
-#endif
         }
     }
 }
