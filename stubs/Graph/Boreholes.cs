@@ -193,11 +193,14 @@ namespace RFC
     }
 
     /// <summary>
-    /// Builds a surface through scattered points. Plain stand-in: it does not interpolate, it
-    /// returns the points as a polyline (clipped to the extents when given).
+    /// Builds a surface through scattered points: a regular grid over the extents (the points'
+    /// own extents when none are given) whose elevations are inverse-distance weighted from the
+    /// points, triangulated into a mesh.
     /// </summary>
     public partial class SurfaceInterpolation
     {
+        private const int GRID_CELLS = 20;
+
         public SurfaceInterpolation(BoreholeContainer boreholes, bool advancedMessages)
         {
             Boreholes = boreholes;
@@ -205,14 +208,63 @@ namespace RFC
 
         public BoreholeContainer Boreholes { get; private set; }
 
+        /// <summary>The interpolated surface; null when there are no points.</summary>
         public Entity MainInterpolation_(List<Point3D> points, bool extrapolate, Point3D min_point, Point3D max_point)
         {
-            List<Point3D> pts = points ?? new List<Point3D>();
-            if (min_point != null && max_point != null)
+            if (points == null || points.Count == 0)
             {
-                pts = pts.Where(p => p.X >= min_point.X && p.X <= max_point.X && p.Y >= min_point.Y && p.Y <= max_point.Y).ToList();
+                return null;
             }
-            return new LinearPath(pts.ToArray());
+            bool extents = extrapolate && min_point != null && max_point != null;
+            double x0 = extents ? min_point.X : points.Min(p => p.X);
+            double x1 = extents ? max_point.X : points.Max(p => p.X);
+            double y0 = extents ? min_point.Y : points.Min(p => p.Y);
+            double y1 = extents ? max_point.Y : points.Max(p => p.Y);
+            int n = GRID_CELLS;
+            Point3D[] vertices = new Point3D[(n + 1) * (n + 1)];
+            for (int i = 0; i <= n; i++)
+            {
+                for (int j = 0; j <= n; j++)
+                {
+                    double x = x0 + (x1 - x0) * i / n;
+                    double y = y0 + (y1 - y0) * j / n;
+                    vertices[i * (n + 1) + j] = new Point3D(x, y, interpolate(points, x, y));
+                }
+            }
+            List<IndexTriangle> triangles = new List<IndexTriangle>(2 * n * n);
+            for (int i = 0; i < n; i++)
+            {
+                for (int j = 0; j < n; j++)
+                {
+                    int a = i * (n + 1) + j;
+                    int b = a + n + 1;
+                    triangles.Add(new IndexTriangle(a, b, b + 1));
+                    triangles.Add(new IndexTriangle(a, b + 1, a + 1));
+                }
+            }
+            Mesh mesh = new Mesh();
+            mesh.Vertices = vertices;
+            mesh.Triangles = triangles.ToArray();
+            return mesh;
+        }
+
+        /// <summary>Inverse-distance-squared weighted elevation at (x, y).</summary>
+        private static double interpolate(List<Point3D> points, double x, double y)
+        {
+            double sw = 0.0;
+            double sz = 0.0;
+            foreach (Point3D p in points)
+            {
+                double d2 = (p.X - x) * (p.X - x) + (p.Y - y) * (p.Y - y);
+                if (d2 < 1e-12)
+                {
+                    return p.Z;
+                }
+                double w = 1.0 / d2;
+                sw += w;
+                sz += w * p.Z;
+            }
+            return sz / sw;
         }
     }
 }
