@@ -33,11 +33,7 @@ namespace RFC
             {
                 return;
             }
-#if STATS_PHASE2
             StatsDictionary map = (obj as IRFCStatsProperty)?.GetStatsMap();
-#else
-            StatsDictionary map = null;
-#endif
             var children = new List<object>();
             foreach (PropertyInfo p in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {

@@ -98,9 +98,6 @@ namespace RFC
         /// </summary>
         protected static string get_input_string(StatsSamples samples, string displayFormat)
         {
-#if !STATS_PHASE2
-            return "";
-#else
             var holder = samples.backing_class as IRFCStatsProperty;
             if (holder == null || samples.prop_name == null)
             {
@@ -120,7 +117,6 @@ namespace RFC
                 }
             }
             return "";
-#endif
         }
     }
 }
