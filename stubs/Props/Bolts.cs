@@ -63,11 +63,11 @@ namespace RFC
         [DescriptionWithFileLabel("Soil Nail", "SoilNail")]
         SoilNail = 5,
 
-        [DescriptionWithFileLabel("Pile (from file)", "RSPile")]
+        [DescriptionWithFileLabel("Pile (from file)", "PileFromFile")]
         RSPile = 6,
-        [DescriptionWithFileLabel("Pile (from file)", "RSPile")]
+        [DescriptionWithFileLabel("Pile (from file)", "PileFromFile")]
         RSPILE = 6,
-        [DescriptionWithFileLabel("Pile (from file)", "RSPile")]
+        [DescriptionWithFileLabel("Pile (from file)", "PileFromFile")]
         RSPILE_TYPE = 6,
 
         [DescriptionWithFileLabel("User Defined", "UserDefined")]
@@ -110,7 +110,7 @@ namespace RFC
         FrictionAngle,
         [DescriptionWithFileLabel("Friction Factor", "FrictionFactor")]
         FrictionFactor,
-        [DescriptionWithFileLabel("Adhesion and Friction Angle", "Slide2D")]
+        [DescriptionWithFileLabel("Adhesion and Friction Angle", "AdhesionFrictionAngle")]
         SLIDE_2D,
     }
 
