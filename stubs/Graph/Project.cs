@@ -437,16 +437,14 @@ namespace RFC
             UpdatePropertyData(data);
         }
 
-        /// <summary>Moves the listed properties, in list order, to the end of the library.</summary>
+        /// <summary>Gives the listed properties their list position as view order.</summary>
         public void UpdatePropertyDataViewOrder(PropertyList list)
         {
+            int i = 0;
             foreach (PropertyData p in list)
             {
                 PropertyData existing = _propertyLibrary.Contains(p) ? p : _propertyLibrary[p.ID];
-                if (existing != null)
-                {
-                    _propertyLibrary.Move(_propertyLibrary.IndexOf(existing), _propertyLibrary.Count - 1);
-                }
+                (existing ?? p).ViewOrder = i++;
             }
             RefreshAllPropertyLibraries();
         }
