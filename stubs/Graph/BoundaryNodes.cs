@@ -399,11 +399,6 @@ namespace RFC
             get { return _element_index_to_piece_index; }
         }
 
-        public Point3D GetStartLocation(int i)
-        {
-            return _start_locations[i];
-        }
-
         public Point3D GetEndLocation(int i)
         {
             return _end_locations[i];

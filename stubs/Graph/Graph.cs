@@ -71,11 +71,6 @@ namespace RFC
             return _roles.TryGetValue(key, out e) ? e.Name : key;
         }
 
-        public bool Contains(string key)
-        {
-            return _roles.ContainsKey(key);
-        }
-
         public void SetApplicableTypes(string key, Type[] types)
         {
             RoleEntry e;
@@ -85,12 +80,6 @@ namespace RFC
                 _roles[key] = e;
             }
             e.Types = types ?? Type.EmptyTypes;
-        }
-
-        public Type[] GetApplicableTypes(string key)
-        {
-            RoleEntry e;
-            return _roles.TryGetValue(key, out e) ? e.Types : Type.EmptyTypes;
         }
 
         /// <summary>Role names whose applicable types accept the given node type.</summary>
@@ -118,11 +107,6 @@ namespace RFC
             }
             _names[uid] = name;
             return name;
-        }
-
-        public void Remove(string uid)
-        {
-            _names.Remove(uid);
         }
     }
 

@@ -93,11 +93,6 @@ namespace RFC
             get { return _pieces; }
         }
 
-        public void Add(EntityPiece piece)
-        {
-            _pieces.Add(piece);
-        }
-
         /// <summary>Takes the pieces of a list read from a legacy file.</summary>
         public void BuildFromLegacy(SubEntityList other)
         {
@@ -149,8 +144,6 @@ namespace RFC
     /// <summary>Settings the graph uses for its geometry.</summary>
     public partial class GeometrySettings
     {
-        /// <summary>Distance below which two points are the same.</summary>
-        public double Tolerance { get; set; } = 1e-6;
     }
 
     /// <summary>A plane used to guide sections and cuts.</summary>

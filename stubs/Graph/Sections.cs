@@ -91,14 +91,6 @@ namespace RFC
 
         public List<SingleSectionData> Sections { get; private set; }
 
-        /// <summary>Adds a new child section and returns it.</summary>
-        public SingleSectionData AddSection()
-        {
-            SingleSectionData s = InstantiateSectionChild();
-            Sections.Add(s);
-            return s;
-        }
-
         /// <summary>A new, empty child section.</summary>
         protected virtual SingleSectionData InstantiateSectionChild()
         {

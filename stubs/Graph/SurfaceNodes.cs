@@ -349,8 +349,6 @@ namespace RFC
     /// <summary>Settings of the slope wizard.</summary>
     public partial class SlopeWizardModel
     {
-        public double SlopeAngle { get; set; } = 45.0;
-        public double SlopeHeight { get; set; } = 10.0;
     }
 
     #endregion
