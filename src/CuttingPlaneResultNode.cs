@@ -25,7 +25,7 @@ namespace Slide3
             GroupName = group_name;
 
             // Copied so that later changes to the caller's vector do not move this plane.
-            _planeNormal = (normal as Vector2D).Clone() as Vector3D;
+            _planeNormal = normal.Clone() as Vector3D;
             _axisPos = axisPos;
             // The preview starts at the committed position.
             _previewAxisPos = axisPos;
