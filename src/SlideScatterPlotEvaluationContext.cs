@@ -39,7 +39,7 @@ namespace Slide3
                 foreach (DataTypeStatsDimension dim in all_dimensions)
                     if (dim == filter.stats_dim)
                     {
-                        double value = dim.samples.get_data(sampleIndex);
+                        double value = dim.get_samples().get_data(sampleIndex);
                         if (dataMustPassAllFilters)
                         {
                             if (filter.is_valid(value))
