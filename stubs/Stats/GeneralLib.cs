@@ -60,7 +60,7 @@ namespace GeneralLib
         /// <summary>
         /// The non-abstract classes in the assemblies that derive from (or implement) baseType;
         /// baseType itself is included when includeBaseType is true and it is a concrete class.
-        /// Assemblies whose types can't all be loaded contribute the ones that can.
+        /// Types that can't be loaded (missing dependencies) are skipped.
         /// </summary>
         public static List<Type> FindAllDerivedTypes(Type baseType, IEnumerable<Assembly> assemblies, bool includeBaseType)
         {
@@ -78,9 +78,16 @@ namespace GeneralLib
                 }
                 foreach (Type t in types)
                 {
-                    if (t.IsClass && !t.IsAbstract && baseType.IsAssignableFrom(t) && (includeBaseType || t != baseType))
+                    try
                     {
-                        result.Add(t);
+                        if (t.IsClass && !t.IsAbstract && baseType.IsAssignableFrom(t) && (includeBaseType || t != baseType))
+                        {
+                            result.Add(t);
+                        }
+                    }
+                    catch (Exception e) when (e is TypeLoadException || e is System.IO.FileNotFoundException)
+                    {
+                        // A type whose dependencies are missing at run time can't be a match.
                     }
                 }
             }
