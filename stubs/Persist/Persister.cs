@@ -53,5 +53,7 @@ namespace RFC
     /// <summary>Per-project data kept with the document during a session.</summary>
     public partial class PersistentProjectData
     {
+        /// <summary>The project settings tab shown when the settings are opened.</summary>
+        public string projectSettingsTabOnOpen { get; set; }
     }
 }
