@@ -29,9 +29,6 @@ namespace devDept.Eyeshot.Entities
         public float LineWeight { get; set; }
         public string MaterialName { get; set; }
 
-        /// <summary>A slot for the owner's data.</summary>
-        public object EntityData { get; set; }
-
         protected Entity()
         {
         }
@@ -45,7 +42,6 @@ namespace devDept.Eyeshot.Entities
             LineWeightMethod = other.LineWeightMethod;
             LineWeight = other.LineWeight;
             MaterialName = other.MaterialName;
-            EntityData = other.EntityData;
         }
 
         /// <summary>Returns a deep copy of the entity.</summary>
