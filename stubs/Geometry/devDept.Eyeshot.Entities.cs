@@ -63,7 +63,7 @@ namespace devDept.Eyeshot.Entities
             : new Point3D(Vertices.Max(p => p.X), Vertices.Max(p => p.Y), Vertices.Max(p => p.Z));
 
         /// <summary>Regenerates display data: nothing to do in this stand-in.</summary>
-        public virtual void Regen(double chordalErr)
+        public void Regen(double chordalErr)
         {
         }
 

@@ -1,7 +1,6 @@
 // Stand-in for the CAD library's geometry namespace devDept.Geometry: points, vectors, planes, transformations and matrix helpers, written from the callers in src/.
 
 using System;
-using System.Globalization;
 
 namespace devDept.Geometry
 {
@@ -73,9 +72,10 @@ namespace devDept.Geometry
             }
         }
 
+        /// <summary>"X, Y, Z" in the current culture.</summary>
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0}, {1}, {2}", X, Y, Z);
+            return X + ", " + Y + ", " + Z;
         }
 
         public static bool operator ==(Point3D a, Point3D b)
@@ -256,9 +256,10 @@ namespace devDept.Geometry
             }
         }
 
+        /// <summary>"X, Y" in the current culture.</summary>
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0}, {1}", X, Y);
+            return X + ", " + Y;
         }
 
         public static bool operator ==(Point2D a, Point2D b)
