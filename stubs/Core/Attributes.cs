@@ -229,6 +229,12 @@ namespace RFC
         }
     }
 
+    /// <summary>Marks a property whose value may come from a block model parameter.</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+    public partial class BlockModelPropertyAttribute : Attribute
+    {
+    }
+
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public partial class BlockModelParameterAttribute : Attribute
     {
