@@ -275,10 +275,15 @@ namespace RFC
             }
         }
 
+        public new void Add(PropertyData property)
+        {
+            base.Add(property);
+        }
+
         /// <summary>Adds an element taken from an untyped view of a property library.</summary>
         public void Add(object property)
         {
-            Add((PropertyData)property);
+            base.Add((PropertyData)property);
         }
 
         /// <summary>The property with the given ID, or null.</summary>
