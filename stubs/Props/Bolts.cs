@@ -322,7 +322,7 @@ namespace RFC
             return Units.SpecialConversions(value, new Units(Units.UnitSystem.SI), units, type, 4);
         }
 
-        protected static double Convert(double value, Units oldUnit, Units newUnit, Unit.UnitType type)
+        protected static double ConvertValue(double value, Units oldUnit, Units newUnit, Unit.UnitType type)
         {
             return Units.SpecialConversions(value, oldUnit, newUnit, type, 4);
         }
@@ -390,10 +390,10 @@ namespace RFC
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             base.ConvertToUnit(oldUnit, newUnit);
-            TensileCapacity = Convert(TensileCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
-            PlateCapacity = Convert(PlateCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
-            ShearCapacity = Convert(ShearCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
-            CompressionCapacity = Convert(CompressionCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            TensileCapacity = ConvertValue(TensileCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            PlateCapacity = ConvertValue(PlateCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            ShearCapacity = ConvertValue(ShearCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            CompressionCapacity = ConvertValue(CompressionCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
         }
 
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
@@ -487,7 +487,7 @@ namespace RFC
 
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
-            AnchorCapacity = Convert(AnchorCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
+            AnchorCapacity = ConvertValue(AnchorCapacity, oldUnit, newUnit, Unit.UnitType.FORCE);
         }
 
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
@@ -562,8 +562,8 @@ namespace RFC
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             base.ConvertToUnit(oldUnit, newUnit);
-            BondStrength = Convert(BondStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH);
-            BondLength = Convert(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
+            BondStrength = ConvertValue(BondStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH);
+            BondLength = ConvertValue(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
         }
 
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
@@ -659,9 +659,9 @@ namespace RFC
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             base.ConvertToUnit(oldUnit, newUnit);
-            BondLength = Convert(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
-            Adhesion = Convert(Adhesion, oldUnit, newUnit, Unit.UnitType.PRESSURE);
-            GroutDiameter = Convert(GroutDiameter, oldUnit, newUnit, Unit.UnitType.LENGTH);
+            BondLength = ConvertValue(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
+            Adhesion = ConvertValue(Adhesion, oldUnit, newUnit, Unit.UnitType.PRESSURE);
+            GroutDiameter = ConvertValue(GroutDiameter, oldUnit, newUnit, Unit.UnitType.LENGTH);
         }
 
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
@@ -743,7 +743,7 @@ namespace RFC
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             base.ConvertToUnit(oldUnit, newUnit);
-            BondStrength = Convert(BondStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH);
+            BondStrength = ConvertValue(BondStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH);
         }
 
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
@@ -810,7 +810,7 @@ namespace RFC
 
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
-            PileShearStrength = Convert(PileShearStrength, oldUnit, newUnit, Unit.UnitType.FORCE);
+            PileShearStrength = ConvertValue(PileShearStrength, oldUnit, newUnit, Unit.UnitType.FORCE);
         }
 
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
