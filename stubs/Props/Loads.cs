@@ -162,7 +162,7 @@ namespace RFC
     /// </summary>
     public partial class LoadConditions : PropertyData
     {
-        public const string LOAD_CONDITIONS_STRING = "Load";
+        public const string LOAD_CONDITIONS_STRING = "Load Property";
 
         /// <summary>Load type. uniform/UNIFORM, non_uniform/APPLIED_CURVE and elevation/HYDROSTATIC name the same types.</summary>
         public enum LoadType
