@@ -1,5 +1,4 @@
 // Stand-in for the framework's binary persistence of CAD entities (namespace RFC).
-#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;
@@ -34,7 +33,6 @@ namespace RFC
 
         internal static void Write(Entity entity, Action<string> writeString, Action<int> writeInt, Action<double> writeDouble)
         {
-#if PERSIST_PHASE2
             if (entity == null)
             {
                 writeString(NullLabel);
@@ -90,14 +88,10 @@ namespace RFC
                     WritePoints(path.Vertices, writeInt, writeDouble);
                 }
             }
-#else
-            throw new NotImplementedException();
-#endif
         }
 
         internal static Entity Read(Func<string> readString, Func<int> readInt, Func<double> readDouble)
         {
-#if PERSIST_PHASE2
             string label = readString();
             if (label == NullLabel)
             {
@@ -141,12 +135,8 @@ namespace RFC
             entity.MaterialName = materialName.Length == 0 ? null : materialName;
             entity.Color = color;
             return entity;
-#else
-            throw new NotImplementedException();
-#endif
         }
 
-#if PERSIST_PHASE2
         private static LinearPath ReadPath(Func<int> readInt, Func<double> readDouble)
         {
             Point3D[] points = ReadPoints(readInt, readDouble);
@@ -179,7 +169,6 @@ namespace RFC
             }
             return points;
         }
-#endif
     }
 
     /// <summary>Reads the entities written by EyeshotBinWriter from a serialized object.</summary>
@@ -202,7 +191,6 @@ namespace RFC
         /// <summary>Reads a count followed by that many entities.</summary>
         public Entity[] LoadElements()
         {
-#if PERSIST_PHASE2
             SetupFactories();
             int count = _shObject.ReadInt32();
             Entity[] entities = new Entity[count];
@@ -211,9 +199,6 @@ namespace RFC
                 entities[i] = EntityLayout.Read(_shObject.ReadString, _shObject.ReadInt32, _shObject.ReadDouble);
             }
             return entities;
-#else
-            throw new NotImplementedException();
-#endif
         }
     }
 
@@ -239,16 +224,12 @@ namespace RFC
         /// <summary>Writes the count of entities followed by each entity.</summary>
         public void WriteElements(Entity[] entities)
         {
-#if PERSIST_PHASE2
             SetupFactories();
             _shObject.Write(entities.Length);
             foreach (Entity entity in entities)
             {
                 EntityLayout.Write(entity, s => _shObject.Write(s), i => _shObject.Write(i), d => _shObject.Write(d));
             }
-#else
-            throw new NotImplementedException();
-#endif
         }
     }
 

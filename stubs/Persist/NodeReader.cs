@@ -1,5 +1,4 @@
 // Stand-in for the framework's reader of the model graph (namespace RFC): rebuilds the nodes saved by NodeWriter.
-#define PERSIST_PHASE2
 
 using System;
 using System.Collections;
@@ -104,7 +103,6 @@ namespace RFC
         /// <summary>Creates the operation node that joins the given sections.</summary>
         protected abstract CAD3DNode InstantiateMultiSectionOperationNode(string UID, string name, IList<SingleSectionData> lstChildren);
 
-#if PERSIST_PHASE2
         /// <summary>Opens the document and its root object; a null label means the framework's default label.</summary>
         protected virtual void ReadHeader(Stream stream, string rootLabel, out string log)
         {
@@ -502,21 +500,5 @@ namespace RFC
                 return entity;
             }
         }
-#else
-        protected virtual void ReadHeader(Stream stream, string rootLabel, out string log)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool ReadGeometryNodes(Stream stream, out string log)
-        {
-            throw new NotImplementedException();
-        }
-
-        protected virtual bool ReadNode(string nodeType, out CAD3DNode newn, out bool skipNode, out List<string> parents, out List<string> children, GeometryNodesReadArgs readArgs)
-        {
-            throw new NotImplementedException();
-        }
-#endif
     }
 }

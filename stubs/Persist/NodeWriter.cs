@@ -1,5 +1,4 @@
 // Stand-in for the framework's writer of the model graph (namespace RFC): one serialized object per node.
-#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;
@@ -75,22 +74,17 @@ namespace RFC
         /// </summary>
         public void SaveGeometryNodes(Stream stream, bool use_database)
         {
-#if PERSIST_PHASE2
             _useDatabase = use_database;
             _pendingGeometries.Clear();
             WriteHeader(stream);
             project.LongActionHandler.SetupLongAction("Writing geometry nodes", false);
             project.LongActionHandler.DoLongAction(WriteBody, null);
             _shDoc.endSave(true);
-#else
-            throw new NotImplementedException();
-#endif
         }
 
         /// <summary>Stores the geometries named by the last SaveGeometryNodes(stream, true) in the database.</summary>
         public void save_geometries_in_database(ArchiveDatabase database)
         {
-#if PERSIST_PHASE2
             database.clear();
             foreach (KeyValuePair<string, Entity> geometry in _pendingGeometries)
             {
@@ -109,12 +103,8 @@ namespace RFC
                 }
             }
             _pendingGeometries.Clear();
-#else
-            throw new NotImplementedException();
-#endif
         }
 
-#if PERSIST_PHASE2
         /// <summary>Opens the document with the given root label and writes the graph header.</summary>
         protected void WriteHeaderWithRootLabel(Stream geometry_stream, string rootLabel)
         {
@@ -358,16 +348,5 @@ namespace RFC
             _shCurrentNodeObject.Write(key);
             _pendingGeometries[key] = entity;
         }
-#else
-        protected virtual bool WriteNode(string nodeType, CAD3DNode node)
-        {
-            throw new NotImplementedException();
-        }
-
-        protected virtual void CreateSectionPlaneNode(SectionPlaneNode section_plane_node)
-        {
-            throw new NotImplementedException();
-        }
-#endif
     }
 }

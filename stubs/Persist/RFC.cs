@@ -1,5 +1,4 @@
 // Stand-in for the framework's persistence helpers used by the graph readers (namespace RFC).
-#define PERSIST_PHASE2
 
 using System;
 using System.Collections.Generic;
@@ -14,12 +13,10 @@ namespace RFC
     {
         private readonly Dictionary<string, Stage> _stages = new Dictionary<string, Stage>();
 
-#if PERSIST_PHASE2
         public void Add(Stage stage)
         {
             _stages[stage.UID] = stage;
         }
-#endif
 
         public bool Contains(string uid)
         {
@@ -41,12 +38,10 @@ namespace RFC
     {
         private readonly Dictionary<string, CAD3DNode> _nodes = new Dictionary<string, CAD3DNode>();
 
-#if PERSIST_PHASE2
         public void Add(CAD3DNode node)
         {
             _nodes[node.UID] = node;
         }
-#endif
 
         public bool Contains(string uid)
         {
