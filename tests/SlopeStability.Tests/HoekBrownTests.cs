@@ -1,0 +1,16 @@
+using Slide3;
+using Xunit;
+
+namespace SlopeStability.Tests
+{
+    public class HoekBrownTests
+    {
+        [Fact]
+        public void ParametersFromGsiMiAndD()
+        {
+            Assert.Equal(1.6768, GeneralizedHoekBrownStrength.computeMB(10, 50, 0), 4);
+            Assert.Equal(0.0039, GeneralizedHoekBrownStrength.computeS(10, 50, 0), 4);
+            Assert.Equal(0.5057, GeneralizedHoekBrownStrength.computeA(10, 50, 0), 4);
+        }
+    }
+}
