@@ -60,16 +60,6 @@ namespace RFC
         public Project Project { get; }
         public eComputeValid IsComputeValid { get; private set; } = eComputeValid.No;
 
-        public bool CanUndo
-        {
-            get { return _undo.Count > 0; }
-        }
-
-        public bool CanRedo
-        {
-            get { return _redo.Count > 0; }
-        }
-
         public void setIsComputeValid(eComputeValid valid)
         {
             IsComputeValid = valid;

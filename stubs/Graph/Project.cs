@@ -245,16 +245,6 @@ namespace RFC
             _stages.Add(stage);
         }
 
-        public void removeStage(Stage stage)
-        {
-            int i = _stages.IndexOf(stage);
-            if (i >= 0)
-            {
-                PreviewStageCollectionChange?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, stage, i));
-                _stages.RemoveAt(i);
-            }
-        }
-
         public virtual Units GetUnits()
         {
             return Units;

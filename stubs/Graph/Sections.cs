@@ -145,12 +145,6 @@ namespace RFC
             set { _geometryTo2DContoursDictionary = value ?? new Dictionary<GeometryNode, List<PolygonWithHoles>>(); }
         }
 
-        public IDictionary<PropertyData, List<PolygonWithHoles>> MaterialRegionContoursDictionary
-        {
-            get { return _materialRegionContoursDictionary; }
-            set { _materialRegionContoursDictionary = value ?? new Dictionary<PropertyData, List<PolygonWithHoles>>(); }
-        }
-
         /// <summary>
         /// The transformation from section space to world space: section x runs along the strike
         /// from (x, y), section y is the elevation.

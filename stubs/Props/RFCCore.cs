@@ -10,7 +10,6 @@ namespace RFCCore
         {
             public const string WATER_TABLE = "Water Table";
             public const string PIEZOMETRIC_SURFACE = "Piezometric Surface";
-            public const string DRAWDOWN_SURFACE = "Drawdown Surface";
         }
     }
 }
