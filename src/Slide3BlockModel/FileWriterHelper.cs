@@ -16,7 +16,7 @@ namespace Slide3BlockModel
     /// </summary>
     public static class FileWriterHelper
     {
-        private const string FILE_SIGNATURE = "SLIDE3_BLOCK_MODEL";
+        private const string FILE_SIGNATURE = "BLOCK_MODEL";
         private const int FILE_VERSION = 1;
         private const byte MATERIAL_DATA = 0;
         private const byte NUMBER_DATA = 1;

@@ -3,10 +3,10 @@ using Xunit;
 
 namespace SlopeStability.Tests
 {
-    public class HoekBrownTests
+    public class StrengthModelTests
     {
         [Fact]
-        public void ParametersFromGsiMiAndD()
+        public void HoekBrownParametersFromGsiMiAndD()
         {
             Assert.Equal(1.6768, GeneralizedHoekBrownStrength.computeMB(10, 50, 0), 4);
             Assert.Equal(0.0039, GeneralizedHoekBrownStrength.computeS(10, 50, 0), 4);
