@@ -515,18 +515,65 @@ namespace RFC
         }
     }
 
-    /// <summary>A grouted tieback: bonded over part of its length.</summary>
-    public partial class GroutedTieback : BarBolt, IMaterialDependent
+    /// <summary>A bar bonded over a share of its length or over a given length.</summary>
+    public abstract partial class PartlyBondedBolt : BarBolt
     {
-        public override BoltType BoltType => BoltType.REINFORCING_BAR;
-
-        public double BondStrength { get; set; }
-
         public bool UsePercentOfLength { get; set; }
 
         public double PercentOfLength { get; set; }
 
         public double BondLength { get; set; }
+
+        public override void copyFrom(Bolt temp)
+        {
+            base.copyFrom(temp);
+            if (temp is PartlyBondedBolt other)
+            {
+                UsePercentOfLength = other.UsePercentOfLength;
+                PercentOfLength = other.PercentOfLength;
+                BondLength = other.BondLength;
+            }
+        }
+
+        /// <summary>Defaults: bonded over 50 % of the length.</summary>
+        public override void restoreDefaults(Units units)
+        {
+            base.restoreDefaults(units);
+            UsePercentOfLength = true;
+            PercentOfLength = 50;
+            BondLength = FromReference(units, 1, Unit.UnitType.LENGTH);
+        }
+
+        public override void ConvertToUnit(Units oldUnit, Units newUnit)
+        {
+            base.ConvertToUnit(oldUnit, newUnit);
+            BondLength = ConvertValue(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
+        }
+
+        public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xBoltData, xDoc);
+            xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
+            xBoltData.Item("PercentOfLength", PercentOfLength);
+            xBoltData.Item("BondLength", BondLength);
+            return xBoltData;
+        }
+
+        public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xBoltData, xDoc);
+            UsePercentOfLength = xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
+            PercentOfLength = xBoltData.Item("PercentOfLength", PercentOfLength);
+            BondLength = xBoltData.Item("BondLength", BondLength);
+        }
+    }
+
+    /// <summary>A grouted tieback: bonded over part of its length.</summary>
+    public partial class GroutedTieback : PartlyBondedBolt, IMaterialDependent
+    {
+        public override BoltType BoltType => BoltType.REINFORCING_BAR;
+
+        public double BondStrength { get; set; }
 
         public override Bolt clone()
         {
@@ -544,35 +591,25 @@ namespace RFC
                 return;
             }
             BondStrength = other.BondStrength;
-            UsePercentOfLength = other.UsePercentOfLength;
-            PercentOfLength = other.PercentOfLength;
-            BondLength = other.BondLength;
         }
 
-        /// <summary>Defaults: bond strength 0.1 (base force per length), bonded over 50 % of the length.</summary>
+        /// <summary>Defaults: bond strength 0.1 (base force per length).</summary>
         public override void restoreDefaults(Units units)
         {
             base.restoreDefaults(units);
             BondStrength = units.convert_force_per_length(0.1, 4);
-            UsePercentOfLength = true;
-            PercentOfLength = 50;
-            BondLength = FromReference(units, 1, Unit.UnitType.LENGTH);
         }
 
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             base.ConvertToUnit(oldUnit, newUnit);
             BondStrength = ConvertValue(BondStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH);
-            BondLength = ConvertValue(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
         }
 
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
         {
             base.toXML(xBoltData, xDoc);
             xBoltData.Item("BondStrength", BondStrength);
-            xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
-            xBoltData.Item("PercentOfLength", PercentOfLength);
-            xBoltData.Item("BondLength", BondLength);
             return xBoltData;
         }
 
@@ -580,9 +617,6 @@ namespace RFC
         {
             base.fromXML(xBoltData, xDoc);
             BondStrength = xBoltData.Item("BondStrength", BondStrength);
-            UsePercentOfLength = xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
-            PercentOfLength = xBoltData.Item("PercentOfLength", PercentOfLength);
-            BondLength = xBoltData.Item("BondLength", BondLength);
         }
 
         public override RFCPropertyTree buildTree(IStagedProject proj)
@@ -601,15 +635,9 @@ namespace RFC
     }
 
     /// <summary>A grouted tieback whose pullout strength comes from adhesion and friction.</summary>
-    public partial class GroutedTiebackWithFriction : BarBolt, IMaterialDependent
+    public partial class GroutedTiebackWithFriction : PartlyBondedBolt, IMaterialDependent
     {
         public override BoltType BoltType => BoltType.STRUCTURAL_ELEMENT_N;
-
-        public bool UsePercentOfLength { get; set; }
-
-        public double PercentOfLength { get; set; }
-
-        public double BondLength { get; set; }
 
         public double Adhesion { get; set; }
 
@@ -634,22 +662,16 @@ namespace RFC
             {
                 return;
             }
-            UsePercentOfLength = other.UsePercentOfLength;
-            PercentOfLength = other.PercentOfLength;
-            BondLength = other.BondLength;
             Adhesion = other.Adhesion;
             FrictionAngle = other.FrictionAngle;
             GroutDiameter = other.GroutDiameter;
             ShearStrengthModel = other.ShearStrengthModel;
         }
 
-        /// <summary>Defaults: 50 % bonded, adhesion 0.005 (base pressure), 30 degrees friction, 0.1 grout diameter.</summary>
+        /// <summary>Defaults: adhesion 0.005 (base pressure), 30 degrees friction, 0.1 grout diameter.</summary>
         public override void restoreDefaults(Units units)
         {
             base.restoreDefaults(units);
-            UsePercentOfLength = true;
-            PercentOfLength = 50;
-            BondLength = FromReference(units, 1, Unit.UnitType.LENGTH);
             Adhesion = units.convert_pressure(0.005, 4);
             FrictionAngle = 30;
             GroutDiameter = FromReference(units, 0.1, Unit.UnitType.LENGTH);
@@ -659,7 +681,6 @@ namespace RFC
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             base.ConvertToUnit(oldUnit, newUnit);
-            BondLength = ConvertValue(BondLength, oldUnit, newUnit, Unit.UnitType.LENGTH);
             Adhesion = ConvertValue(Adhesion, oldUnit, newUnit, Unit.UnitType.PRESSURE);
             GroutDiameter = ConvertValue(GroutDiameter, oldUnit, newUnit, Unit.UnitType.LENGTH);
         }
@@ -667,9 +688,6 @@ namespace RFC
         public override XObjectElement toXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
         {
             base.toXML(xBoltData, xDoc);
-            xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
-            xBoltData.Item("PercentOfLength", PercentOfLength);
-            xBoltData.Item("BondLength", BondLength);
             xBoltData.Item("Adhesion", Adhesion);
             xBoltData.Item("FrictionAngle", FrictionAngle);
             xBoltData.Item("GroutDiameter", GroutDiameter);
@@ -680,9 +698,6 @@ namespace RFC
         public override void fromXML(XObjectElement xBoltData, XDocumentWithMetadata xDoc)
         {
             base.fromXML(xBoltData, xDoc);
-            UsePercentOfLength = xBoltData.Item("UsePercentOfLength", UsePercentOfLength);
-            PercentOfLength = xBoltData.Item("PercentOfLength", PercentOfLength);
-            BondLength = xBoltData.Item("BondLength", BondLength);
             Adhesion = xBoltData.Item("Adhesion", Adhesion);
             FrictionAngle = xBoltData.Item("FrictionAngle", FrictionAngle);
             GroutDiameter = xBoltData.Item("GroutDiameter", GroutDiameter);
