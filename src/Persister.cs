@@ -179,11 +179,7 @@ namespace Slide3
                                             }
                                             else {
                                                 SlideLegacyNodeReader nodeReader = new SlideLegacyNodeReader(project, project.file_saved_version);
-                                                string logMessage = "";
-                                                // The legacy reader gets an empty string by value,
-                                                // so logMessage is still empty when it is assigned
-                                                // on failure.
-                                                if (!nodeReader.ReadGeometryNodes(geom_file_loc, logMessage)) {
+                                                if (!nodeReader.ReadGeometryNodes(geom_file_loc, out string logMessage)) {
                                                     longActionLog = logMessage;
                                                 }
                                             }
@@ -534,6 +530,9 @@ namespace Slide3
             xProject.Item("LastSaveTime", nowTimeBinary);
             project.LastFileSaveTime = DateTime.FromFileTime(nowTimeBinary);
 
+            // The analysis settings carry the file's units, which the property defaults below are set in.
+            project.AnalysisSetting.fromXML(xProject.ObjectElement("AnalysisSettings"), xDoc);
+
             ReadPropertyLibrary(xProject.ObjectElement("PropertyLibrary"), project, xDoc);
 
             // The RS3 water conversion needs the materials, so it has to follow
@@ -544,8 +543,6 @@ namespace Slide3
 
             // Borehole water settings come from the property library, so this must come after it.
             UpdateBoreholeWaterSettings(project, xDoc);
-
-            project.AnalysisSetting.fromXML(xProject.ObjectElement("AnalysisSettings"), xDoc);
 
             project.GWSetting.fromXML(xProject.ObjectElement("GWSettings"), xDoc);
 
@@ -653,7 +650,6 @@ namespace Slide3
                 Stage stage = new Stage("", "");
                 stage.fromXML(xStage, xDoc);
                 project.addStage(stage);
-                return;
             }
         }
 

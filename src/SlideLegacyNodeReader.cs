@@ -92,8 +92,9 @@ namespace Slide3
         /// mark as external. Returns false only when the file cannot be opened; the message is
         /// built in the catch blocks.
         /// </summary>
-        public bool ReadGeometryNodes(string geomFileName, string err_message)
+        public bool ReadGeometryNodes(string geomFileName, out string err_message)
         {
+            err_message = "";
             // Keeps the graph dormant while nodes are added piecemeal, and switches it back on
             // after linking.
             cad_project.GeomGraph.IsDormant = true;
@@ -1586,6 +1587,7 @@ namespace Slide3
                 LegacyEyeshotBinReader ly_reader = new LegacyEyeshotBinReader(reader);
                 pd.Piece = ly_reader.LoadElement();
                 pd.Level = (EntityLevel)reader.ReadInt32();
+                pieces.Add(pd);
             }
 
             // The pieces are keyed by this node's UID. A second node with the same UID would make

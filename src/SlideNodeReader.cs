@@ -1574,7 +1574,8 @@ namespace Slide3
                 ResultFileName = data.ResultFileName,
                 Slide2FileLocation = data.Slide2FileLocation,
                 SlopeFailureDirection = (SlideSectionPlaneNodeData.SlopeDirection)data.SlopeFailureDirection,
-                AnalysisTypeToMinSurfacesDict = data.AnalysisTypeToMinSurfacesDict,
+                // Its own copy of the surfaces, so the shift below leaves the section's surfaces as they are.
+                AnalysisTypeToMinSurfacesDict = data.AnalysisTypeToMinSurfacesDict.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Select(s => new GlobalMinimumSurface(s)).ToList()),
                 ResultReadTime = data.ResultReadTime,
                 ExportTime = data.ExportTime,
                 ModifiedInSlide2 = data.ModifiedInSlide2

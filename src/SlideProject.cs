@@ -59,7 +59,7 @@ namespace Slide3
     /// <summary>
     /// The list of user defined geosynthetic file paths
     /// </summary>
-    public List<string> ProjectUserDefinedGeosyntheticFiles;
+    public List<string> ProjectUserDefinedGeosyntheticFiles = new List<string>();
     /// <summary>
     /// Convenience property access to the document data container
     /// </summary>
@@ -118,6 +118,11 @@ namespace Slide3
       }
 
       InitializeProperties(createDefaultProperties);
+      if (createDefaultProperties)
+      {
+        // The wedge units were built before the default materials existed; bind them now, as a load does.
+        MultiPlanarSettings.SyncMaterials(MaterialsLibraryFull.Cast<MaterialData>().ToList());
+      }
 
       CachedResults = new ResultsCache(this, false);
       CachedBombardmentResults = new ResultsCache(this, true);
