@@ -289,8 +289,8 @@ namespace Slide3
                           archive.extract_file(filename, tempFilename);
                           
                           // The short indexes map to material IDs by position in the current
-                          // materials library, which assumes the library order has not changed
-                          // since saving.
+                          // materials library, as BlockModelWriter numbers them, which assumes the
+                          // library order has not changed since saving.
                           var mapping = GetMaterialMap();
                           var bmNew = Slide3BlockModel.FileWriterHelper.ReadBlockModel(
                             tempFilename, mapping);

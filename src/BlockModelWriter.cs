@@ -21,9 +21,6 @@ namespace Slide3
         public const string SLIDE_MODEL_BLOCK_MODEL_FILE_VERSION_LABEL = "SLIDE_MODEL_BLOCK_MODEL_FILE_VERSION";
         public const double SLIDE_MODEL_BLOCK_MODEL_FILE_VERSION = 1.0;
         public const string SLIDE_MODEL_BLOCK_MODEL_FILE_ROOT_LABEL = "SLIDE_MODEL_BLOCK_MODEL";
-        /// <summary>
-        /// Index written for materials in the library but absent from the used list.
-        /// </summary>
         public const short empty_mat = -1;
         public const short UNUSED_MAT_INDEX = -2;
         protected SerialHierarchicalDocumentWithMetadata _shDoc;
@@ -107,36 +104,16 @@ namespace Slide3
             bw.LongActionHandler.ExecOnGUI((Action)
               (() =>
               {
-                  // Maps each library material ID to its position in the used-materials list, or
-                  // to UNUSED_MAT_INDEX when it is unused.
+                  // Maps each library material ID to its position in the materials library, the
+                  // numbering BlockModelReader.GetMaterialMap reads back.
                   Dictionary<string, short> tempDict = new
                   Dictionary<string, short>();
 
-                  // first update the list of used materials for this model, 
-                  // which is shortened to include only those materials which are 
-                  // used at some point in the material hierarchy for the stage. 
                   var matLibList = project.MaterialsLibrary
                                      .OfType<MaterialData>().ToList();
-                  // Refreshed first so the used list reflects the current model before indexes are
-                  // assigned.
-                  project.UsedProperties.Refresh();
-                  var matUsedList = project.UsedProperties
-                                     .OfType<MaterialData>().ToList();
-                  Dictionary<MaterialData, short> matIndx = new Dictionary<MaterialData, short>();
-                  for (short i = 0; i < matUsedList.Count; i++)
-                  {
-                      matIndx[matUsedList[i]] = i;
-                  }
-
                   for (short i = 0; i < matLibList.Count; i++)
                   {
-                      short val = UNUSED_MAT_INDEX;
-                      if (matIndx.TryGetValue(matLibList[i], out val))
-                      {
-                          tempDict[matLibList[i].ID] = val;
-                      }
-                      else
-                       tempDict[matLibList[i].ID] = UNUSED_MAT_INDEX;
+                      tempDict[matLibList[i].ID] = i;
                   }
 
 

@@ -23,8 +23,8 @@ namespace Slide3BlockModel
 
         /// <summary>
         /// Materials missing from materialIndices are written as Slide3.BlockModelWriter's
-        /// UNUSED_MAT_INDEX (-2), like the unused ones. Data types that are neither materials nor
-        /// numbers are not written.
+        /// UNUSED_MAT_INDEX (-2). Data types that are neither materials nor numbers are not
+        /// written.
         /// </summary>
         public static void WriteBlockModel(BlockModelNew blockModel, string path, Dictionary<string, short> materialIndices)
         {
@@ -79,7 +79,9 @@ namespace Slide3BlockModel
         /// Inverse of WriteBlockModel: material indices are turned back into IDs through
         /// materialIDs, and a block whose index has no ID there (such as UNUSED_MAT_INDEX) gets no
         /// material. Numbers come back as StatsHavingBlockModelDataTypeTest. Throws
-        /// InvalidDataException for a file that is not a block model.
+        /// InvalidDataException when the file lacks the signature or a known version, or holds an
+        /// unknown data kind. A file that ends early throws EndOfStreamException instead: a cut-off
+        /// block model, or a text file shorter than the signature length its first byte is read as.
         /// </summary>
         public static BlockModelNew ReadBlockModel(string path, Dictionary<short, string> materialIDs)
         {
