@@ -192,7 +192,8 @@ namespace RFC
             }
             if (type.IsEnum)
             {
-                return Enum.Parse(type, text, true);
+                FieldInfo labelled = type.GetFields(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(f => f.GetCustomAttribute<DescriptionWithFileLabelAttribute>()?.FileLabel == text);
+                return labelled != null ? labelled.GetValue(null) : Enum.Parse(type, text, true);
             }
             if (type == typeof(Guid))
             {

@@ -118,9 +118,20 @@ namespace RFC
             }
         }
 
-        /// <summary>Reads the piece count; the pieces themselves carry no data the stand-in keeps.</summary>
+        /// <summary>
+        /// Reads the pieces of a legacy file: their count, already read by the caller and passed as
+        /// map["FirstItem"], then for each piece its entity, entity level and index.
+        /// </summary>
         public void fromSerialObject(BinaryReader reader, double version, Dictionary<string, object> map)
         {
+            int count = (int)map["FirstItem"];
+            LegacyEyeshotBinReader entityReader = new LegacyEyeshotBinReader(reader);
+            for (int i = 0; i < count; i++)
+            {
+                Entity entity = entityReader.LoadElement();
+                EntityLevel level = (EntityLevel)reader.ReadInt32();
+                _pieces.Add(new EntityPiece(Owner, entity, level, reader.ReadInt32()));
+            }
         }
     }
 

@@ -608,6 +608,7 @@ namespace RFC
             Name = xStage.Item("Name", Name);
             UID = xStage.Item("UID", UID);
             Time = xStage.Item("Time", Time);
+            xDoc.ArbitraryData[UID] = this;
         }
 
         public XObjectElement toXML(XObjectElement xStage, XDocumentWithMetadata xDoc)

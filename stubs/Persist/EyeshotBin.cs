@@ -21,11 +21,12 @@ namespace RFC
 
     /// <summary>
     /// The layout of one entity, shared by the readers and the writer: a type label ("null",
-    /// "Mesh", "Solid", "LinearPath", "MultiLinearPath"), then for a non-null entity its material
-    /// name and ARGB colour, then its shape: a mesh (and a solid, stored as its mesh) is a vertex
-    /// count, the vertices (x, y, z), a triangle count and the triangles (three vertex indices); a
-    /// linear path is a vertex count and the vertices; a multi linear path is a path count and each
-    /// path.
+    /// "Mesh", "Solid", "LinearPath", "MultiLinearPath", "Point", "PointCloud", "FastPointCloud"),
+    /// then for a non-null entity its material name and ARGB colour, then its shape: a mesh (and a
+    /// solid, stored as its mesh) is a vertex count, the vertices (x, y, z), a triangle count and
+    /// the triangles (three vertex indices); a linear path, a point and a point cloud are a vertex
+    /// count and the vertices; a fast point cloud is that followed by the count and the values of
+    /// its packed coordinates; a multi linear path is a path count and each path.
     /// </summary>
     internal static class EntityLayout
     {
@@ -57,6 +58,10 @@ namespace RFC
             {
                 writeString("MultiLinearPath");
             }
+            else if (entity is Point || entity is PointCloud || entity is FastPointCloud)
+            {
+                writeString(entity is Point ? "Point" : entity is PointCloud ? "PointCloud" : "FastPointCloud");
+            }
             else
             {
                 throw new NotSupportedException("Cannot store an entity of type " + entity.GetType().Name);
@@ -75,9 +80,18 @@ namespace RFC
                     writeInt(t.V3);
                 }
             }
-            else if (entity is LinearPath)
+            else if (!(entity is MultiLinearPath))
             {
                 WritePoints(entity.Vertices, writeInt, writeDouble);
+                if (entity is FastPointCloud)
+                {
+                    float[] coordinates = (entity as FastPointCloud).PointArray ?? new float[0];
+                    writeInt(coordinates.Length);
+                    foreach (float c in coordinates)
+                    {
+                        writeDouble(c);
+                    }
+                }
             }
             else
             {
@@ -128,6 +142,21 @@ namespace RFC
                         paths.Add(ReadPath(readInt, readDouble));
                     }
                     entity = new MultiLinearPath(paths);
+                    break;
+                case "Point":
+                    entity = new Point { Vertices = ReadPoints(readInt, readDouble) };
+                    break;
+                case "PointCloud":
+                    entity = new PointCloud { Vertices = ReadPoints(readInt, readDouble) };
+                    break;
+                case "FastPointCloud":
+                    FastPointCloud cloud = new FastPointCloud { Vertices = ReadPoints(readInt, readDouble) };
+                    cloud.PointArray = new float[readInt()];
+                    for (int i = 0; i < cloud.PointArray.Length; i++)
+                    {
+                        cloud.PointArray[i] = (float)readDouble();
+                    }
+                    entity = cloud;
                     break;
                 default:
                     throw new InvalidDataException("Unknown entity type " + label);

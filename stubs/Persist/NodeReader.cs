@@ -144,6 +144,7 @@ namespace RFC
                 double y = _shRootObject.ReadDouble();
                 double z = _shRootObject.ReadDouble();
                 cad_project.GeomGraph.loadGlobalOffsetWithoutNotify(new Vector3D(x, y, z));
+                string externalUID = _shRootObject.ReadString();
 
                 GeometryNodesReadArgs args = new GeometryNodesReadArgs();
                 while (!_shRootObject.getIsEndOfObject())
@@ -162,6 +163,10 @@ namespace RFC
                 _shCurrentNodeObject = null;
 
                 LinkNodes();
+                if (nodes.Contains(externalUID))
+                {
+                    cad_project.GeomGraph.setExternal(nodes[externalUID] as GeometryNode);
+                }
                 UpdateBCConnections(cad_project);
             }
             catch (Exception e)

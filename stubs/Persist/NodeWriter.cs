@@ -13,9 +13,10 @@ namespace RFC
 {
     /// <summary>
     /// Writes the model graph. The document's root object holds the header (whether geometries are
-    /// kept in the archive database, then the global offset x, y, z) followed by one object per
-    /// node, labelled with the node type. Framework node types are written here; derived writers
-    /// add their own in WriteNode and walk the graph in WriteBody.
+    /// kept in the archive database, the global offset x, y, z, then the UID of the external volume
+    /// or the null marker) followed by one object per node, labelled with the node type. Framework
+    /// node types are written here; derived writers add their own in WriteNode and walk the graph
+    /// in WriteBody.
     /// <para>Layouts (NodeReader reads them back in the same order):</para>
     /// <list type="bullet">
     /// <item>common node data: UID, name, role, parent count and UIDs, child count and UIDs;</item>
@@ -116,6 +117,7 @@ namespace RFC
             _shRootObject.Write(offset.X);
             _shRootObject.Write(offset.Y);
             _shRootObject.Write(offset.Z);
+            _shRootObject.Write(project.GeomGraph.External == null ? NullMarker : project.GeomGraph.External.UID);
         }
 
         /// <summary>

@@ -220,11 +220,12 @@ namespace DesignStandards
     {
         /// <summary>
         /// The seven built-in, read-only standards: none, Eurocode 7 design approach 1 combinations
-        /// 1 and 2, design approach 2, and BS 8006 general, permanent and temporary works.
+        /// 1 and 2, design approach 2, and BS 8006 general, permanent and temporary works. Each keeps
+        /// one ID, made from its design type, so a saved selection finds it again.
         /// </summary>
         public static List<DesignStandard> CreateDefaultDesignStandards()
         {
-            return new List<DesignStandard>
+            List<DesignStandard> standards = new List<DesignStandard>
             {
                 new DesignStandard { Name = "None", DesignType = DesignStandardType.NOT_SET },
                 new EurocodeDesignStandard
@@ -255,6 +256,8 @@ namespace DesignStandards
                 new BSDesignStandard { Name = "BS 8006 - Permanent", DesignType = DesignStandardType.BRITISH_PERMANENT, SoilUnfavourable = 1.5, ExternalLiveUnfavourable = 1.3 },
                 new BSDesignStandard { Name = "BS 8006 - Temporary", DesignType = DesignStandardType.BRITISH_TEMPORARY, SoilUnfavourable = 1.3, ExternalLiveUnfavourable = 1.3 },
             };
+            standards.ForEach(s => s.GUID = "BuiltIn." + s.DesignType.GetEnumFileLabel());
+            return standards;
         }
     }
 
