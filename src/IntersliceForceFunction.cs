@@ -93,7 +93,7 @@ namespace Slide3
                     resultPts.Add(pt);
                 }
                 counter++;
-                xCoord = xCoord + deltaX;
+                xCoord = leftBound + counter * deltaX;
             }
 
             //Compute points on the right half of the domain for the right range of the function
@@ -108,7 +108,8 @@ namespace Slide3
                     pt.Func_x = yVal;
                     resultPts.Add(pt);
                 }
-                xCoord = xCoord + deltaX;
+                counter++;
+                xCoord = leftBound + counter * deltaX;
             }
 
             return resultPts;
@@ -368,9 +369,7 @@ namespace Slide3
         //Unit conversion
         public void ConvertToUnit(Units oldUnit, Units newUnit)
         {
-            // Both coordinates are converted as linear displacement, with 3 as the last argument.
-            XCoord = Units.SpecialConversions(XCoord, oldUnit, newUnit, Unit.UnitType.UT_LINEAR_DISPLACEMENT, 3);
-            Func_x = Units.SpecialConversions(Func_x, oldUnit, newUnit, Unit.UnitType.UT_LINEAR_DISPLACEMENT, 3);
+            // Both coordinates are dimensionless, so a unit change leaves them as they are.
         }
     }
 }

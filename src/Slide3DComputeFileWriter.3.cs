@@ -308,7 +308,7 @@ namespace Slide3
                                 " histype: " + ((int)sfs.stressHistoryType).ToString() +
                                 " shansepmd: " + (sfs.isMaterialDependentVerticalStress ? 1 : 0).ToString() +
                                 " shansepht: " + ((int)sfs.stressHistoryTypeMethod).ToString() +
-                                " shansepcon: " + ((int)sfs.Constant).ToString();
+                                " shansepcon: " + sfs.Constant.ToString();
 
                             if(sfs.isMaxShear)
                             {
@@ -488,6 +488,12 @@ namespace Slide3
                     default:
                         break;
                 }
+
+                // The non-linear rapid drawdown envelopes point rd_fnid into the shear normal table.
+                if (project.GWSetting.IsRapidDrawdownOn && (md.rddEnvelopeType == MaterialData.RapidDrawdownShearStrengthEnvelopeType.TOTAL_STRESS_NONLINEAR || md.rddEnvelopeType == MaterialData.RapidDrawdownShearStrengthEnvelopeType.KC_NONLINEAR))
+                {
+                    writeShearNormal = true;
+                }
             }
 
             if (writeDiscrete)
@@ -666,7 +672,7 @@ namespace Slide3
                         if (sfs != null && sfs.IsStressHistoryFunctionDefined())
                         {
                             // The x column holds depth or elevation depending on the method; the y
-                            // column holds the overconsolidation ratio.
+                            // column holds the OCR or Pc depending on the type.
                             bool isDepthEngineMethod = (sfs.stressHistoryTypeMethod == eStressHistoryTypeMethod.DEPTH) ? true : false; // depth, not elevation
 
                             fw.WriteLine(line + " numdata: " + sfs.DataPoints.Count.ToString());
@@ -674,7 +680,7 @@ namespace Slide3
                             for (int i = 0; i < sfs.DataPoints.Count; ++i)
                             {
                                 string strLine = string.Format("\t\t\tid1: {0} x: {1} y: {2}", i + 1,
-                                    ((isDepthEngineMethod == true) ? sfs.DataPoints[i].Depth : sfs.DataPoints[i].Elevation), sfs.DataPoints[i].OverconsolidationRatio);
+                                    ((isDepthEngineMethod == true) ? sfs.DataPoints[i].Depth : sfs.DataPoints[i].Elevation), (sfs.stressHistoryType == eStressHistoryType.UNIFORM_OCR_RATIO) ? sfs.DataPoints[i].OverconsolidationRatio : sfs.DataPoints[i].Pc);
                                 fw.WriteLine(strLine);
                             }
                         }

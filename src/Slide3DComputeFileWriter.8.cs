@@ -196,10 +196,7 @@ namespace Slide3
                                                         ElevationLoad eload = cond.Load as ElevationLoad;
                                                         for (int j = 0; j < tempI.Count(); ++j)
                                                         {
-                                                            Point3D pt = temp[j];
-                                                            // Elevation magnitude uses the point with the global
-                                                            // offset included, unlike the non-uniform lookup,
-                                                            // which removes it.
+                                                            Point3D pt = temp[j] - project.GeomGraph.GlobalOffset;
                                                             double magnitude_ = LoadGeometryNode.getElevationMagnitude(eload.TopElevationMagnitude, eload.DeltaElevationPerUnitLength, gravity, elevAxis, pt);
                                                             xload = magnitude_ * head_dir.X;
                                                             yload = magnitude_ * head_dir.Y;
@@ -306,7 +303,7 @@ namespace Slide3
                                                     ElevationLoad eload = cond.Load as ElevationLoad;
                                                     for (int i = 0; i < temp.Count(); ++i)
                                                     {
-                                                        Point3D currentPoint = tempPts[i];
+                                                        Point3D currentPoint = tempPts[i] - project.GeomGraph.GlobalOffset;
                                                         double magnitude_ = LoadGeometryNode.getElevationMagnitude(eload.TopElevationMagnitude, eload.DeltaElevationPerUnitLength, gravity, elevAxis, currentPoint);
                                                         xload = magnitude_ * head_dir.X;
                                                         yload = magnitude_ * head_dir.Y;
@@ -358,6 +355,12 @@ namespace Slide3
                                                 case LoadConditions.LoadType.non_uniform:
                                                     NonUniformLoad nuload = cond.Load as NonUniformLoad;
                                                     xload = 0.0; yload = 0.0; zload = 0.0;
+                                                    if (pts_load_dict.ContainsKey(vtx[nid]))
+                                                    {
+                                                        xload = pts_load_dict[vtx[nid]] * head_dir.X;
+                                                        yload = pts_load_dict[vtx[nid]] * head_dir.Y;
+                                                        zload = pts_load_dict[vtx[nid]] * head_dir.Z;
+                                                    }
                                                     vertexforce_string2.Append(" m1: " + xload + "," + yload + "," + zload);
                                                     break;
                                                 case LoadConditions.LoadType.elevation:
@@ -367,7 +370,7 @@ namespace Slide3
                                                     // started.
                                                     if (eload == null || pt == null)
                                                         continue;
-                                                    Point3D p = pt;
+                                                    Point3D p = pt - project.GeomGraph.GlobalOffset;
                                                     double magnitude_ = LoadGeometryNode.getElevationMagnitude(eload.TopElevationMagnitude, eload.DeltaElevationPerUnitLength, gravity, elevAxis, p);
                                                     xload = magnitude_ * head_dir.X;
                                                     yload = magnitude_ * head_dir.Y;
@@ -431,12 +434,11 @@ namespace Slide3
             if (!gn.IsEndNode())
                 return false;
 
-            // Takes every face piece of the parent applicator, not only the ones indexed by this
-            // node, unlike the edge and vertex readers.
             List<EntityPiece> sePieces = (gn.ParentOperation as PropertyApplicatorNode).SubEntityPieces;
 
-            foreach (EntityPiece se in sePieces)
+            foreach (int i in gn.SubEntityPieceIdx)
             {
+                EntityPiece se = sePieces[i];
                 if (se.EntityLevel == EntityLevel.Face)
                 {
                     // Faces that cannot be meshed are skipped, so pts, tri and normals stay

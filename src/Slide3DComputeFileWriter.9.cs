@@ -411,12 +411,13 @@ namespace Slide3
 
                                         status = true;
 
-                                        // This break leaves only the edge loop, so the triangle
-                                        // loop keeps going, and a later match may overwrite the
-                                        // value.
                                         break; // exit loop
                                     }
                                 }
+
+                                // An edge match also leaves the triangle loop.
+                                if (status)
+                                    break;
                             }
                         }
                     }

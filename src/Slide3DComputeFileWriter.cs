@@ -308,7 +308,7 @@ namespace Slide3
 
             foreach (var wsn in waterSurfaceNodes)
             {
-                if (wsn.CleanEntity is devDept.Eyeshot.Entities.Solid)
+                if (wsn.CleanEntity is devDept.Eyeshot.Entities.Solid || wsn.CleanEntity is devDept.Eyeshot.Entities.Mesh)
                 {
                     var m = Geometer.ConvertToMesh(wsn.CleanEntity);
                     foreach (var p in m.Vertices)
@@ -333,11 +333,9 @@ namespace Slide3
                 foreach (var pt3D in wd.points)
                 {
                     var p = new Point3D(pt3D.X, pt3D.Y, pt3D.Z);
-                    // Unlike the other passes, these points are not shifted by the global offset
-                    // before lookup. A water-by-location point therefore shares an index only with
-                    // points whose offset coordinates happen to equal its raw ones.
-                    if (!pts_idx.ContainsKey(p))
-                        pts_idx[p] = pts_idx.Count;
+                    var pt = p + project.GeomGraph.GlobalOffset;
+                    if (!pts_idx.ContainsKey(pt))
+                        pts_idx[pt] = pts_idx.Count;
                 }
             }
             // PWP point sets are only collected here and add no vertices to the index.

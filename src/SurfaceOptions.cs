@@ -2073,7 +2073,7 @@ public class SurfaceOptions : PropertyChangedRaiser, IXMLConvertible
             if (!ReferenceEquals(_coarseDefDepthOfSearch, value))
             {
                 _coarseDefDepthOfSearch = value;
-                RaisePropertyChanged(nameof(_coarseDefDepthOfSearch));
+                RaisePropertyChanged(nameof(CoarseDefDepthOfSearch));
             }
         }
     }
@@ -2092,7 +2092,7 @@ public class SurfaceOptions : PropertyChangedRaiser, IXMLConvertible
             if (!ReferenceEquals(_mediumDefDepthOfSearch, value))
             {
                 _mediumDefDepthOfSearch = value;
-                RaisePropertyChanged(nameof(_mediumDefDepthOfSearch));
+                RaisePropertyChanged(nameof(MediumDefDepthOfSearch));
             }
         }
     }

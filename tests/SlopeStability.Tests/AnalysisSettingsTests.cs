@@ -1,3 +1,4 @@
+using System;
 using RFC;
 using Slide3;
 using Xunit;
@@ -32,6 +33,25 @@ namespace SlopeStability.Tests
 
             Assert.Equal(function.halfSinPoints.Count, read.halfSinPoints.Count);
             Assert.Equal(1.0, read.halfSinPoints[74].Func_x, 3);
+        }
+
+        [Fact]
+        public void HalfSineReachesItsRightBoundWithAllPoints()
+        {
+            var points = new IntersliceForceFunction().halfSinPoints;
+
+            Assert.Equal(150, points.Count);
+            Assert.Equal(Math.PI, points[149].XCoord, 12);
+        }
+
+        [Fact]
+        public void UnitChangeLeavesIntersliceFunctionValues()
+        {
+            var point = new IntersliceForceFunctionPoint { XCoord = 0.5, Func_x = 0.8 };
+            point.ConvertToUnit(new Units(Units.UnitSystem.SI), new Units(Units.UnitSystem.LBS));
+
+            Assert.Equal(0.5, point.XCoord);
+            Assert.Equal(0.8, point.Func_x);
         }
     }
 }
