@@ -46,15 +46,15 @@ namespace Slide3
                 Cohesion2 = Cohesion2,
                 Phi1 = Phi1,
                 Phi2 = Phi2,
-                Dip = Dip,
-                _dipStandardProvider = this._dipStandardProvider
+                Dip = new DynamicProperty<double>(Dip),
+                _dipStandardProvider = new StandardProvider<double>(this._dipStandardProvider.Value)
             };
-            // The clone shares the dip and dip direction providers with the source, so this copies
-            // only the block-model switch, which lives in the metadata of the cloned property
-            // rather than in the provider.
+            // The clone gets its own dip and dip direction properties and providers; the
+            // block-model switch lives in the metadata of the cloned property rather than in the
+            // provider.
             str._dip.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam = _dip.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
-            str.DipDirection = DipDirection;
-            str._dipDirectionStandardProvider = this._dipDirectionStandardProvider;
+            str.DipDirection = new DynamicProperty<double>(DipDirection);
+            str._dipDirectionStandardProvider = new StandardProvider<double>(this._dipDirectionStandardProvider.Value);
             str._dipDirection.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam = _dipDirection.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
 
             return str;

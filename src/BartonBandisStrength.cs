@@ -142,7 +142,7 @@ namespace Slide3
 
         public override string Formula
         {
-            get { return @"\tau = \sigma'_{n}\tan\left\[JRC\log_{10}\left(JCS/\sigma'_{n}\right) + \phi_{r}\right\]"; }
+            get { return @"\tau = \sigma'_{n}\tan\left[JRC\log_{10}\left(JCS/\sigma'_{n}\right) + \phi_{r}\right]"; }
         }
     }
 }

@@ -334,7 +334,7 @@ namespace Slide3
         [RFC.SearchablePropertyAttribute(true, true)]
         [ReadOnly(true)]
         [DisplayProperty("Max Corner (X, Y, Z)", "MaxCornerDisplay")]
-        public string MaxCornerDisplay { get { return "(" + string.Format("{0:g6}", _max_corner.X) + "," + string.Format("{0:g6}", _max_corner.Y) + "," + string.Format("{0:g6}", _max_corner.Z) + ")"; } }
+        public string MaxCornerDisplay { get { return "(" + string.Format("{0:g6}", MaxCorner.X) + "," + string.Format("{0:g6}", MaxCorner.Y) + "," + string.Format("{0:g6}", MaxCorner.Z) + ")"; } }
 
         [BlockModelParameter]
         public Point3D MaxCorner
@@ -352,7 +352,7 @@ namespace Slide3
         [RFC.SearchablePropertyAttribute(true, true)]
         [ReadOnly(true)]
         [DisplayProperty("Min Centroid (X, Y, Z)", "MinCentroidDisplay")]
-        public string MinCentroidDisplay { get { return "(" + string.Format("{0:g6}", _min_centroid.X) + "," + string.Format("{0:g6}", _min_centroid.Y) + "," + string.Format("{0:g6}", _min_centroid.Z) + ")"; } }
+        public string MinCentroidDisplay { get { return "(" + string.Format("{0:g6}", MinCentroid.X) + "," + string.Format("{0:g6}", MinCentroid.Y) + "," + string.Format("{0:g6}", MinCentroid.Z) + ")"; } }
 
         [BlockModelParameter]
         public Point3D MinCentroid
@@ -370,7 +370,7 @@ namespace Slide3
         [RFC.SearchablePropertyAttribute(true, true)]
         [ReadOnly(true)]
         [DisplayProperty("Max Centroid (X, Y, Z)", "MaxCentroidDisplay")]
-        public string MaxCentroidDisplay { get { return "(" + string.Format("{0:g6}", _max_centroid.X) + "," + string.Format("{0:g6}", _max_centroid.Y) + "," + string.Format("{0:g6}", _max_centroid.Z) + ")"; } }
+        public string MaxCentroidDisplay { get { return "(" + string.Format("{0:g6}", MaxCentroid.X) + "," + string.Format("{0:g6}", MaxCentroid.Y) + "," + string.Format("{0:g6}", MaxCentroid.Z) + ")"; } }
 
 
         [BlockModelParameter]
@@ -378,9 +378,9 @@ namespace Slide3
         {
             get
             {
-                _max_centroid.X = Parameters != null ? Parameters.MinCentroidX : 0;
-                _max_centroid.Y = Parameters != null ? Parameters.MinCentroidY : 0;
-                _max_centroid.Z = Parameters != null ? Parameters.MinCentroidZ : 0;
+                _max_centroid.X = Parameters != null ? Parameters.MaxCentroidX : 0;
+                _max_centroid.Y = Parameters != null ? Parameters.MaxCentroidY : 0;
+                _max_centroid.Z = Parameters != null ? Parameters.MaxCentroidZ : 0;
                 return _max_centroid;
             }
         }
@@ -549,7 +549,7 @@ namespace Slide3
             if (to_copy is BlockModelStrengthFunction function)
             {
                 UUID = to_copy.UUID;
-                Name = to_copy.Name;
+                Name = function.Name;
                 DefineType = function.DefineType;
             }
         }
@@ -624,7 +624,8 @@ namespace Slide3
         }
 
         /// <summary>
-        /// The parameter block, when there is one, is written before the column header line.
+        /// The parameter block, when there is one, is written before the column header line, and
+        /// then one row per block of the legacy model: its centroid, its size and its material name.
         /// </summary>
         public void WriteCSVString(StreamWriter sw)
         {
@@ -638,6 +639,17 @@ namespace Slide3
             if (Parameters != null) sw.Write(Parameters.CreateCSVString());
 
             sw.WriteLine("x,y,z,dx,dy,dz,material");
+
+            if (Parameters == null) return;
+            foreach (var block in BlockModel.GetBlockMaterials())
+            {
+                sw.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6}",
+                    Parameters.MinCentroidX + block.Key.Item1 * Parameters.BlockSizeX,
+                    Parameters.MinCentroidY + block.Key.Item2 * Parameters.BlockSizeY,
+                    Parameters.MinCentroidZ + block.Key.Item3 * Parameters.BlockSizeZ,
+                    Parameters.BlockSizeX, Parameters.BlockSizeY, Parameters.BlockSizeZ,
+                    mat_dic.TryGetValue(block.Value, out var name) ? name : block.Value));
+            }
         }
 
         public string GetHeaders()

@@ -320,8 +320,8 @@ namespace Slide3
         {
 
             //These fields are pressure
-            Normal= Units.SpecialConversions(Normal, oldUnit, newUnit, Unit.UnitType.PRESSURE, (int)PressureUnit.KiloPascal);
-            Cohesion = Units.SpecialConversions(Cohesion, oldUnit, newUnit, Unit.UnitType.PRESSURE, (int)PressureUnit.KiloPascal);
+            Normal= Units.SpecialConversions(Normal, oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
+            Cohesion = Units.SpecialConversions(Cohesion, oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
         }
 
         /// <summary>

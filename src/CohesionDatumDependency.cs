@@ -40,18 +40,14 @@ namespace Slide3
             // must stay in step with ConvertToUnit.
             ItemList.Add(new DatumDependencyItem("Datum Type", DepthRadial.Depth));
             ItemList.Add(new DatumDependencyItem("Datum (" + lengthU + ")", 0));
-            ItemList.Add(new DatumDependencyItem("Peak Cohesion Datum", peakDatum));
+            ItemList.Add(new DatumDependencyItem("Peak Cohesion Datum (" + pressureU + ")", peakDatum));
             ItemList.Add(new DatumDependencyItem("Peak Change (" + joint_stiffnessU + ")", 0));
             ItemList.Add(new DatumDependencyItem("Peak Cutoff ?", false));
             ItemList.Add(new DatumDependencyItem("Peak Cutoff Value (" + pressureU + ")", 0));
-            // Only the residual datum carries a pressure unit in its label, so only it is
-            // converted; "Peak Cohesion Datum" has no "(" form and keeps its value.
             ItemList.Add(new DatumDependencyItem("Residual Cohesion Datum (" + pressureU + ")", residualDatum));
             ItemList.Add(new DatumDependencyItem("Residual Change (" + joint_stiffnessU + ")", 0));
             ItemList.Add(new DatumDependencyItem("Residual Cutoff ?", false));
-            // This entry reuses the label "Peak Cutoff Value (", so conversion treats it exactly
-            // like the peak cutoff item.
-            ItemList.Add(new DatumDependencyItem("Peak Cutoff Value (" + pressureU + ")", 0));
+            ItemList.Add(new DatumDependencyItem("Residual Cutoff Value (" + pressureU + ")", 0));
             tempX = 0;
             tempY = 0;
         }
@@ -83,6 +79,18 @@ namespace Slide3
                 {
                     String pressureU = newUnit.pressure(Units.LabelLength.SHORT);
                     item.Name = "Peak Cutoff Value (" + pressureU + ")";
+                    item.Data = Units.SpecialConversions(Convert.ToDouble(item.Data), oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
+                }
+                else if (item.Name.Contains("Residual Cutoff Value ("))
+                {
+                    String pressureU = newUnit.pressure(Units.LabelLength.SHORT);
+                    item.Name = "Residual Cutoff Value (" + pressureU + ")";
+                    item.Data = Units.SpecialConversions(Convert.ToDouble(item.Data), oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
+                }
+                else if (item.Name.Contains("Peak Cohesion Datum ("))
+                {
+                    String pressureU = newUnit.pressure(Units.LabelLength.SHORT);
+                    item.Name = "Peak Cohesion Datum (" + pressureU + ")";
                     item.Data = Units.SpecialConversions(Convert.ToDouble(item.Data), oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
                 }
                 else if (item.Name.Contains("Residual Cohesion Datum ("))

@@ -43,8 +43,7 @@ namespace Slide3
         }
         public void ConvertToUnit(Units oldUnit, Units newUnit)
         {
-            // Strain and cohesion are both converted as pressure, rounded to 3 places.
-            this.PlasticStrain = Units.SpecialConversions(this.PlasticStrain, oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
+            // The strain is dimensionless; only the cohesion is converted, rounded to 3 places.
             this.Cohesion = Units.SpecialConversions(this.Cohesion, oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
 
         }

@@ -32,7 +32,7 @@ namespace Slide3
             ItemList.Add(new DatumDependencyItem("Residual Friction Angle Datum (°)", 35));
             ItemList.Add(new DatumDependencyItem("Residual Change ", 0));
             ItemList.Add(new DatumDependencyItem("Residual Cutoff ?", false));
-            ItemList.Add(new DatumDependencyItem("Peak Cutoff Value ", 0));
+            ItemList.Add(new DatumDependencyItem("Residual Cutoff Value ", 0));
             tempX = 0;
             tempY = 0;
         }

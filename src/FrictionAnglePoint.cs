@@ -40,9 +40,8 @@ namespace Slide3
         }
         public void ConvertToUnit(Units oldUnit, Units newUnit)
         {
-            // Only the strain goes through the pressure conversion; the friction angle is in
-            // degrees and stays as it is across unit systems.
-            this.PlasticStrain = Units.SpecialConversions(this.PlasticStrain, oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
+            // The strain is dimensionless and the friction angle is in degrees, so neither
+            // changes across unit systems.
             
             
         }

@@ -42,16 +42,16 @@ namespace Slide3
         {
             GeneralizedHoekBrownStrength res = new GeneralizedHoekBrownStrength(m)
             {
-                IntactCompressiveStrength = IntactCompressiveStrength,
+                IntactCompressiveStrength = new DynamicProperty<double>(IntactCompressiveStrength),
                 defineType = defineType,
                 MbParameter = MbParameter,
                 AParameter = AParameter,
                 SParameter = SParameter,
-                _ucsStandardProvider = _ucsStandardProvider
+                _ucsStandardProvider = new StandardProvider<double>(_ucsStandardProvider.Value)
             };
-            // The block-model flag lives in the metadata list rather than on the property. Copying
-            // IntactCompressiveStrength alone does not carry it across, so it is set explicitly.
-            // First() requires the metadata to contain a UseBlockModelParamMeta.
+            // The block-model flag lives in the metadata list rather than on the property, so it
+            // is set explicitly on the clone's own list. First() requires the metadata to contain
+            // a UseBlockModelParamMeta.
             res._intactCompressiveStrength.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam =
                 this._intactCompressiveStrength.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
             // The GSI inputs are cloned rather than shared, so that later edits to one material's
@@ -64,12 +64,12 @@ namespace Slide3
         public void copyFrom(GeneralizedHoekBrownStrength temp)
         {
             IntactCompressiveStrength = temp.IntactCompressiveStrength;
+            defineType = temp.defineType;
             MbParameter = temp.MbParameter;
             AParameter = temp.AParameter;
             SParameter = temp.SParameter;
             isTensile = temp.isTensile;
             TensileStrength = temp.TensileStrength;
-            defineType = temp.defineType;
             _ucsStandardProvider = temp._ucsStandardProvider;
             // The block-model flag is read from the metadata list and copied after the property
             // assignment above, because that assignment may have replaced the list this line
@@ -621,25 +621,24 @@ namespace Slide3
 
             public GSIParameters clone()
             {
-                // The DynamicProperty objects and standard providers are assigned by reference, so
-                // the clone and the source point to the same instances. The block-model flag lines
-                // below therefore write to a shared list.
+                // The clone gets its own DynamicProperty objects and standard providers, carrying
+                // the source values, and the block-model flag lines below write to its own lists.
                 GSIParameters res = new GSIParameters(this._proj)
                 {
-                    _gsi = this._gsi,
+                    _gsi = new DynamicProperty<double>(this._gsi),
                     _gsiResidual = this._gsiResidual,
-                    _gsiStandardProvider = this._gsiStandardProvider
+                    _gsiStandardProvider = new StandardProvider<Double>(this._gsiStandardProvider.Value)
                 };
                 res._gsi.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam
                     = this._gsi.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
-                res._intactRockConstantMI = this._intactRockConstantMI;
+                res._intactRockConstantMI = new DynamicProperty<double>(this._intactRockConstantMI);
                 res._intactRockConstantMIResidual = this._intactRockConstantMIResidual;
-                res._miStandardProvider = this._miStandardProvider;
+                res._miStandardProvider = new StandardProvider<Double>(this._miStandardProvider.Value);
                 res._intactRockConstantMI.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam
                     = this._intactRockConstantMI.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
-                res._disturbanceFactorD = this._disturbanceFactorD;
+                res._disturbanceFactorD = new DynamicProperty<double>(this._disturbanceFactorD);
                 res._disturbanceFactorDResidual = this._disturbanceFactorDResidual;
-                res._dStandardProvider = this._dStandardProvider;
+                res._dStandardProvider = new StandardProvider<Double>(this._dStandardProvider.Value);
                 res._disturbanceFactorD.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam
                     = this._disturbanceFactorD.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
                 res._computeRockMassElasticModulus = this._computeRockMassElasticModulus;

@@ -721,7 +721,7 @@ namespace Slide3
                     double oldVal = _referenceElevation;
                     _referenceElevation = value;
 
-                    this.RaisePropertyChanged("_referenceElevation", oldVal, value);
+                    this.RaisePropertyChanged("ReferenceElevation", oldVal, value);
                 }
             }
         }
@@ -745,7 +745,7 @@ namespace Slide3
                     double oldVal = _matUnitWeight;
                     _matUnitWeight = value;
 
-                    this.RaisePropertyChanged("_matUnitWeight", oldVal, value);
+                    this.RaisePropertyChanged("MaterialUnitWeight", oldVal, value);
                 }
             }
         }
@@ -1085,6 +1085,8 @@ namespace Slide3
             Adhesion = Units.SpecialConversions(_adhesion, oldUnit, newUnit, Unit.UnitType.SOIL_NAIL_ADHESION, 3);
             TensileStrengthMax = Units.SpecialConversions(_tensileStrengthMax, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH, 3);
             TensileStrengthMin = Units.SpecialConversions(_tensileStrengthMin, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH, 3);
+            LongTermStrength = Units.SpecialConversions(_long_term_strength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH, 3);
+            AllowableStrength = Units.SpecialConversions(_allowable_strength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH, 3);
             ConstantConnectionStrength = Units.SpecialConversions(_constantConnectionStrength, oldUnit, newUnit, Unit.UnitType.FORCE_PER_LENGTH, 3);
             ReferenceElevation = Units.SpecialConversions(_referenceElevation, oldUnit, newUnit, Unit.UnitType.LENGTH, 3);
             MaterialUnitWeight = Units.SpecialConversions(_matUnitWeight, oldUnit, newUnit, Unit.UnitType.UNIT_WEIGHT, 3);

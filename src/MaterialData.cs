@@ -169,6 +169,10 @@ namespace Slide3
 
             _defineUnitWeight = m_other._defineUnitWeight;
             _defineSaturatedWeight = m_other._defineSaturatedWeight;
+            _isPorosity = m_other._isPorosity;
+            _porosity = m_other._porosity;
+            _voidRatio = m_other._voidRatio;
+            _initialElementLoading = m_other._initialElementLoading;
 
             material_type = m_other.material_type;
 
@@ -404,8 +408,8 @@ namespace Slide3
             _initialElementLoading = (InitialElementLoading)EnumViewConverter.GetEnumValueFromFileLabel(typeof(InitialElementLoading), tempIEL);
             _unitWeight = xMaterialData.Item("UnitWeight", _unitWeight);
             _saturatedWeight = xMaterialData.Item("SaturatedWeight", _saturatedWeight);
-            _applyStageFactors = xMaterialData.Item("ApplyStageFactors", false);
-            _useGWStageFactors = xMaterialData.Item("UseGWStageFactors", false);
+            _applyStageFactors = xMaterialData.Item("ApplyStageFactors", _applyStageFactors);
+            _useGWStageFactors = xMaterialData.Item("UseGWStageFactors", _useGWStageFactors);
             // Stage factors are replaced completely by the file's contents. The stored count is
             // read but not used, because entries are counted by enumerating them.
             StageFactors.Clear();
@@ -565,6 +569,8 @@ namespace Slide3
             // value changes.
             UnsaturatedShearStrengthAirEntry = Units.SpecialConversions(_unsaturatedShearStrengthAirEntry, oldUnit, newUnit, Unit.UnitType.PRESSURE, NUM_DECIMAL_PLACES_IN_CONVERT);
             NegativePorePressure = Units.SpecialConversions(_negativePorePressure, oldUnit, newUnit, Unit.UnitType.PRESSURE, NUM_DECIMAL_PLACES_IN_CONVERT);
+            rdd_CR = Units.SpecialConversions(_rdd_CR, oldUnit, newUnit, Unit.UnitType.PRESSURE, NUM_DECIMAL_PLACES_IN_CONVERT);
+            rdd_d = Units.SpecialConversions(_rdd_d, oldUnit, newUnit, Unit.UnitType.PRESSURE, NUM_DECIMAL_PLACES_IN_CONVERT);
             Hydraulic.ConvertToUnit(oldUnit, newUnit);
         }
 

@@ -50,8 +50,7 @@ namespace Slide3
         }
         public void ConvertToUnit(Units oldUnit, Units newUnit)
         {
-            // Both values go through the pressure conversion rounded to 3 places, strain included.
-            this.PlasticStrain = Units.SpecialConversions(this.PlasticStrain, oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
+            // The strain is dimensionless; only the mean stress is converted, rounded to 3 places.
             this.MeanStress = Units.SpecialConversions(this.MeanStress, oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
         }
     }

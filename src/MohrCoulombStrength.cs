@@ -14,18 +14,17 @@ namespace Slide3
             : base(m) { }
         public override strength internal_clone(MaterialData m)
         {
-            // The clone shares the standard providers with this instance, so setting the standard
-            // value on either one changes the value seen by both.
+            // The clone gets its own properties and standard providers, carrying this instance's
+            // values, so editing one does not change the other.
             var clone = new MohrCoulombStrength(m)
                 {
-                    Phi = this.Phi,
-                    Cohesion = this.Cohesion,
-                    _phiStandardProvider = this._phiStandardProvider,
-                    _cohesionStandardProvider = this._cohesionStandardProvider
+                    Phi = new DynamicProperty<double>(this.Phi),
+                    Cohesion = new DynamicProperty<double>(this.Cohesion),
+                    _phiStandardProvider = new StandardProvider<double>(this._phiStandardProvider.Value),
+                    _cohesionStandardProvider = new StandardProvider<double>(this._cohesionStandardProvider.Value)
                 };
-            // The object initializer copies the DynamicProperty references, and the setters only
-            // swap references. The flag is then copied again onto the metadata the clone now
-            // holds, so the clone does not depend on how that metadata was built.
+            // The flag is then copied again onto the metadata the clone now holds, so the clone
+            // does not depend on how that metadata was built.
             clone.Phi.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam = this.Phi.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
             clone.Cohesion.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam = this.Cohesion.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
             return clone;

@@ -91,7 +91,7 @@ namespace Slide3
             this.MaxShear = temp.MaxShear;
             this.isMaterialDependentVerticalStress = temp.isMaterialDependentVerticalStress;
             // The private fields are assigned directly, so no DataPoints or
-            // MaterialVerticalStressPoints change event is raised.
+            // MaterialStressDataPoints change event is raised.
             this._dataPoints = new DelayedObservableCollection<SHANSEPPoints>();
             foreach (var v in temp.DataPoints)
             {
@@ -162,9 +162,7 @@ namespace Slide3
                 {
                     int _temp = _stressHistoryTypeSelectedIndex;
                     _stressHistoryTypeSelectedIndex = value;
-                    // The event name differs from the property name, so anything listening for
-                    // "stressHistoryTypeSelectedIndex" will not see this change.
-                    RaisePropertyChanged("stressHistorySelectedIndex", _temp, value);
+                    RaisePropertyChanged("stressHistoryTypeSelectedIndex", _temp, value);
                 }
             }
         }
@@ -460,8 +458,7 @@ namespace Slide3
             set
             {
                 _materialStressDataPoints = value;
-                // The event name differs from the property name MaterialStressDataPoints.
-                RaisePropertyChanged("MaterialVerticalStressPoints");
+                RaisePropertyChanged("MaterialStressDataPoints");
             }
         }
 

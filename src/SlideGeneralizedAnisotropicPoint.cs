@@ -78,13 +78,11 @@ namespace Slide3
         public override GeneralizedAnisotropicPoint clone()
         {
             SlideGeneralizedAnisotropicPoint new_factor_anisotropic_dip = new SlideGeneralizedAnisotropicPoint(_proj);
-            new_factor_anisotropic_dip.Dip = this.Dip;
-            new_factor_anisotropic_dip._dipStandardProvider = this._dipStandardProvider;
+            new_factor_anisotropic_dip._dipStandardProvider = new StandardProvider<double>(this._dipStandardProvider.Value);
             new_factor_anisotropic_dip._dip.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam =
                 this._dip.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
             
-            new_factor_anisotropic_dip.DipDir = this.DipDir;
-            new_factor_anisotropic_dip._dipDirectionStandardProvider = this._dipDirectionStandardProvider;
+            new_factor_anisotropic_dip._dipDirectionStandardProvider = new StandardProvider<double>(this._dipDirectionStandardProvider.Value);
             new_factor_anisotropic_dip._dipDir.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam =
                 this._dipDir.metaData.OfType<UseBlockModelParamMeta>().First().useBlockModelParam;
             

@@ -34,9 +34,8 @@ namespace Slide3
         #region Methods
 
         /// <summary>
-        /// Copies each setting onto a new instance bound to the given material. The standard
-        /// provider is assigned by reference, so the clone and this instance share one cohesion
-        /// value until one of them replaces the provider.
+        /// Copies each setting onto a new instance bound to the given material. The clone gets its
+        /// own cohesion property and standard provider, carrying this instance's values.
         /// </summary>
         public override strength internal_clone(MaterialData m)
         {
@@ -45,13 +44,13 @@ namespace Slide3
             // Cohesion is assigned before its block-model flag is copied, because the flag lives
             // in the metadata list of that property object.
             cloned.cohesionType = cohesionType;
-            cloned.Cohesion = Cohesion;
+            cloned.Cohesion = new DynamicProperty<double>(Cohesion);
             cloned.IsCutoff = IsCutoff;
             cloned.Cutoff = Cutoff;
             cloned.CohesionChange = CohesionChange;
             cloned.Datum = Datum;
 
-            cloned._cohesionStandardProvider = _cohesionStandardProvider;
+            cloned._cohesionStandardProvider = new StandardProvider<double>(_cohesionStandardProvider.Value);
 
             // Needs a UseBlockModelParamMeta in the cohesion metadata, or First() throws;
             // restoreDefaults always adds one.

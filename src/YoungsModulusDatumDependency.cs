@@ -40,7 +40,7 @@ namespace Slide3
             // keep the "Datum (", "Change (" and "Cutoff Value (" forms.
             ItemList.Add(new DatumDependencyItem("Datum Type", DepthRadial.Depth));
             ItemList.Add(new DatumDependencyItem("Datum (" + lengthU + ")", 0));
-            ItemList.Add(new DatumDependencyItem("Young's Modulus Datum", youngsDatum));
+            ItemList.Add(new DatumDependencyItem("Young's Modulus Datum (" + pressureU + ")", youngsDatum));
             ItemList.Add(new DatumDependencyItem("Change (" + joint_stiffnessU + ")", 0));
             ItemList.Add(new DatumDependencyItem("Cutoff?", false));
             ItemList.Add(new DatumDependencyItem("Cutoff Value (" + pressureU + ")", 0));
@@ -49,14 +49,14 @@ namespace Slide3
         }
         /// <summary>
         /// Each matched item is renamed with the new unit label and its value converted, rounded to
-        /// 3 places; unmatched items such as "Young's Modulus Datum" keep their value.
+        /// 3 places; unmatched items such as "Cutoff?" keep their value.
         /// </summary>
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             foreach (DatumDependencyItem item in ItemList)
             {
-                // Contains is used, so any name holding "Datum (" is treated as a length.
-                if (item.Name.Contains("Datum ("))
+                // StartsWith keeps "Young's Modulus Datum (" from matching the length branch.
+                if (item.Name.StartsWith("Datum ("))
                 {
                     String lengthU = newUnit.length(Units.LabelLength.SHORT);
                     item.Name = "Datum (" + lengthU + ")";
@@ -72,6 +72,12 @@ namespace Slide3
                 {
                     String pressureU = newUnit.pressure(Units.LabelLength.SHORT);
                     item.Name = "Cutoff Value (" + pressureU + ")";
+                    item.Data = Units.SpecialConversions(Convert.ToDouble(item.Data), oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
+                }
+                else if (item.Name.Contains("Young's Modulus Datum ("))
+                {
+                    String pressureU = newUnit.pressure(Units.LabelLength.SHORT);
+                    item.Name = "Young's Modulus Datum (" + pressureU + ")";
                     item.Data = Units.SpecialConversions(Convert.ToDouble(item.Data), oldUnit, newUnit, Unit.UnitType.PRESSURE, 3);
                 }
 

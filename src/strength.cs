@@ -132,9 +132,7 @@ namespace Slide3
                 {
                     bool old = _isTensile;
                     _isTensile = value;
-                    // The event name is "IsTensile" while the property is isTensile; listeners
-                    // must use the raised name.
-                    RaisePropertyChanged("IsTensile", old, value);
+                    RaisePropertyChanged("isTensile", old, value);
                 }
             }
         }

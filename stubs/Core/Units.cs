@@ -473,13 +473,4 @@ namespace RFC
         KSF,
         TSF,
     }
-
-    /// <summary>Pressure units.</summary>
-    public enum PressureUnit
-    {
-        KiloPascal,
-        MegaPascal,
-        PoundsPerSquareFoot,
-        KipsPerSquareFoot,
-    }
 }

@@ -196,6 +196,12 @@ namespace RFC.BlockModel
 
         public double MinCentroidZ => MinCornerZ + BlockSizeZ / 2;
 
+        public double MaxCentroidX => MaxCornerX - BlockSizeX / 2;
+
+        public double MaxCentroidY => MaxCornerY - BlockSizeY / 2;
+
+        public double MaxCentroidZ => MaxCornerZ - BlockSizeZ / 2;
+
         /// <summary>The parameters as CSV lines (name,value), written ahead of the block table.</summary>
         public string CreateCSVString()
         {

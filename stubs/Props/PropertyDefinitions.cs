@@ -16,6 +16,12 @@ namespace RFC.PropertyDefinitions
             metaData = new List<MetaData>();
         }
 
+        /// <summary>A copy holding its own copy of each metadata entry; the owner attaches its own provider.</summary>
+        public DynamicProperty(DynamicProperty<T> other)
+        {
+            metaData = other.metaData.ConvertAll(meta => meta.Copy());
+        }
+
         /// <summary>The provider currently supplying the value.</summary>
         public DataProvider<T> data { get; private set; }
 
@@ -69,6 +75,10 @@ namespace RFC.PropertyDefinitions
     /// <summary>Base of metadata attached to a dynamic property.</summary>
     public abstract partial class MetaData
     {
+        internal MetaData Copy()
+        {
+            return (MetaData)MemberwiseClone();
+        }
     }
 
     /// <summary>Human-readable name of a dynamic property.</summary>
