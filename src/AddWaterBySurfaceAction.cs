@@ -119,7 +119,7 @@ namespace Slide3
                 success = _proj.GeomGraph.removeSubTreeFromGraph(_newGeometry);
                 if (!success)
                 {
-                    Log = "Failed to remove property data";
+                    Log = "Failed to remove " + _newGeometry.Name;
                 }
             }
 

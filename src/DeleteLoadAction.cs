@@ -3,8 +3,8 @@ using RFC;
 namespace Slide3
 {
    /// <summary>
-   /// Removes a load geometry together with its magnitude entry. Undo re-adds the parent operation
-   /// node.
+   /// Removes a load geometry together with its magnitude entry. Undo re-adds the load geometry
+   /// under its operation node.
    /// </summary>
    public class DeleteLoadAction : UndoableAction
    {
@@ -12,7 +12,7 @@ namespace Slide3
       private GeometryNode _node;
 
       public DeleteLoadAction(CAD3DGraph graph, GeometryNode node)
-           : base("Delete Load" + node.Name)
+           : base("Delete Load " + node.Name)
       {
          _graph = graph;
          _node = node;
@@ -47,14 +47,14 @@ namespace Slide3
          var onode = _node.ParentOperation as LoadOperationNode;
          var loadcond = onode.AppliedProperty as SlideLoadConditions;
 
-         (_node as LoadGeometryNode).Call("Remove", (LoadConditions)null);
+         (_node as LoadGeometryNode).Call("Add", loadcond);
 
          // The magnitude is restored before the node is re-added, so the recompute below includes
          // this load.
          _graph.Magnitudes[onode.UID] = loadcond.greatestMagnitude(true);
-         // Bring back the operation node.
+         // Bring back the load node; addExistingNode re-links it to the operation node.
          // addExistingNode handles graph updates and node colors.
-         var addedSuccessfully = _graph.addExistingNode(_node.ParentOperation);
+         var addedSuccessfully = _graph.addExistingNode(_node);
          if (!addedSuccessfully)
          {
             Log = "Failed to add " + _node.Name;

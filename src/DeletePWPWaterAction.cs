@@ -18,7 +18,7 @@ namespace Slide3
             // this water is active in some stage.
             Affects.Clear();
             Affects.Add("Mesh", false);
-            Affects.Add("Results", SlideGraph.SlideProj.isWaterActiveInAnyStage(node));
+            Affects.Add("Results", SlideGraph.SlideProj.isWaterActiveInAnyStage(node is OperationNode ? node.Children[0] : node));
             Affects.Add(CAD3DProject.AFFECTS_MATERIAL_OVERLAY, true);
         }
 
@@ -130,8 +130,9 @@ namespace Slide3
             : base(graph, node.Children.FirstOrDefault()?.Name)
         {
             _node = node;
-            // The base string constructor does not add Results, so it is added here.
-            Affects.Add("Results", _graph.SlideProj.isWaterActiveInAnyStage(node));
+            // The base string constructor does not add Results, so it is added here. Phreatic
+            // conditions refer to the geometry nodes, so the children are asked.
+            Affects.Add("Results", node.Children.Any(c => _graph.SlideProj.isWaterActiveInAnyStage(c)));
         }
     }
 

@@ -267,6 +267,7 @@ namespace Slide3
                     multiplanar_units_.Add(yUnit);
                 }
             }
+            if (multiplanar_units_.Count > MP_BASAL) multiplanar_units_[MP_BASAL].PropertyChanged += M_PropertyChanged;
 
             // is_basal
             is_basal = xMultiPlanarSettings.Item("is_basal", is_basal);
@@ -279,15 +280,13 @@ namespace Slide3
         }
 
         /// <summary>
-        /// Copy constructor: copyProperties does the deep copy, then the orientation and basal
-        /// listeners are attached to the new objects.
+        /// Copy constructor: copyProperties does the deep copy and attaches the orientation and
+        /// basal listeners to the new objects.
         /// </summary>
         public MultiPlanarModel(MultiPlanarModel other) : base("Wedge Surface", Color.FromArgb(255, 0, 0, 0), "MultiPlanarModel", null)
         {
             FileLabel = "MultiPlanarModel";
             copyProperties(other);
-            global_orientation.PropertyChanged += Global_orientation_PropertyChanged;
-            multiplanar_units[MP_BASAL].PropertyChanged += M_PropertyChanged;
         }
 
         public MultiPlanarModel(List<MaterialData> materials_, CAD3DGraph geomGraph) : base("Wedge Surface", Color.FromArgb(255, 0, 0, 0), "MultiPlanarModel", null)
@@ -310,7 +309,7 @@ namespace Slide3
 
             // setup GeomGraph
             GeomGraph = geomGraph;
-            // Keeps end_point fixed in global space when the graph offset moves.
+            // Keeps end_point and basal_elevation fixed in global space when the graph offset moves.
             if(GeomGraph!=null) GeomGraph.PropertyChangedExtended += GeomGraphGlobalOffsetChanged;
 
  
@@ -415,11 +414,12 @@ namespace Slide3
         {
             if (args.PropertyName == CAD3DGraph.GLOBAL_OFFSET)
             {
-                // Moves the point by the old offset minus the new one, so its global position
-                // stays the same. Offset Z going from 0 to 10 moves a local Z of 50 to 40.
+                // Moves the points by the old offset minus the new one, so their global positions
+                // stay the same. Offset Z going from 0 to 10 moves a local Z of 50 to 40.
                 Vector3D prev = (Vector3D)args.OldValue;
                 Vector3D curr = GeomGraph.GlobalOffset;
                 end_point = end_point + prev - curr;
+                basal_elevation = basal_elevation + prev - curr;
             }
         }
 
@@ -478,6 +478,7 @@ namespace Slide3
             global_orientation.DirectionType = other.global_orientation.DirectionType;
             global_orientation.Dip = other.global_orientation.Dip;
             global_orientation.DipDirection = other.global_orientation.DipDirection;
+            global_orientation.PropertyChanged += Global_orientation_PropertyChanged;
 
             end_point = new Point3D(other.end_point.X, other.end_point.Y, other.end_point.Z);            
 
@@ -486,9 +487,7 @@ namespace Slide3
             {
                 multiplanar_units_.Add(new MultiPlanarUnit(one));                
             }
-            // Subscribes to the intersection-line unit, while the copy constructor adds another
-            // listener on the basal unit.
-            multiplanar_units_[MP_INTERSECTION_VEC].PropertyChanged += M_PropertyChanged;
+            multiplanar_units_[MP_BASAL].PropertyChanged += M_PropertyChanged;
 
             is_max_persistence = other.is_max_persistence;
             // Set after the units are copied so the setter updates the copied basal unit.
@@ -507,7 +506,7 @@ namespace Slide3
             get
             {
                 // Reads index MP_BASAL, so the list needs at least three units.
-                return multiplanar_units_.Count  >= 2 && multiplanar_units_[MP_BASAL].is_checked;
+                return multiplanar_units_.Count  >= 3 && multiplanar_units_[MP_BASAL].is_checked;
             }
         }
         #endregion

@@ -107,8 +107,8 @@ namespace Slide3
         }
 
         /// <summary>
-        /// Copies the material list without sharing it, and builds a new orientation with only dip
-        /// and dip direction; DirectionType is not copied.
+        /// Copies the material list without sharing it, and builds a new orientation with the
+        /// direction type, dip and dip direction.
         /// </summary>
         public MultiPlanarUnit(MultiPlanarUnit other)
         {
@@ -119,6 +119,7 @@ namespace Slide3
             // material, for example right after fromXML.
             material_id = other.material_id;
             orientation = new PlanarDirection();
+            orientation.DirectionType = other.orientation.DirectionType;
             orientation.Dip = other.orientation.Dip;
             orientation.DipDirection = other.orientation.DipDirection;
             is_not_editable = other.is_not_editable;

@@ -100,7 +100,7 @@ namespace Slide3 {
             get {
                 return this.stage.Name;
             }
-            set { this.Name = value; }
+            set { this.stage.Name = value; }
         }
 
         public RFC.Stage stage { get; set; }

@@ -15,7 +15,7 @@ namespace Slide3
       private MultiPlanarModel _old_prop;
 
       public EditMultiplanarSettingsAction(SlideProject proj, MultiPlanarModel newProp)
-         : base("Define seismic loading")
+         : base("Edit multi-planar settings")
       {
          _proj = proj;
          _new_prop = newProp;
