@@ -331,7 +331,7 @@ namespace Slide3
                 else
                 {
                     crc_name = Path.ChangeExtension(Project.Location, "slide3c2") + ".crc";
-                    if (crc_name == null)
+                    if (!File.Exists(crc_name))
                         crc_name = Path.ChangeExtension(Project.Location, "slide3compute") + ".crc";
                 }
                 if (crc_name != null && File.Exists(crc_name))
@@ -692,11 +692,11 @@ namespace Slide3
                                 {
                                     _globalMinResults.Add(method, surface_results_method);
                                 }
-                                else
+                                // A result left from an earlier read is replaced; within this read
+                                // the lowest FS is kept.
+                                else if (!surface_results_mmo.Contains(_globalMinResults[method]) ||
+                                    surface_results_method.fos < _globalMinResults[method].fos)
                                 {
-                                    // Each successful read overwrites the single global minimum,
-                                    // so after the loop it holds the last successfully read
-                                    // result, not the first.
                                     _globalMinResults[method] = surface_results_method;
                                 }
                                 _globalMinResults[method].ReComputeSummaryStats();
@@ -783,7 +783,7 @@ namespace Slide3
 
                     AllResults all_results_method = new AllResults();
                     SurfaceResults overall_best_result = null;
-                    int overall_best_result_index = -1;
+                    Dictionary<int, int> overall_best_result_index = new Dictionary<int, int>();
                     Dictionary<int, SurfaceResults> overall_hashed_results = new Dictionary<int, SurfaceResults>();
                     for (int i_query = 0; i_query < n_queries; i_query++)
                     {
@@ -799,16 +799,13 @@ namespace Slide3
                             if (!overall_hashed_results.TryGetValue(results.sample_num, out overall_best_result))
                             {
                                 overall_hashed_results[results.sample_num] = results;
-                                // overall_best_result_index records the last query that replaced
-                                // any sample, not the overall minimum, and every added result
-                                // shares that one index.
-                                overall_best_result_index = i_query;
+                                overall_best_result_index[results.sample_num] = i_query;
                             }
                             // otherwise, if it's better than what we have, save it for later
                             else if (results.fos < overall_hashed_results[results.sample_num].fos)
                             {
                                 overall_hashed_results[results.sample_num] = results;
-                                overall_best_result_index = i_query;
+                                overall_best_result_index[results.sample_num] = i_query;
                             }
                             // Progress is throttled to one report per 100 ms so large files do not
                             // flood the GUI thread.
@@ -831,7 +828,7 @@ namespace Slide3
                     {
                         string surf_name = "Sample "+result.sample_num.ToString();
                         all_results_method.AddResult(result.sample_num, surf_name, result.outline, result.fos,
-                            result.RotationCenter, result.surf_metrics, result.search_iter_num, result.sample_num, overall_best_result_index);
+                            result.RotationCenter, result.surf_metrics, result.search_iter_num, result.sample_num, overall_best_result_index[result.sample_num]);
                     }
 
                     // order
@@ -1420,7 +1417,7 @@ namespace Slide3
                     reader.Close();
                 }
                 if (error) {
-                    log = "Could not load safety map results file. Recompute the model and try again";
+                    log = "Could not load voxel grid results file. Recompute the model and try again";
                     return false;
                 }
                 return true;
@@ -1460,7 +1457,7 @@ namespace Slide3
 
             if (error)
             {
-                log = "Could not load safety map results file. Recompute the model and try again";
+                log = "Could not load search grid results file. Recompute the model and try again";
             }
         }
 
@@ -1545,8 +1542,8 @@ namespace Slide3
                 }
                 else
                 {
-                    // This indexer needs an inner dictionary for the method already; none is
-                    // created here, so a missing one throws.
+                    if (!_stampMeshesMMO.ContainsKey(method))
+                        _stampMeshesMMO[method] = new Dictionary<int, InsetMeshModal>();
                     _stampMeshesMMO[method][mmo_index] = insetModel;
                 }
             }
@@ -1569,6 +1566,8 @@ namespace Slide3
             }
             else
             {
+                if (!_cutEntitiesMMO.ContainsKey(method))
+                    _cutEntitiesMMO[method] = new Dictionary<int, List<InsetEntityData>>();
                 _cutEntitiesMMO[method][mmo_index] = cuts;
             }
             doc.endLoad();

@@ -63,6 +63,7 @@ namespace Slide3
             // behind.
             stats_data.method_fs_data.Clear();
             stats_data.prop_data.Clear();
+            stats_data.method_fs_deterministic_mean_data.Clear();
             log = null;
 
             UpdateBaseFileName();
@@ -93,6 +94,7 @@ namespace Slide3
 
                 stats_response_data.method_fs_data.Clear();
                 stats_response_data.prop_data.Clear();
+                stats_response_data.method_fs_deterministic_mean_data.Clear();
 
                 string filename_response = ResultsStatisticsMetaData.getGlobalMinResponseFilename(_baseFileName);
 
@@ -274,8 +276,6 @@ namespace Slide3
             }
 
             // Leaves currentLine on the data line, so the caller's increment moves past it.
-            currentLine++;
-
             return true;
         }
 

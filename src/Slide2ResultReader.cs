@@ -337,9 +337,9 @@ namespace Slide3 {
 
         /// <summary>
         /// Approximates the arc from the first vertex to (x2, y2) with 7 equal angular steps
-        /// followed by the end point, for 9 vertices in total. The arc always runs from the smaller
-        /// atan2 angle to the larger one, so it never crosses the ±π cut. For example, angles of -3
-        /// and 3 rad give the 6 rad arc, not the 0.28 rad one.
+        /// followed by the end point, for 9 vertices in total. The arc runs from the start angle to
+        /// the end angle within the atan2 range, so it never crosses the ±π cut. For example,
+        /// angles of -3 and 3 rad give the 6 rad arc, not the 0.28 rad one.
         /// </summary>
         private void CreateCircularSurface(SlideSurface surface_for_center, double x2, double y2) {
             double x1 = surface_for_center.Vertices[0].X;
@@ -350,14 +350,14 @@ namespace Slide3 {
             //Calculate angle of rotation
             double angle1 = Math.Atan2(y1 - cy, x1 - cx);
             double angle2 = Math.Atan2(y2 - cy, x2 - cx);
-            double deltaAngle = ((angle2 > angle1) ? angle2 - angle1 : angle1 - angle2) / NUM_THREE_POINT_SURFACE_DIVISIONS;
+            double deltaAngle = (angle2 - angle1) / NUM_THREE_POINT_SURFACE_DIVISIONS;
 
-            double theta = (angle2 > angle1) ? angle1 : angle2;
+            double theta = angle1;
             //Iterate prematurely once to skip first point shared with surface start
             for (int j = 0; j < NUM_THREE_POINT_SURFACE_DIVISIONS; j++) {
                 // Because theta is advanced before the first point is plotted, the start angle is
                 // never added again. The last step lands exactly on the end angle, so (x2, y2) is
-                // added as well, giving the end point twice once its atan2 angle is used.
+                // added as well, giving the end point twice.
                 theta += deltaAngle;
                 //Plot vertex
                 double x = cx + (surface_for_center.Radius * Math.Cos(theta));

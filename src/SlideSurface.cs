@@ -284,7 +284,10 @@ namespace Slide3
 			xElement.Add(analysisTypeToFSElement);
 			XObjectElement verticesElement = new XObjectElement("Vertices", Vertices.GetType());
 			foreach (System.Windows.Point vertex in Vertices) {
-				verticesElement.Item("Vertex", vertex);
+				XObjectElement vertexElement = new XObjectElement("Vertex", vertex.GetType());
+				vertexElement.Item("X", vertex.X);
+				vertexElement.Item("Y", vertex.Y);
+				verticesElement.Add(vertexElement);
 			}
 			xElement.Add(verticesElement);
 			xElement.Item("B1", B1);

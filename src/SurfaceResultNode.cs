@@ -212,8 +212,7 @@ namespace Slide3
 
             var colInfo = results.ColumnInfo;
 
-            // Both bounds come from the outer count, so the loops treat the grid as square.
-            int numCols = colInfo.Count(); //total structure we deal with is a uniform 2d structure (2d jagged grid);
+            int numCols = colInfo.FirstOrDefault()?.Count() ?? 0; //total structure we deal with is a uniform 2d structure (2d jagged grid);
             int numRows = colInfo.Count(); // continuous grid structure with no holes or jagged write-outs;
             double maxZ = smesh.Vertices.Max(pts => pts.Z);
             double minZ = smesh.Vertices.Min(pts => pts.Z);
@@ -378,7 +377,7 @@ namespace Slide3
         /// <param name="corners">the unified corners</param>
         public static void UnifyBottomPoints(List<List<ColumnInfo>> grid, int x, int y, out ColumnCorners[] corners)
         {
-            int numCols = grid.Count();
+            int numCols = grid[x].Count();
             int numRows = grid.Count();
             ColumnCorners[] leftColumn_InRow = null;
             ColumnCorners[] currColumn_InRow = null;
@@ -436,10 +435,10 @@ namespace Slide3
                 rightColumn_negInRow = grid[x + 1][y - 1].corners;
             }
 
-            corners = new ColumnCorners[5];
             // The unified values are written into this copied array, so the heights stored in the
             // grid are read from, not assigned through this array.
-            Array.Copy(grid[x][y].corners, corners, 5);
+            corners = grid[x][y].corners.Select(c => new ColumnCorners { active = c.active, X = c.X, Y = c.Y, Zbase = c.Zbase,
+                Zsurf = c.Zsurf, Zwater = c.Zwater, Zwater_drawdown = c.Zwater_drawdown }).ToArray();
 
             if (hasLppColumn)
             {
@@ -787,9 +786,9 @@ namespace Slide3
             // other collection type throws here.
             List<GeometryNode> insetableVols = (List<GeometryNode>)(GeomGraph.getExternalVolumeLeaves());
             Stage stage1 = GeomGraph.StagedProject.Stages.First();
-            // Keeps only construction role nodes whose first stage material is not named "No
+            // Drops construction role nodes and nodes whose first stage material is named "No
             // Material".
-            insetableVols.RemoveAll(gn => !(gn.Role == CAD3DGraph.CONSTRUCTION_ROLE) || gn.AppliedProperties[stage1].Name == "No Material");
+            insetableVols.RemoveAll(gn => gn.Role == CAD3DGraph.CONSTRUCTION_ROLE || gn.AppliedProperties[stage1].Name == "No Material");
             return insetableVols;
         }
     }

@@ -61,7 +61,7 @@ namespace Slide3
             //otherwise cant detect which surface is up while they have the same z 
 
             // add the surface center as intersection searching target
-            var offsetZ = System.Math.Abs((max - min) * double.Epsilon);
+            var offsetZ = 1.0;
             foreach (var tri in meshTmp.Triangles)
             {
                 // One projection point per triangle, at its centroid. The vertices are only read;

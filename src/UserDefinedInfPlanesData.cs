@@ -26,6 +26,7 @@ namespace Slide3
         public UserDefinedInfPlanesData()
         {
             Initialize();
+            this.Name = GetSurfaceName();
         }
 
         public UserDefinedInfPlanesData(string name, System.Windows.Media.Color color) : base(name, color)
@@ -39,7 +40,6 @@ namespace Slide3
             Center = new Point3D(0, 0, 0);
             numplanes = 0;
             this.UDsurfType = SurfaceOptions.SurfaceType.MULTIPLANAR_CONGLOMERATE;
-            this.Name = GetSurfaceName();
             planeA = new List<double>();
             planeB = new List<double>();
             planeC = new List<double>();

@@ -36,12 +36,9 @@ namespace Slide3
         public UserDefinedNurbsData()
         {
             Initialize();
+            this.Name = GetSurfaceName();
         }
 
-        /// <summary>
-        /// Initialize overwrites Name with GetSurfaceName, so the name passed to the base
-        /// constructor does not survive.
-        /// </summary>
         public UserDefinedNurbsData(string name, System.Windows.Media.Color color) : base(name, color)
         {
             Initialize();
@@ -59,7 +56,6 @@ namespace Slide3
             m_size = 0;
             n_size = 0;
             this.UDsurfType = SurfaceOptions.SurfaceType.NURB;
-            this.Name = GetSurfaceName();
             cnet = new List<Point3D>();
             cnet_weights = new List<double>();
             u_knots = new List<double>();

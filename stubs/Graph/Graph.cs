@@ -666,7 +666,7 @@ namespace RFC
         /// <summary>Leaves under the external volume (the external itself when it is undivided).</summary>
         public IEnumerable<GeometryNode> getExternalVolumeLeaves()
         {
-            return getVolumeAndBoreholeLeaves().Where(n => n.IsExternal || n.IsExternalPiece);
+            return getVolumeAndBoreholeLeaves().Where(n => n.IsExternal || n.IsExternalPiece).ToList();
         }
 
         /// <summary>Nodes a cutting plane may section.</summary>
