@@ -111,16 +111,15 @@ namespace Slide3
             // the regions.
             foreach (Point point in allPoints)
             {
-                // Because of the else, one point can move either the min or the max but not both
-                // in the same axis. With a seed at infinity, the first point would set only the
-                // min.
+                // Min and max are tested independently, so one point can move both in the same
+                // axis (as the first point does with seeds at infinity).
                 if (point.X < minX)
                     minX = point.X;
-                else if (point.X > maxX)
+                if (point.X > maxX)
                     maxX = point.X;
                 if (point.Y < minY)
                     minY = point.Y;
-                else if (point.Y > maxY)
+                if (point.Y > maxY)
                     maxY = point.Y;
             }
         }

@@ -311,8 +311,8 @@ namespace Slide3 {
                 // A surface that does not cross the section is reported as an issue and exported
                 // as an empty list, which is not treated as a failure.
                 if (resultSurface == null) {
-                    Issues.Add("User Defined Does Not Intersect",
-                               "User Defined Surface does not intersect properly with the 2D section. Surface will not be exported.");
+                    Issues["User Defined Does Not Intersect"] =
+                               "User Defined Surface does not intersect properly with the 2D section. Surface will not be exported.";
                     return theList;
                 }
                 IList<Point> surfaceClone = resultSurface;

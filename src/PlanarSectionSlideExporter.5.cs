@@ -99,9 +99,7 @@ namespace Slide3
                 allMaterialsHavePPSwitch &= mat.DefineNegativePorePressure;
                 if (mat.DefineNegativePorePressure)
                 {
-                    // This keeps the value of the last material that defines it, not the largest;
-                    // with materials giving 20, 50 and 10, the value written is 10.
-                    maxNegPP = mat.NegativePorePressure;
+                    maxNegPP = Math.Max(maxNegPP, mat.NegativePorePressure);
                 }
             }
             fileWriter.WriteLine(string.Format("maxnegporepressure: {0}", allMaterialsHavePPSwitch ? maxNegPP : 0));

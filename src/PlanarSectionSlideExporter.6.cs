@@ -221,13 +221,11 @@ namespace Slide3
                         switch (micro_pile_anchor.ForceDirection)
                         {
                             case MicroPileForceDirection.Compressive:
-                                // These tokens have no trailing space, so the "ds_flag" appended
-                                // below follows straight on; a direction with no case writes
-                                // nothing.
-                                str_to_add += "mpforcedirection: 0";
+                                // A direction with no case writes nothing.
+                                str_to_add += "mpforcedirection: 0 ";
                                 break;
                             case MicroPileForceDirection.Tensile:
-                                str_to_add += "mpforcedirection: 1";
+                                str_to_add += "mpforcedirection: 1 ";
                                 break;
                         }
                         break;

@@ -45,20 +45,14 @@ namespace Slide3
 					// Get the zero-based index of the bedding material
 					int beddingMatIndex = GetOneBasedPropertyIndexFromLst(beddingMat.ID, _lstMaterialsToExport) - 1;
 
-					// This overwrites A1 and B1 on the model's own point objects, not on a copy.
-					// The forced values therefore remain after export for every mapping type other
-					// than A and B.
-					if (gasf.anisotropyMappingFunction != eAnisotropyMappingFunction.MAPPING_A_B)
-					{
-						// need to set A = 0 and B = 90 in this case
-						gaPoint.A1 = 0.0;
-						gaPoint.B1 = 90.0;
-					}
+					// Mappings other than A and B need A = 0 and B = 90; these are written, not
+					// stored on the point.
+					bool forceAB = gasf.anisotropyMappingFunction != eAnisotropyMappingFunction.MAPPING_A_B;
 
 					// use_block_dip and use_block_dip_dir are written as 1 when the value comes
 					// from block data and 0 otherwise.
 					fileWriter.WriteLine($"dip: {gaPoint.Dip.data.GetUnderDefaultContext()}  dipdrxn: {gaPoint.DipDir.data.GetUnderDefaultContext()}" +
-							$"  A: {gaPoint.A1}  B: {gaPoint.B1}  matid: {beddingMatIndex}  use_block_dip: {(gaPoint.Dip.metaData.UseBlockData() ? 1 : 0)}" +
+							$"  A: {(forceAB ? 0.0 : gaPoint.A1)}  B: {(forceAB ? 90.0 : gaPoint.B1)}  matid: {beddingMatIndex}  use_block_dip: {(gaPoint.Dip.metaData.UseBlockData() ? 1 : 0)}" +
 							$"  use_block_dip_dir: {(gaPoint.DipDir.metaData.UseBlockData() ? 1 : 0)}");
 				}
 				fileWriter.RemoveOneIndent(); // soil data
@@ -80,14 +74,9 @@ namespace Slide3
 					// generated surface name.
 					int importSurfaceId = GenerateAnisotropicSurfaceID(surfaceUid);
 
-					if (gasf.anisotropyMappingFunction != eAnisotropyMappingFunction.MAPPING_A_B)
-					{
-						// need to set A = 0 and B = 90 in this case
-						gaPoint.A1 = 0.0;
-						gaPoint.B1 = 90.0;
-					}
+					bool forceAB = gasf.anisotropyMappingFunction != eAnisotropyMappingFunction.MAPPING_A_B;
 
-					fileWriter.WriteLine($"surfuid: {surfaceUid}  A: {gaPoint.A1}  B: {gaPoint.B1}  matid: {beddingMatIndex}  surfid: {importSurfaceId}  surfname: Anisotropic Surface {importSurfaceId}");
+					fileWriter.WriteLine($"surfuid: {surfaceUid}  A: {(forceAB ? 0.0 : gaPoint.A1)}  B: {(forceAB ? 90.0 : gaPoint.B1)}  matid: {beddingMatIndex}  surfid: {importSurfaceId}  surfname: Anisotropic Surface {importSurfaceId}");
 				}
 				fileWriter.RemoveOneIndent(); // soil data
 			}

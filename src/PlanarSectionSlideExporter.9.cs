@@ -98,7 +98,7 @@ namespace Slide3
                 }
                 catch (Exception)
                 {
-                    _issues.Add("Loads", "Loads are not imported because cutting plane's transformation matrix cannot be inverted.");
+                    _issues["Loads"] = "Loads are not imported because cutting plane's transformation matrix cannot be inverted.";
                     return true;
                 }
                 try
@@ -107,7 +107,7 @@ namespace Slide3
                 }
                 catch (Exception)
                 {
-                    _issues.Add("Loads", "Loads are not imported because cutting plane's transformation matrix cannot be inverted.");
+                    _issues["Loads"] = "Loads are not imported because cutting plane's transformation matrix cannot be inverted.";
                     return true;
                 }
 
@@ -207,11 +207,8 @@ namespace Slide3
                                     fileWriter.Write(" x2: " + cp2.X);
                                     fileWriter.Write(" y2: " + cp2.Y);
                                     fileWriter.Write(" angle: " + angle);
-                                    // load comes from the second end point and load2 from the
-                                    // first, so the magnitudes are written crossed with respect to
-                                    // x1/y1 and x2/y2.
-                                    fileWriter.Write(" load: " + magnitude2);
-                                    fileWriter.Write(" load2: " + magnitude1);
+                                    fileWriter.Write(" load: " + magnitude1);
+                                    fileWriter.Write(" load2: " + magnitude2);
                                     fileWriter.Write(" stage2: " + (loadProp.IsLoadExcessPP ? 1 : 0));
                                     fileWriter.Write(" design_standard_option: 0");
                                     fileWriter.Write(" guid: {" + Guid.NewGuid() + "}\n");
@@ -824,9 +821,8 @@ namespace Slide3
 
         /// <summary>
         /// Makes two passes over the same materials: the first counts non-constant distributions
-        /// for "num:", the second writes them. Both must select properties the same way. Rows whose
-        /// property type converts to -1 are counted but never written, so num can be larger than
-        /// the number of rows.
+        /// for "num:", the second writes them. Both must select properties the same way, so rows
+        /// whose property type converts to -1 are neither counted nor written.
         /// </summary>
         private bool WriteStatsMaterials(SimpleFileWriter fileWriter)
         {
@@ -846,7 +842,7 @@ namespace Slide3
 
                 foreach (StatsDistribution stat in allStatsProperties)
                 {
-                    if (stat.dist != StatsDistribution.StatsDistributionType.CONSTANT)
+                    if (stat.dist != StatsDistribution.StatsDistributionType.CONSTANT && Slide3ToSlide2EnumStringConverter(mat.StrengthType, stat.prop_name) != -1)
                     {
                         statsCount++;
                     }

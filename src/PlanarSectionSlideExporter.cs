@@ -490,7 +490,8 @@ namespace Slide3
         {
             SlideFunctionLibrary slideFn = _project.functionLibrary;
             List<MaterialData> lstNewAnisoMats = new List<MaterialData>();
-            _lstNewGeneralizedAnisotropicFunctions = _project.functionLibrary.GeneralizedAnisotropicFunctions.ToList();
+            // Copies (same UUIDs), so that making names unique does not rename the project's own functions.
+            _lstNewGeneralizedAnisotropicFunctions = _project.functionLibrary.GeneralizedAnisotropicFunctions.Select(fn => (GeneralizedAnisotropicStrengthFunction)fn.clone()).ToList();
             
             foreach (MaterialData material3D in _project.MaterialsLibrary)
             {
