@@ -303,81 +303,81 @@ namespace Slide3
                   firstTimeSpherical = false;
                 }
 
-                fw.WriteLine("id: " + nn.UID);
-                fw.WriteLine("p: " + myinfdata.p_degree.ToString());
-                fw.WriteLine("q: " + myinfdata.q_degree.ToString());
-                fw.WriteLine("m: " + myinfdata.m_size.ToString());
-                fw.WriteLine("n: " + myinfdata.n_size.ToString());
-                Point3D rotaxis = myinfdata.OriginCenter + this.project.GeomGraph.GlobalOffset;
-                fw.WriteLine("rotation_axis_x: " + rotaxis.X + ", rotation_axis_y: " + rotaxis.Y + ", rotation_axis_z: " + rotaxis.Z);
-                Point3D centerpt = myinfdata.NetCenter + this.project.GeomGraph.GlobalOffset;
-                fw.WriteLine("centroid_x: " + centerpt.X + ", centroid_y: " + centerpt.Y + ", centroid_z: " + centerpt.Z);
-                fw.WriteLine("dipvec_x: " + myinfdata.dipvec.X + ", dipvec_y: " + myinfdata.dipvec.Y + ", dipvec_z: " + myinfdata.dipvec.Z);
-                fw.WriteLine("strikevec_x: " + myinfdata.strvec.X + ", strikevec_y: " + myinfdata.strvec.Y + ", strikevec_z: " + myinfdata.strvec.Z);
-                // Control points are always written explicitly, so random generation is off and
-                // the count line is fixed at 0.
-                fw.WriteLine("randomGeneration: no");
-                fw.WriteLine("numControlPoints: 0");
-                // Knots are flagged as specified only when both the u and v knot lists are
-                // non-empty. Otherwise any knots present are still written but marked "no".
-                bool hasknots = myinfdata.u_knots.Count > 0 && myinfdata.v_knots.Count > 0;
-                fw.WriteLine("knotsSpecified: " + (hasknots ? "yes" : "no"));
+                  fw.WriteLine("id: " + nn.UID);
+                  fw.WriteLine("p: " + myinfdata.p_degree.ToString());
+                  fw.WriteLine("q: " + myinfdata.q_degree.ToString());
+                  fw.WriteLine("m: " + myinfdata.m_size.ToString());
+                  fw.WriteLine("n: " + myinfdata.n_size.ToString());
+                  Point3D rotaxis = myinfdata.OriginCenter + this.project.GeomGraph.GlobalOffset;
+                  fw.WriteLine("rotation_axis_x: " + rotaxis.X + ", rotation_axis_y: " + rotaxis.Y + ", rotation_axis_z: " + rotaxis.Z);
+                  Point3D centerpt = myinfdata.NetCenter + this.project.GeomGraph.GlobalOffset;
+                  fw.WriteLine("centroid_x: " + centerpt.X + ", centroid_y: " + centerpt.Y + ", centroid_z: " + centerpt.Z);
+                  fw.WriteLine("dipvec_x: " + myinfdata.dipvec.X + ", dipvec_y: " + myinfdata.dipvec.Y + ", dipvec_z: " + myinfdata.dipvec.Z);
+                  fw.WriteLine("strikevec_x: " + myinfdata.strvec.X + ", strikevec_y: " + myinfdata.strvec.Y + ", strikevec_z: " + myinfdata.strvec.Z);
+                  // Control points are always written explicitly, so random generation is off and
+                  // the count line is fixed at 0.
+                  fw.WriteLine("randomGeneration: no");
+                  fw.WriteLine("numControlPoints: 0");
+                  // Knots are flagged as specified only when both the u and v knot lists are
+                  // non-empty. Otherwise any knots present are still written but marked "no".
+                  bool hasknots = myinfdata.u_knots.Count > 0 && myinfdata.v_knots.Count > 0;
+                  fw.WriteLine("knotsSpecified: " + (hasknots ? "yes" : "no"));
 
-                // Weights are used only when there is exactly one per control point. For
-                // example, 16 control points with 16 weights writes "wcn" on each line, while 16
-                // with 15 writes none.
-                bool hasweights = myinfdata.cnet_weights.Count == myinfdata.cnet.Count && myinfdata.cnet_weights.Count > 0;
-                fw.WriteLine("weightsSpecified: " + (hasweights ? "yes" : "no"));
+                  // Weights are used only when there is exactly one per control point. For
+                  // example, 16 control points with 16 weights writes "wcn" on each line, while 16
+                  // with 15 writes none.
+                  bool hasweights = myinfdata.cnet_weights.Count == myinfdata.cnet.Count && myinfdata.cnet_weights.Count > 0;
+                  fw.WriteLine("weightsSpecified: " + (hasweights ? "yes" : "no"));
 
-                for (int ii = 0; ii < myinfdata.cnet.Count; ii++)
-                {
-                  // Control points, cutting facet points and the centres above are shifted into
-                  // project coordinates. The dip, strike and normal vectors are directions and
-                  // are written unshifted.
-                  Point3D controlpt = myinfdata.cnet[ii] + this.project.GeomGraph.GlobalOffset;
-                  fw.WriteLine("xcn: " + controlpt.X + ", ycn: " + controlpt.Y + ", zcn: " + controlpt.Z + (hasweights ? (", wcn: " + myinfdata.cnet_weights[ii]) : ""));
-                }
-
-                foreach (var thisknot in myinfdata.u_knots)
-                {
-                  fw.WriteLine("knot_u: " + thisknot.ToString());
-                }
-                foreach (var thisknot in myinfdata.v_knots)
-                {
-                  fw.WriteLine("knot_v: " + thisknot.ToString());
-                }
-                
-                if (myinfdata.csurfs.Count > 0)
-                {
-                  fw.WriteLine("extra_cutting_surfaces:");
-
-                  // Cutting surfaces are numbered locally from 0 within each NURBS surface.
-                  int cutting_idx = 0;
-                  foreach (var thissurf in myinfdata.csurfs)
+                  for (int ii = 0; ii < myinfdata.cnet.Count; ii++)
                   {
-                    // ok, write to the file
-                    fw.WriteLine("cutting_surface_local_index: " + cutting_idx.ToString());
-                    fw.WriteLine("offset_t0: " + thissurf.t0_offset.ToString() + ", offset_t1: " + thissurf.t1_offset.ToString() + ", offset_curr: " + thissurf.curr_offset.ToString());
-
-                    // pt1, pt2, pt3 and normal are read by index up to numfacets, so each must
-                    // hold at least that many entries.
-                    for (int ii = 0; ii < thissurf.numfacets; ii++)
-                    {
-                      Point3D pt1 = thissurf.pt1[ii] + this.project.GeomGraph.GlobalOffset;
-                      Point3D pt2 = thissurf.pt2[ii] + this.project.GeomGraph.GlobalOffset;
-                      Point3D pt3 = thissurf.pt3[ii] + this.project.GeomGraph.GlobalOffset;
-                      fw.WriteLine("nx: " + thissurf.normal[ii].X + ", ny: " + thissurf.normal[ii].Y + ", nz: " + thissurf.normal[ii].Z +
-                        ", x1: " + pt1.X + ", y1: " + pt1.Y + ", z1: " + pt1.Z +
-                        ", x2: " + pt2.X + ", y2: " + pt2.Y + ", z2: " + pt2.Z +
-                        ", x3: " + pt3.X + ", y3: " + pt3.Y + ", z3: " + pt3.Z + ", ");
-                    }
-
-                    cutting_idx++;
+                    // Control points, cutting facet points and the centres above are shifted into
+                    // project coordinates. The dip, strike and normal vectors are directions and
+                    // are written unshifted.
+                    Point3D controlpt = myinfdata.cnet[ii] + this.project.GeomGraph.GlobalOffset;
+                    fw.WriteLine("xcn: " + controlpt.X + ", ycn: " + controlpt.Y + ", zcn: " + controlpt.Z + (hasweights ? (", wcn: " + myinfdata.cnet_weights[ii]) : ""));
                   }
-                }
+
+                  foreach (var thisknot in myinfdata.u_knots)
+                  {
+                    fw.WriteLine("knot_u: " + thisknot.ToString());
+                  }
+                  foreach (var thisknot in myinfdata.v_knots)
+                  {
+                    fw.WriteLine("knot_v: " + thisknot.ToString());
+                  }
+                
+                  if (myinfdata.csurfs.Count > 0)
+                  {
+                    fw.WriteLine("extra_cutting_surfaces:");
+
+                    // Cutting surfaces are numbered locally from 0 within each NURBS surface.
+                    int cutting_idx = 0;
+                    foreach (var thissurf in myinfdata.csurfs)
+                    {
+                      // ok, write to the file
+                      fw.WriteLine("cutting_surface_local_index: " + cutting_idx.ToString());
+                      fw.WriteLine("offset_t0: " + thissurf.t0_offset.ToString() + ", offset_t1: " + thissurf.t1_offset.ToString() + ", offset_curr: " + thissurf.curr_offset.ToString());
+
+                      // pt1, pt2, pt3 and normal are read by index up to numfacets, so each must
+                      // hold at least that many entries.
+                      for (int ii = 0; ii < thissurf.numfacets; ii++)
+                      {
+                        Point3D pt1 = thissurf.pt1[ii] + this.project.GeomGraph.GlobalOffset;
+                        Point3D pt2 = thissurf.pt2[ii] + this.project.GeomGraph.GlobalOffset;
+                        Point3D pt3 = thissurf.pt3[ii] + this.project.GeomGraph.GlobalOffset;
+                        fw.WriteLine("nx: " + thissurf.normal[ii].X + ", ny: " + thissurf.normal[ii].Y + ", nz: " + thissurf.normal[ii].Z +
+                          ", x1: " + pt1.X + ", y1: " + pt1.Y + ", z1: " + pt1.Z +
+                          ", x2: " + pt2.X + ", y2: " + pt2.Y + ", z2: " + pt2.Z +
+                          ", x3: " + pt3.X + ", y3: " + pt3.Y + ", z3: " + pt3.Z + ", ");
+                      }
+
+                      cutting_idx++;
+                    }
+                  }
 
 
-                fw.WriteLine("");
+                  fw.WriteLine("");
               }
             }
           }
