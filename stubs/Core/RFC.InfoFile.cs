@@ -5,8 +5,6 @@ namespace RFC.InfoFile
     /// <summary>Size of labels drawn in the view.</summary>
     public enum FontSizeType
     {
-        Small,
         Normal,
-        Large,
     }
 }

@@ -46,12 +46,6 @@ namespace RFC
         }
 
         public eRFCPropertyTreeFilters Filters { get; }
-
-        /// <summary>Whether a node with this filter is shown while the given flags are active.</summary>
-        public virtual bool Matches(eRFCPropertyTreeFilters active)
-        {
-            return Filters == eRFCPropertyTreeFilters.NONE || (Filters & active) != 0;
-        }
     }
 
     /// <summary>An inverted filter: the node is shown unless one of its flags is active.</summary>
@@ -60,11 +54,6 @@ namespace RFC
         public RFCPropertyNotFilter(params eRFCPropertyTreeFilters[] filters)
             : base(filters)
         {
-        }
-
-        public override bool Matches(eRFCPropertyTreeFilters active)
-        {
-            return (Filters & active) == 0;
         }
     }
 
@@ -94,12 +83,6 @@ namespace RFC
 
         /// <summary>The top-level nodes.</summary>
         public List<RFCPropertyTreeNode> Roots { get; } = new List<RFCPropertyTreeNode>();
-
-        /// <summary>Every node of this tree in the order added (index = value returned by the Add methods).</summary>
-        public IReadOnlyList<RFCPropertyTreeNode> Nodes
-        {
-            get { return _nodes; }
-        }
 
         private int Register(RFCPropertyTreeNode node)
         {

@@ -39,17 +39,9 @@ namespace RFC
 
         public void Write(bool value) { _items.Add(value); }
         public void Write(byte value) { _items.Add(value); }
-        public void Write(short value) { _items.Add(value); }
-        public void Write(ushort value) { _items.Add(value); }
         public void Write(int value) { _items.Add(value); }
-        public void Write(uint value) { _items.Add(value); }
-        public void Write(long value) { _items.Add(value); }
-        public void Write(ulong value) { _items.Add(value); }
-        public void Write(float value) { _items.Add(value); }
         public void Write(double value) { _items.Add(value); }
-        public void Write(char value) { _items.Add(value); }
         public void Write(string value) { _items.Add(value ?? ""); }
-        public void Write(byte[] value) { _items.Add(value ?? new byte[0]); }
 
         /// <summary>Writes an enum value as its Int32 value.</summary>
         public void WriteEnum(Enum value)
@@ -94,15 +86,8 @@ namespace RFC
 
         public bool ReadBoolean() { return Convert.ToBoolean(Next(), CultureInfo.InvariantCulture); }
         public byte ReadByte() { return Convert.ToByte(Next(), CultureInfo.InvariantCulture); }
-        public short ReadInt16() { return Convert.ToInt16(Next(), CultureInfo.InvariantCulture); }
-        public ushort ReadUInt16() { return Convert.ToUInt16(Next(), CultureInfo.InvariantCulture); }
         public int ReadInt32() { return Convert.ToInt32(Next(), CultureInfo.InvariantCulture); }
-        public uint ReadUInt32() { return Convert.ToUInt32(Next(), CultureInfo.InvariantCulture); }
-        public long ReadInt64() { return Convert.ToInt64(Next(), CultureInfo.InvariantCulture); }
-        public ulong ReadUInt64() { return Convert.ToUInt64(Next(), CultureInfo.InvariantCulture); }
-        public float ReadSingle() { return Convert.ToSingle(Next(), CultureInfo.InvariantCulture); }
         public double ReadDouble() { return Convert.ToDouble(Next(), CultureInfo.InvariantCulture); }
-        public char ReadChar() { return Convert.ToChar(Next(), CultureInfo.InvariantCulture); }
         public string ReadString() { return Convert.ToString(Next(), CultureInfo.InvariantCulture); }
 
         /// <summary>Reads an enum value written by WriteEnum.</summary>

@@ -46,7 +46,6 @@ namespace RFC
         public enum eComputeValid
         {
             No,
-            Yes,
         }
 
         private readonly Stack<UndoableAction> _undo = new Stack<UndoableAction>();

@@ -166,11 +166,6 @@ namespace RFC
         public enum TimeUnits
         {
             [DescriptionWithFileLabel("Seconds", "seconds")] SECONDS,
-            [DescriptionWithFileLabel("Minutes", "minutes")] MINUTES,
-            [DescriptionWithFileLabel("Hours", "hours")] HOURS,
-            [DescriptionWithFileLabel("Days", "days")] DAYS,
-            [DescriptionWithFileLabel("Months", "months")] MONTHS,
-            [DescriptionWithFileLabel("Years", "years")] YEARS,
         }
 
         public enum PermeabilityUnitsMetric
@@ -296,11 +291,6 @@ namespace RFC
         public static double SpecialConversions(double value, Units oldUnits, Units newUnits, Unit.QUANTITY quantity, int decimals)
         {
             return SpecialConversions(value, oldUnits, newUnits, Unit.ToUnitType(quantity), decimals);
-        }
-
-        public static double SpecialConversions(double value, Units oldUnits, Units newUnits, Unit.QUANTITY quantity)
-        {
-            return SpecialConversions(value, oldUnits, newUnits, Unit.ToUnitType(quantity));
         }
 
         /// <summary>Converts a value given in the reference system (MN, m, MPa) into this system, rounded to the given decimals.</summary>
