@@ -124,7 +124,6 @@ namespace devDept.Eyeshot.Entities
         /// <summary>How normals are shared between triangles.</summary>
         public enum natureType
         {
-            Plain,
             Smooth,
         }
 
@@ -234,10 +233,6 @@ namespace devDept.Eyeshot.Entities
     public partial class Solid : Entity, IFace
     {
         public IndexTriangle[] Triangles { get; set; } = new IndexTriangle[0];
-
-        public Solid()
-        {
-        }
 
         public Solid(Point3D[] vertices, IndexTriangle[] triangles)
         {

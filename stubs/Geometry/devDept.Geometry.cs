@@ -101,12 +101,6 @@ namespace devDept.Geometry
             return new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         }
 
-        /// <summary>The difference of two points is the vector from b to a.</summary>
-        public static Vector3D operator -(Point3D a, Point3D b)
-        {
-            return new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        }
-
         /// <summary>A point moved back by a vector is a point.</summary>
         public static Point3D operator -(Point3D a, Vector3D b)
         {
@@ -224,10 +218,6 @@ namespace devDept.Geometry
         public double X { get; set; }
         public double Y { get; set; }
 
-        public Point2D()
-        {
-        }
-
         public Point2D(double x, double y)
         {
             X = x;
@@ -289,10 +279,6 @@ namespace devDept.Geometry
     /// <summary>A 2D vector.</summary>
     public partial class Vector2D : Point2D
     {
-        public Vector2D()
-        {
-        }
-
         public Vector2D(double x, double y) : base(x, y)
         {
         }

@@ -18,12 +18,6 @@ namespace RFC
             RemovalStage = Stage.AFTER_LAST;
         }
 
-        public BoundaryApplicationDuration(Stage installationStage, Stage removalStage)
-        {
-            InstallationStage = installationStage;
-            RemovalStage = removalStage;
-        }
-
         public Stage InstallationStage { get; set; }
 
         public Stage RemovalStage { get; set; }

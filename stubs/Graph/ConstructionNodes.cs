@@ -28,18 +28,9 @@ namespace RFC
         }
     }
 
-    /// <summary>A list entry of a loft: a node and its position in the loft.</summary>
+    /// <summary>A list entry of a loft.</summary>
     public partial class ObservableIndexedGeometryNode
     {
-        public ObservableIndexedGeometryNode(GeometryNode node, int index)
-        {
-            Node = node;
-            Index = index;
-        }
-
-        public GeometryNode Node { get; set; }
-
-        public int Index { get; set; }
     }
 
     public partial class UnionNode : ConstructionOperationNode
@@ -266,11 +257,6 @@ namespace RFC
 
         public Transformation Transformation { get; set; }
 
-        public IReadOnlyList<EntityPiece> Pieces
-        {
-            get { return _pieces; }
-        }
-
         public void setPieces(List<EntityPiece> pieces)
         {
             _pieces = pieces ?? new List<EntityPiece>();
@@ -327,10 +313,6 @@ namespace RFC
     /// <summary>Kinds of annotation.</summary>
     public enum eAnnotationType
     {
-        Text = 0,
-        Dimension = 1,
-        Arrow = 2,
-        Image = 3,
     }
 
     /// <summary>Parameters of an annotation.</summary>

@@ -327,11 +327,6 @@ namespace RFC
             get { return _project as IStagedProject; }
         }
 
-        public Project Project
-        {
-            get { return _project; }
-        }
-
         public ILongActionHandler LongActionHandler { get; private set; }
 
         public GeometrySettings Settings { get; private set; }

@@ -88,11 +88,6 @@ namespace RFC
 
         public bool InitializeLater { get; private set; }
 
-        public IReadOnlyList<EntityPiece> Pieces
-        {
-            get { return _pieces; }
-        }
-
         /// <summary>Takes the pieces of a list read from a legacy file.</summary>
         public void BuildFromLegacy(SubEntityList other)
         {

@@ -198,7 +198,6 @@ namespace RFC
             OUTSIDE,
             INTERSECTION,
             COMPLETELY_INSIDE_FACING_LEFT,
-            COMPLETELY_INSIDE_FACING_RIGHT,
         }
 
         public SlopeLimitData()
@@ -241,12 +240,6 @@ namespace RFC
     /// <summary>Operation that turns a surface into a slope limit.</summary>
     public partial class SlopeLimitOperationNode : OperationNode
     {
-        public SlopeLimitOperationNode(string uid, string name, GeometryNode surface, PropertyData property, CAD3DGraph graph, bool isParentDeletable)
-            : this(uid, name, property, graph, isParentDeletable)
-        {
-            addParent(surface);
-        }
-
         public SlopeLimitOperationNode(string uid, string name, PropertyData property, CAD3DGraph graph, bool isParentDeletable)
             : base(uid, name, graph)
         {
