@@ -261,48 +261,6 @@ namespace RFC
             }
         }
 
-        public LoadAttachmentType LoadAttachment
-        {
-            get { return _loadAttachment; }
-            set
-            {
-                if (_loadAttachment != value)
-                {
-                    LoadAttachmentType old = _loadAttachment;
-                    _loadAttachment = value;
-                    RaisePropertyChanged("LoadAttachment", old, value);
-                }
-            }
-        }
-
-        public LoadOrientationType OrientationType
-        {
-            get { return _orientationType; }
-            set
-            {
-                if (_orientationType != value)
-                {
-                    LoadOrientationType old = _orientationType;
-                    _orientationType = value;
-                    RaisePropertyChanged("OrientationType", old, value);
-                }
-            }
-        }
-
-        public bool FlipOrientation
-        {
-            get { return _flipOrientation; }
-            set
-            {
-                if (_flipOrientation != value)
-                {
-                    bool old = _flipOrientation;
-                    _flipOrientation = value;
-                    RaisePropertyChanged("FlipOrientation", old, value);
-                }
-            }
-        }
-
         public double VectorX
         {
             get { return _vectorX; }
@@ -585,33 +543,6 @@ namespace RFC
                     double old = _seismicCoefficient;
                     _seismicCoefficient = value;
                     RaisePropertyChanged("SeismicCoefficient", old, value);
-                }
-            }
-        }
-
-        public Stage StartStage
-        {
-            get { return _startStage; }
-            set
-            {
-                if (_startStage != value)
-                {
-                    Stage old = _startStage;
-                    _startStage = value;
-                    RaisePropertyChanged("StartStage", old, value);
-                }
-            }
-        }
-
-        public bool UseStageFactors
-        {
-            get { return _useStageFactors; }
-            set
-            {
-                if (_useStageFactors != value)
-                {
-                    _useStageFactors = value;
-                    RaisePropertyChanged("UseStageFactors", !value, value);
                 }
             }
         }

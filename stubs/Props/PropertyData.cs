@@ -27,15 +27,6 @@ namespace RFC
             StagedProject = project;
         }
 
-        /// <summary>An unnamed, black property whose type text is the class name.</summary>
-        protected PropertyData()
-        {
-            _name = "";
-            _colour = Color.FromArgb(255, 0, 0, 0);
-            PropertyType = GetType().Name;
-            FileLabel = PropertyType;
-        }
-
         protected PropertyData(string propertyType, IStagedProject project = null)
             : this("", Color.FromArgb(255, 0, 0, 0), propertyType, project)
         {
@@ -265,14 +256,6 @@ namespace RFC
     {
         public PropertyList()
         {
-        }
-
-        public PropertyList(IEnumerable<PropertyData> items)
-        {
-            foreach (PropertyData p in items)
-            {
-                Add(p);
-            }
         }
 
         public new void Add(PropertyData property)

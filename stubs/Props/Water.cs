@@ -100,11 +100,6 @@ namespace RFC
             return _DEFAULT_COLOURS[0];
         }
 
-        public static Color getDefaultColor(int indx)
-        {
-            return _DEFAULT_COLOURS[indx % _DEFAULT_COLOURS.Length];
-        }
-
         public override void copyProperties(PropertyData other)
         {
             WaterSurfaceData o = other as WaterSurfaceData;

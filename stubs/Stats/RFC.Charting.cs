@@ -5,30 +5,19 @@ using System.Collections.Generic;
 
 namespace RFC
 {
-    /// <summary>What a chart is evaluated over: a list of dimensions.</summary>
+    /// <summary>What a chart is evaluated over.</summary>
     public interface IGraphableEvaluationContext
     {
-        IEnumerable<IGraphableEvaluationContextDimension> Dimensions { get; }
-        int NumDimensions { get; }
-        IGraphableEvaluationContextDimension getDimension(int dimensionIndex);
-        string Label { get; }
-        string ChartTitle { get; }
     }
 
     /// <summary>One axis or selector of an evaluation context.</summary>
     public interface IGraphableEvaluationContextDimension
     {
-        string Label { get; }
     }
 
-    /// <summary>Names one sample of a chart, with optional extra information.</summary>
+    /// <summary>Names one sample of a chart.</summary>
     public interface IGraphableSampleIdentifier
     {
-        string ValueTypeLabel { get; }
-        GraphableDataValue DataValue { get; }
-        int NumSupplementaryInfo { get; }
-        string getSupplementaryInfoTypeLabel(int supplementaryInfoIndex);
-        string getSupplementaryInfoValue(int supplementaryInfoIndex);
     }
 
     /// <summary>A value shown for a chart sample.</summary>
