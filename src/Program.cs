@@ -24,16 +24,18 @@ namespace Slide3
             {
                 if (args[i] == "--compute")
                     compute = true;
-                else if (args[i] == "--export-sections" && i + 1 < args.Length)
-                    exportTo = args[++i];
+                else if (args[i] == "--export-sections")
+                    exportTo = i + 1 < args.Length ? args[++i] : "";
                 else
                     paths.Add(args[i]);
             }
-            if (paths.Count < 1)
+            if (paths.Count < 1 || exportTo == "")
             {
-                Console.Error.WriteLine("usage: SlopeStability <model file> [<file to save to>] [--compute] [--export-sections <2-D model file>]");
+                Console.Error.WriteLine("usage: SlopeStability <model file> [<file to save to>] [--compute] [--export-sections <2-D model file.slmd>]");
                 return 2;
             }
+            // The results folder is built from the model's directory, which a bare file name lacks.
+            paths = paths.ConvertAll(Path.GetFullPath);
 
             AppData.Generator = SlideAppDataGenerator.Instance;
             ILongActionHandler handler = new LongActionHandler();
@@ -42,16 +44,20 @@ namespace Slide3
             SlideProject project = File.Exists(paths[0])
                 ? Persister.OpenProject(paths[0], handler, out log)
                 : new SlideProject(paths[0], false, true, handler);
-            Console.WriteLine(log);
+            Console.WriteLine(project == null && string.IsNullOrEmpty(log) ? "Could not open " + paths[0] : log);
             if (project == null)
                 return 1;
 
-            if (project.ResultsAvailable)
+            if (project.ResultsAvailable && !project.CachedResults.check_version())
+                Console.WriteLine(project.CachedResults.ResultsErrorMessage);
+            else if (project.ResultsAvailable)
                 PrintResults(project);
             if (exportTo != null)
                 ExportSections(project, exportTo);
 
             string target = paths.Count > 1 ? paths[1] : paths[0];
+            // As a Save As does, so the results folder and notifyAfterSave follow the file saved.
+            project.Location = target;
             if (!Persister.SaveProject(project, target))
             {
                 Console.Error.WriteLine("Could not save " + target);
@@ -81,7 +87,7 @@ namespace Slide3
             results.ReadVoxelGridResults(out log);
             Console.WriteLine("Voxel grid: " + (log ?? "read for " + results.VoxelGrid.Count + " methods"));
             results.ReadBoltResults(project.GeomGraph.GlobalOffset, out log);
-            Console.WriteLine("Support results: " + (log ?? (results.bolt_results != null ? "read" : "none")));
+            Console.WriteLine("Support results: " + (log ?? "read " + results.bolt_results.bolt_force_diagrams.Count + " force diagrams"));
 
             if (!project.StatsSetting.is_probabilistic)
                 return;
@@ -96,6 +102,11 @@ namespace Slide3
         static void ExportSections(SlideProject project, string file)
         {
             var sections = project.GeomGraph.Nodes.OfType<SectionPlaneNode>().Select(n => n.section_data).OfType<SlideSectionPlaneNodeData>().ToList();
+            if (sections.Count == 0)
+            {
+                Console.WriteLine("The model has no section planes; nothing exported.");
+                return;
+            }
             var export = new Slide2SectionComputeAndExport(project, project.Stages[0], sections, true, false, false, null, null, null);
             if (!export.CreateMultiScenarioSlideFileForExport(file, out Dictionary<string, string> issues, out string failure_reason, new V1BCMesher()))
             {
