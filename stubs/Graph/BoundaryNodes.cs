@@ -377,6 +377,16 @@ namespace RFC
 
         public BoltApplicationProperties BoltAppProps { get; set; }
 
+        /// <summary>A bolt linked to its operation after construction (a read one) takes the operation's application properties.</summary>
+        public override void addParent(CAD3DNode p)
+        {
+            base.addParent(p);
+            if (BoltAppProps == null && p is BoltOperationNode op)
+            {
+                BoltAppProps = op.BoltAppProps;
+            }
+        }
+
         public List<Point3D> StartLocations
         {
             get { return _start_locations; }

@@ -648,9 +648,10 @@ namespace RFC
             return GeometryNodeEnumerator.Where(n => n.Children.All(c => c is IValidChildNodeOfModelLeaf || c is PropertyApplicatorNode));
         }
 
+        /// <summary>Volume nodes whose children, if any, are only property applicators (supports, loads).</summary>
         public IEnumerable<GeometryNode> getVolumeLeaves()
         {
-            return getLeaves(true).Where(n => isVolumeRole(n.Role));
+            return GeometryNodeEnumerator.Where(n => n.Children.All(c => c is PropertyApplicatorNode) && isVolumeRole(n.Role));
         }
 
         public virtual IEnumerable<GeometryNode> getVolumeAndBoreholeLeaves()

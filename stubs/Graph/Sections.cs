@@ -42,6 +42,20 @@ namespace RFC
                 ParentID = o.ParentID;
             }
         }
+
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            xPropertyData.Item("ParentID", ParentID ?? "");
+            return xPropertyData;
+        }
+
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xPropertyData, xDoc);
+            string parentID = xPropertyData.Item("ParentID", "");
+            ParentID = parentID == "" ? null : parentID;
+        }
     }
 
     /// <summary>One vertical section: position (U, V), elevation Z and strike in degrees.</summary>
@@ -79,6 +93,25 @@ namespace RFC
                 Strike = o.Strike;
             }
         }
+
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            xPropertyData.Item("U", U);
+            xPropertyData.Item("V", V);
+            xPropertyData.Item("Z", Z);
+            xPropertyData.Item("Strike", Strike);
+            return xPropertyData;
+        }
+
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xPropertyData, xDoc);
+            U = xPropertyData.Item("U", U);
+            V = xPropertyData.Item("V", V);
+            Z = xPropertyData.Item("Z", Z);
+            Strike = xPropertyData.Item("Strike", Strike);
+        }
     }
 
     /// <summary>A set of sections made together; each child is a single section.</summary>
@@ -95,6 +128,36 @@ namespace RFC
         protected virtual SingleSectionData InstantiateSectionChild()
         {
             return new SingleSectionData(ID);
+        }
+
+        /// <summary>The base values, then each child section under "Sections".</summary>
+        public override XObjectElement toXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.toXML(xPropertyData, xDoc);
+            XObjectElement xSections = new XObjectElement("Sections", Sections.GetType());
+            foreach (SingleSectionData s in Sections)
+            {
+                xSections.Add(s.toXML(new XObjectElement("Section", s.GetType()), xDoc));
+            }
+            xPropertyData.Add(xSections);
+            return xPropertyData;
+        }
+
+        /// <summary>The base values, then the child sections, each made by InstantiateSectionChild.</summary>
+        public override void fromXML(XObjectElement xPropertyData, XDocumentWithMetadata xDoc)
+        {
+            base.fromXML(xPropertyData, xDoc);
+            XObjectElement xSections = xPropertyData.ObjectElement("Sections");
+            if (xSections != null)
+            {
+                Sections.Clear();
+                foreach (XObjectElement xSection in xSections.ObjectElements())
+                {
+                    SingleSectionData s = InstantiateSectionChild();
+                    s.fromXML(xSection, xDoc);
+                    Sections.Add(s);
+                }
+            }
         }
     }
 

@@ -129,6 +129,15 @@ namespace RFC
             foreach (PropertyData pd in cad_project.PropertyLibrary)
             {
                 propertyData.Add(pd);
+                // A multi-section's child sections are kept in it, not in the library.
+                foreach (SingleSectionData child in (pd as MultiSectionData)?.Sections ?? new List<SingleSectionData>())
+                {
+                    propertyData.Add(child);
+                }
+            }
+            if (project is CAD3DProject excavating)
+            {
+                propertyData.Add(excavating.ExcavatedMaterialOb());
             }
 
             ReadHeader(stream, null, out log);

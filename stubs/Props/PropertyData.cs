@@ -239,6 +239,8 @@ namespace RFC
         public ExcavationMaterial(IStagedProject project)
             : base("Excavated", Color.FromArgb(255, 255, 255, 255), EXCAVATION_MATERIAL_STRING, project)
         {
+            // Fixed, so a graph that applies it reads back to the project's own excavation material.
+            ID = EXCAVATION_MATERIAL_STRING;
         }
 
         public override object Clone()
