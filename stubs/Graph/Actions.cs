@@ -251,7 +251,8 @@ namespace RFC
                 }
                 else if (d is MultiSectionData multi)
                 {
-                    MultiSectionOperationNode op = InstantiateOperationNode(graph.External, multi.Sections);
+                    // No parent, as the reader makes it, so no volume stops being a leaf.
+                    MultiSectionOperationNode op = InstantiateOperationNode(null, multi.Sections);
                     if (op != null && op.perform())
                     {
                         _newNodes.Add(op);
