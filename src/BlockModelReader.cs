@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.ComponentModel;
 using System.Linq;
+using System.Globalization;
 
 namespace Slide3
 {
@@ -64,7 +65,7 @@ namespace Slide3
             // unparsable version fails.
             if (_shDoc.Metadata.TryGetValue("SLIDE3_BLOCK_MODEL_VERSION_LABEL", out ss))
             {
-                if (double.TryParse(ss, out version))
+                if (double.TryParse(ss, NumberStyles.Float, CultureInfo.InvariantCulture, out version))
                 {
                     if (version < 2.0)
                         return ReadBlockModelsv1(stream, out log);
