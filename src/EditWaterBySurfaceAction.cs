@@ -27,7 +27,7 @@ namespace Slide3
             _newWaterProperty = newWater;
 
             Affects.Add("Mesh", false);
-            Affects.Add("Results", false);
+            Affects.Add("Results", true);
             Affects.Add(CAD3DProject.AFFECTS_MATERIAL_OVERLAY, true);
         }
 
