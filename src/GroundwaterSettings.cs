@@ -328,7 +328,7 @@ namespace Slide3 {
 			this.is_auto_time = true;
 			this.is_add_fluid_body_force = true;
 
-			this._isAdvancedGW = false;
+			this.IsAdvancedGW = false;
 			this.AdvancedGWMethod = AdvancedGWOption.EXCESS_PORE_PRESSURE;
 			this.RapidDrawdownMethod = RapidDrawdownMethodOption.DUNCAN_WRIGHT_WONG;
 			this.UndrainedStrengthInterpolationMethod = UndrainedStrengthInterpolation.VANDENBERGE_WRIGHT;
