@@ -220,6 +220,7 @@ namespace Slide3.IO
                         }
                         catch (Exception)
                         {
+                            project = null;
                         }
                     }));
                 });
@@ -243,11 +244,13 @@ namespace Slide3.IO
                 return (false, "File is readonly and cannot be written to. Please use Save As to write to this file or change the file attributes.");
             }
 
+            bool saved = false;
+
             try
             {
                 Archiver.save_transaction_with_backup(path, (archive) =>
                 {
-                    _save_transaction(archive, project);
+                    saved = _save_transaction(archive, project);
                 });
             }
             catch (ArchiverBackupException e)
@@ -260,6 +263,11 @@ namespace Slide3.IO
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine("There was an error saving the file: " + e.Message + ". Nothing has been saved.");
                 return (false, sb.ToString());
+            }
+
+            if (!saved)
+            {
+                return (false, "There was an error saving the file.");
             }
 
             return (true, "");
