@@ -89,13 +89,13 @@ namespace Slide3
             xMultiPlanarUnit.Item("is_checked_visible", is_checked_visible);
             // Derived materials are saved under a fixed marker instead of their ID so
             // SyncMaterials can match them again after load.
-            if (material.isDerivedMaterial)
+            if (material != null && material.isDerivedMaterial)
             {
                 xMultiPlanarUnit.Item("material_id", "isDerivedMaterial");
             }
             else
             {
-                xMultiPlanarUnit.Item("material_id", material.ID);
+                xMultiPlanarUnit.Item("material_id", material != null ? material.ID : material_id);
             }
             return xMultiPlanarUnit;
         }
