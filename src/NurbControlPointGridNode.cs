@@ -27,7 +27,7 @@ namespace Slide3
         public NurbControlPointGridNode(string uid, string name, NurbControlPointGridData data, CAD3DGraph graph, bool initializeLater) :
             base(uid, name, getNewNurbGridEntity(data), null, graph, false, initializeLater)
         {
-            Role = CAD3DGraph.SURFACE_ROLE;
+            Role = CAD3DGraph.NURB_CONTROL_POINT_GRID_ROLE;
             FileLabel = "NurbCPGrid";
             applied_property = data;
             ApplyPropertyForAllStages(data);
