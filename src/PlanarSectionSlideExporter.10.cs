@@ -371,7 +371,7 @@ namespace Slide3
                     fileWriter.Write("0");
 
                 fileWriter.Write("        ");
-                fileWriter.Write(p.X.ToString() + "," + p.Y.ToString());
+                fileWriter.Write(p.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + p.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 // This fixed tail writes disc 0, A.B.I 0, visible 1 and temporary 0 for every
                 // vertex.
                 fileWriter.Write("           0              0          1          0\n");
@@ -391,7 +391,7 @@ namespace Slide3
                         fileWriter.Write("0");
 
                     fileWriter.Write("        ");
-                    fileWriter.Write(p.X.ToString() + "," + p.Y.ToString());
+                    fileWriter.Write(p.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + p.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     fileWriter.Write("           0              0          1          0\n");
                 }
             }
