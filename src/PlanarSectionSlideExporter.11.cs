@@ -58,6 +58,8 @@ namespace Slide3
             if (z1 == z2)
                 return 0;
             Vector3D i1 = Vector3D.Cross(z1, z2);
+            if (i1.Length == 0)
+                return 0;
             i1.Normalize();
 
             double dotProduct = Vector3D.Dot(i1, y2);
@@ -181,16 +183,16 @@ namespace Slide3
 
                 var filteredProperties = FilterVolumeEntitiesByMaterialType(volumeEntities, stage, excludedMaterialTypes);
                 Dictionary<PropertyData, List<PolygonWithHoles>> concatenatedPropertyContours =
-                    _propertyContours.Select(dict => dict).ToDictionary(pair => pair.Key, pair => pair.Value);
+                    _propertyContours.Select(dict => dict).ToDictionary(pair => pair.Key, pair => new List<PolygonWithHoles>(pair.Value));
 
                 // If two nodes map to the same property, the second node's contours are appended
-                // to the list added for the first, which is the node's own list.
+                // to the list added for the first, which is a copy of the node's list.
                 foreach ((PropertyData key, var value) in filteredProperties)
                 {
                     if (concatenatedPropertyContours.ContainsKey(key))
                         concatenatedPropertyContours[key].AddRange(value);
                     else
-                        concatenatedPropertyContours.Add(key, value);
+                        concatenatedPropertyContours.Add(key, new List<PolygonWithHoles>(value));
                 }
                 return concatenatedPropertyContours;
             }
@@ -206,10 +208,14 @@ namespace Slide3
                     Dictionary<PropertyData, List<PolygonWithHoles>> propContours = new Dictionary<PropertyData, List<PolygonWithHoles>>();
                     foreach (KeyValuePair<GeometryNode, List<PolygonWithHoles>> kvp in gnContours)
                     {
-                        // Only the first node seen for a property is kept. Later nodes with the
-                        // same property give no boundaries here.
-                        if (kvp.Key.AppliedProperties.TryGetValue(stage, out var property) && !propContours.ContainsKey(property))
-                            propContours.Add(property, kvp.Value);
+                        // Contours of all nodes with the same property are gathered into one list
+                        // for that property.
+                        if (kvp.Key.AppliedProperties.TryGetValue(stage, out var property))
+                        {
+                            if (!propContours.ContainsKey(property))
+                                propContours.Add(property, new List<PolygonWithHoles>());
+                            propContours[property].AddRange(kvp.Value);
+                        }
                     }
 
                     return propContours;
@@ -240,12 +246,12 @@ namespace Slide3
                     .Where(pair =>
                     {
                         var maybeMaterial = GetMaterial(pair.Key);
-                        return !IsExcluded(maybeMaterial);
+                        return pair.Key.AppliedProperties.TryGetValue(stage, out _) && !IsExcluded(maybeMaterial);
                     })
                     .Select(pair =>
                     {
-                        // A node without a property for this stage passes the filter, because a
-                        // null material is not excluded, so this indexer then throws.
+                        // A node without a property for this stage is removed by the filter, so
+                        // this indexer always finds one.
                         var property = pair.Key.AppliedProperties[stage];
                         return (property, pair.Value);
                     });
