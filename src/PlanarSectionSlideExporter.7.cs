@@ -256,7 +256,10 @@ namespace Slide3
 						var beddingMat = _lstMaterialsToExport.FirstOrDefault(m => m.ID == beddingEntry.MaterialID);
 
 						if (baseMat == null || beddingMat == null)
+						{
+							iMaterialIndex++;
 							continue;
+						}
 						// need to check the beddingEntry - so we can properly consume the strictly planar or no planar and nothing functions (baseMat), right now we only support the shear-normal and c-phi in both cases, but might as well
 						// be general and output this data since Slice and Slide can handle all material combos really
 						if ((baseMat.StrengthType == MaterialStrengthType.SHEAR_NORMAL_FUNCTION || baseMat.StrengthType == MaterialStrengthType.C_PHI_FUNCTION) &&
