@@ -173,14 +173,16 @@ namespace Slide3
             List<Point3D> cloudPts = _exportedWaterGrid.points.Select(p => new Point3D(p.X, p.Y, p.Z)).ToList();
             RFCFastPointCloud pointCloudsInSeparateGroundwater = new RFCFastPointCloud(cloudPts, _project.SlideModelGraph.GlobalOffset);
 
-            var vol = (pointCloudsInSeparateGroundwater.BoxMax.X - pointCloudsInSeparateGroundwater.BoxMin.X)
-            * (pointCloudsInSeparateGroundwater.BoxMax.Y - pointCloudsInSeparateGroundwater.BoxMin.Y)
-            * (pointCloudsInSeparateGroundwater.BoxMax.Z - pointCloudsInSeparateGroundwater.BoxMin.Z);
+            var extents = new[] {
+                pointCloudsInSeparateGroundwater.BoxMax.X - pointCloudsInSeparateGroundwater.BoxMin.X,
+                pointCloudsInSeparateGroundwater.BoxMax.Y - pointCloudsInSeparateGroundwater.BoxMin.Y,
+                pointCloudsInSeparateGroundwater.BoxMax.Z - pointCloudsInSeparateGroundwater.BoxMin.Z }.Where(d => d > 0).ToArray();
+            var vol = extents.Aggregate(1.0, (a, d) => a * d);
 
-            // Cell edge = cube root of (bounding-box volume / sample count), so the 2D grid
-            // spacing matches the average 3D sample density. Example: a 100 x 100 x 10 box with
+            // Cell edge = n-th root of (bounding-box measure over the n non-flat axes / sample count),
+            // so the 2D grid spacing matches the average sample density. Example: a 100 x 100 x 10 box with
             // 1000 samples gives a spacing of cube root of 100, about 4.64.
-            var newSize = Math.Pow(vol / _exportedWaterGrid.points.Count, 1.0 / 3.0);
+            var newSize = extents.Length > 0 ? Math.Pow(vol / _exportedWaterGrid.points.Count, 1.0 / extents.Length) : 0.0;
             double lenX = newSize, lenY = newSize;
             // Truncation drops any partial cell at the max edge. A 2D span smaller than one cell
             // still yields one column and one row, so the grid is never empty.
@@ -374,9 +376,9 @@ namespace Slide3
                             if (EntityOperators.MeshUtility.IsOnFaceEdge(givenPt, mesh.Vertices, mesh.Triangles, ref pointIndex, ref closestPt))
                             {
                                 // Edge case: the point lies on a mesh edge. This picks, from the
-                                // triangles not using pointIndex, the one with the smallest vertex
+                                // triangles using pointIndex, the one with the smallest vertex
                                 // index sum.
-                                var pts = mesh.Triangles.Where(tri => !(tri.V1 == pointIndex || tri.V2 == pointIndex || tri.V3 == pointIndex)).ToList();
+                                var pts = mesh.Triangles.Where(tri => (tri.V1 == pointIndex || tri.V2 == pointIndex || tri.V3 == pointIndex)).ToList();
                                 var ind = pts.FirstOrDefault();
                                 foreach (var tri in pts)
                                 {
