@@ -117,9 +117,9 @@ namespace Slide3
                 {
                     LoadGeometryNode loadNode = geomNode as LoadGeometryNode;
                     LoadOperationNode loadOpNode = loadNode?.ParentOperation as LoadOperationNode;
-                    // loadOpNode is dereferenced here without a null check, so the null test on it
-                    // below does not protect this line.
-                    SlideLoadConditions loadProp = loadOpNode.AppliedProperty as SlideLoadConditions;
+                    // A null loadOpNode gives a null loadProp here, and the null test below then
+                    // skips the entry.
+                    SlideLoadConditions loadProp = loadOpNode?.AppliedProperty as SlideLoadConditions;
 
                     List<LoadPoint> loadPoints = null;
 
