@@ -23,6 +23,7 @@ namespace Slide3
     {
       pointValue.Clear();
       pointGeometry.Clear();
+      _summaryStats = null;
 
       if (reader.SeekToSection("safety map"))
       {
@@ -100,7 +101,7 @@ namespace Slide3
     }
 
     /// <summary>
-    /// Computed once and then cached. A later read_data does not reset the cache.
+    /// Computed once and then cached. A later read_data resets the cache.
     /// </summary>
     public SummaryStatistics GetSummaryStats()
     {
