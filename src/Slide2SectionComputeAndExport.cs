@@ -303,9 +303,9 @@ namespace Slide3 {
                     if (scenarioIDtoFileNameDict.ContainsKey(sectionData.sectionExportID)) {
                         sectionData.ResultFileName = scenarioIDtoFileNameDict[sectionData.sectionExportID];
 
-                        // Results are looked up in the default results folder instead of beside
-                        // the computed file.
-                        string zipFileLocation1 = Slide2SectionComputeAndExport.GetDefaultSlide2ComputeResultsFolder(_slideProject, bCreateDirectory: false);
+                        // Results are looked up in the folder named after the computed file,
+                        // beside it.
+                        string zipFileLocation1 = Path.Combine(Path.GetDirectoryName(_computedFile), Path.GetFileNameWithoutExtension(_computedFile));
                         string zipFileLocation = zipFileLocation1 + "\\" + sectionData.ResultFileName;
 
                         sectionData.RefreshResults(zipFileLocation);
