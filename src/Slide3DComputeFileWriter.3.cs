@@ -401,11 +401,9 @@ namespace Slide3
                     {
                         int altMatIndex = usedSolidMaterials.IndexOf(altMat);
 
-                        // Index 0 is never written, so an alternate that is the first used
-                        // material emits no alternate_mat_index even though use_alternate_strength
-                        // is 1. When written, the index is zero-based, unlike the one-based soil
+                        // The index is zero-based, unlike the one-based soil
                         // numbers; for the third used material it prints 2, not 3.
-                        if (altMatIndex > 0)
+                        if (altMatIndex >= 0)
                         {
                             strLine = strLine + " alternate_mat_index: " + altMatIndex.ToString();
                         }
