@@ -271,15 +271,17 @@ namespace Slide3
                                 // so the entity is offset as a whole first instead of per vertex.
                                 var entwphysics = fsn.GeomGraph.ApplyGlobalOffset(fsn.CleanEntity, true);
                                 Mesh msh = Geometer.ConvertToMesh(entwphysics, null, false, true);
-                                // The normal stays at zero when no plane can be fitted to the
-                                // mesh.
+                                // The point and normal stay at zero when no plane can be fitted
+                                // to the mesh.
                                 Vector3D normal = new Vector3D();
+                                Point3D origin = new Point3D();
                                 Plane pl = Custom.GetPlane(msh);
                                 if (pl != null)
                                 {
                                     normal.X = pl.Equation.X; normal.Y = pl.Equation.Y; normal.Z = pl.Equation.Z;
+                                    origin = pl.Origin;
                                 }
-                                fw.WriteLine("\tPoint: " + pl.Origin.X.ToString() + ", " + pl.Origin.Y.ToString() + ", " + pl.Origin.Z.ToString());
+                                fw.WriteLine("\tPoint: " + origin.X.ToString() + ", " + origin.Y.ToString() + ", " + origin.Z.ToString());
                                 fw.WriteLine("\tNormal: " + normal.X.ToString() + ", " + normal.Y.ToString() + ", " + normal.Z.ToString());
                                 fw.WriteLine("\tIsTangent: " + (fss.IsTangent ? 1 : 0).ToString());
                             }
