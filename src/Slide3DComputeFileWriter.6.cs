@@ -26,9 +26,17 @@ namespace Slide3
 
       fw.WriteLine("");
       fw.WriteLine("weak layer surfaces:");
-      // The count covers only layers not suppressed in the first stage. It has to match the number
-      // of "weaklayer" entries the loop below writes.
-      fw.WriteLine("\tnumweaklayers: " + allWeakLayerSurfaces.Where(item => (item.AppliedProperties[firstStage] as WeakLayerSurfaceData).Suppress == false).Count().ToString());
+      // The count covers only layers whose current property is present and not suppressed. It has
+      // to match the number of "weaklayer" entries the loop below writes.
+      fw.WriteLine("\tnumweaklayers: " + allWeakLayerSurfaces.Where(item =>
+      {
+        WeakLayerSurfaceData props = null;
+        if ((item as WeakLayerSurfaceGeometryNode) != null)
+          props = (item as WeakLayerSurfaceGeometryNode).current_property;
+        else if ((item as WeakLayerSurfaceByLocationNode) != null)
+          props = (item as WeakLayerSurfaceByLocationNode).current_property;
+        return props != null && props.Suppress == false;
+      }).Count().ToString());
 
       foreach (var item in allWeakLayerSurfaces)
       {
