@@ -249,7 +249,7 @@ namespace Slide3
 
             // When this test holds, every point is rotated about the first point by the angle
             // between the fitted normal and +Z.
-            if (Vector3D.Dot(target_normal, current_normal) == 0)
+            if (Math.Abs(Vector3D.Dot(target_normal, current_normal)) < 1.490116119385e-08)
             {
                 isRotated = true;
 
