@@ -54,8 +54,8 @@ namespace Slide3
         /// <param name="other">The object to be copied.</param>
         public SlideFunctionLibrary(SlideFunctionLibrary other)
         {
-            // Goes through copyFrom, so _proj stays unset in a copy; later anisotropic defaults or
-            // loads on the copy receive a null project.
+            // Takes the project from the other library, then copies the functions through copyFrom.
+            _proj = other._proj;
             copyFrom(other);
         }
 
@@ -88,37 +88,37 @@ namespace Slide3
         /// </summary>
         public int get_index_of_function(string function_id, bool suppress_assert = false)
         {
-            // Reads the fields directly, not the properties, so after restoreDefaults these loops
-            // throw on the nulled collections.
-            for (int i = 0; i < _shearNormalFunctions.Count; i++)
+            // Reads the fields directly, not the properties, so after restoreDefaults a nulled
+            // collection is skipped rather than rebuilt.
+            for (int i = 0; _shearNormalFunctions != null && i < _shearNormalFunctions.Count; i++)
             {
                 if (_shearNormalFunctions[i].UUID == function_id)
                 {
                     return i;
                 }
             }
-            for (int i = 0; i < _cPhiFunctions.Count; i++)
+            for (int i = 0; _cPhiFunctions != null && i < _cPhiFunctions.Count; i++)
             {
                 if (_cPhiFunctions[i].UUID == function_id)
                 {
                     return i;
                 }
             }
-            for (int i = 0; i < _discreteFunctions.Count; i++)
+            for (int i = 0; _discreteFunctions != null && i < _discreteFunctions.Count; i++)
             {
                 if (_discreteFunctions[i].UUID == function_id)
                 {
                     return i;
                 }
             }
-            for (int i = 0; i < _generalizedAnisotropicFunctions.Count; i++)
+            for (int i = 0; _generalizedAnisotropicFunctions != null && i < _generalizedAnisotropicFunctions.Count; i++)
             {
                 if (_generalizedAnisotropicFunctions[i].UUID == function_id)
                 {
                     return i;
                 }
             }
-            for (int i = 0; i < _userDefinedSupportFunctions.Count; i++)
+            for (int i = 0; _userDefinedSupportFunctions != null && i < _userDefinedSupportFunctions.Count; i++)
             {
                 if (_userDefinedSupportFunctions[i].UUID == function_id)
                 {
@@ -126,7 +126,7 @@ namespace Slide3
                 }
             }
             // The block model is a single function, so a match always reports index 0.
-            if (_blockModelFunction.UUID == function_id)
+            if (_blockModelFunction != null && _blockModelFunction.UUID == function_id)
             {
                 return 0;
             }
@@ -431,8 +431,8 @@ namespace Slide3
                 if (_generalizedAnisotropicFunctions == null)
                 {
                     _generalizedAnisotropicFunctions = new ObservableCollection<GeneralizedAnisotropicStrengthFunction>();
-                    // Uses the _proj field, which is null in a library made by the copy
-                    // constructor.
+                    // Uses the _proj field, which the copy constructor takes from the other
+                    // library.
                     _generalizedAnisotropicFunctions.Add(new GeneralizedAnisotropicStrengthFunction(_proj));
                 }
                 return _generalizedAnisotropicFunctions;
