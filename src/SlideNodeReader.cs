@@ -37,13 +37,13 @@ namespace Slide3
 
             // The base reader gets the first chance. If it builds the node, the same Arxive step
             // used at the end of this method is applied to that node, and the base reader's skip
-            // flag is returned as the result.
+            // flag is passed on through skipNode.
             if (base.ReadNode(nodeType, out newn, out skipNode, out parents, out children, readArgs))
             {
                 if(newn is GeometryNode)
                     ((newn as GeometryNode).AppliedProperties).Arxive();
 
-                return skipNode;
+                return true;
             }
 
             // From here on, a node is kept unless one of the cases below sets the flag again.
@@ -1301,9 +1301,9 @@ namespace Slide3
                     if (stages.Contains(prop.Item1))
                     {
                         n.ApplyProperty(stages[prop.Item1], prop.Item2 == "NULL_{4E4F892B-E902-400B-9928-326F1F8D3D55}" ? null : this.propertyData[prop.Item2]);
-                        // The NULL_ marker is also looked up here. The cast yields null for other
+                        // The NULL_ marker gives null here. The cast yields null for other
                         // data types, which leaves the parameters unchanged.
-                        UserDefinedSurfaceData udrs = this.propertyData[prop.Item2] as UserDefinedSurfaceData;
+                        UserDefinedSurfaceData udrs = prop.Item2 == "NULL_{4E4F892B-E902-400B-9928-326F1F8D3D55}" ? null : this.propertyData[prop.Item2] as UserDefinedSurfaceData;
                         if (udrs != null)
                             n.surface_params = udrs;
                     }
