@@ -63,13 +63,15 @@ namespace Slide3
         }
 
         /// <summary>
-        /// The copy keeps only name, colour and property type; the surface results and method are
-        /// not carried over, so a clone holds a null result.
+        /// The copy keeps name, colour and property type, and shares the surface results and
+        /// method of the source.
         /// </summary>
         public SurfaceResultsData(SurfaceResultsData w)
             : base(w.Name, w.Colour, w.PropertyType, null)
         {
             FileLabel = GetName();
+            _surface_results = w._surface_results;
+            _method = w._method;
         }
         public override string GetContextIndependentIconPath()
         {
@@ -84,8 +86,7 @@ namespace Slide3
         }
 
         /// <summary>
-        /// Goes through the copy constructor, so the clone has no surface results and any result
-        /// getter on it would dereference null.
+        /// Goes through the copy constructor, so the clone shares the surface results and method.
         /// </summary>
         public override object Clone()
         {
