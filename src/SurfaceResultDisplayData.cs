@@ -158,7 +158,7 @@ namespace Slide3
 
             set
             {
-                if (_fosFontType != value)
+                if (_fosFontType != value || (value != null && _fosFontTypeStr != value.ToString()))
                 {
                     _fosFontType = value;
                     // Keeps the string in step with the family, because the getter and toXML both
