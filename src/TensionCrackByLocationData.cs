@@ -109,6 +109,7 @@ namespace Slide3
 
       // The list is cleared and filled again instead of being replaced, so views bound to this
       // collection keep their reference.
+      if (points_ == null) { points_ = new ObservableCollection<Point3D>(); }
       points.Clear();
       foreach (Point3D p in o.points) { points.Add(p); }
 
