@@ -51,8 +51,8 @@ namespace Slide3
             return "Multiplanar Surface";
         }
         /// <summary>
-        /// Coefficient lists are shared with the source by reference, so planes added to either
-        /// show in both.
+        /// Coefficient lists are copied from the source, so planes added to either later
+        /// stay in that one only.
         /// </summary>
         public override void copyProperties(RFC.PropertyData other)
         {
@@ -60,10 +60,10 @@ namespace Slide3
             if (!(other is UserDefinedInfPlanesData)) { return; }
             UserDefinedInfPlanesData o = other as UserDefinedInfPlanesData;
             Center = o.Center;
-            planeA = o.planeA;
-            planeB = o.planeB;
-            planeC = o.planeC;
-            planeD = o.planeD;
+            planeA = new List<double>(o.planeA);
+            planeB = new List<double>(o.planeB);
+            planeC = new List<double>(o.planeC);
+            planeD = new List<double>(o.planeD);
             numplanes = o.numplanes;
         }
 
