@@ -68,8 +68,8 @@ namespace Slide3
             return "NURBS Surface";
         }
         /// <summary>
-        /// Lists are assigned by reference, so the copy and the source share one control net,
-        /// weight list, knot lists and cutting surfaces; editing one edits both. isDefined is not
+        /// Lists are copied into new lists, so the copy and the source each hold their own control
+        /// net, weight list, knot lists and cutting surface list. isDefined is not
         /// copied.
         /// </summary>
         public override void copyProperties(RFC.PropertyData other)
@@ -86,11 +86,11 @@ namespace Slide3
             m_size = o.m_size;
             n_size = o.n_size;
             UDsurfType = o.UDsurfType;
-            cnet = o.cnet;
-            cnet_weights = o.cnet_weights;
-            u_knots = o.u_knots;
-            v_knots = o.v_knots;
-            csurfs = o.csurfs;
+            cnet = new List<Point3D>(o.cnet);
+            cnet_weights = new List<double>(o.cnet_weights);
+            u_knots = new List<double>(o.u_knots);
+            v_knots = new List<double>(o.v_knots);
+            csurfs = new List<NurbsCuttingSurfaceGeom>(o.csurfs);
         }
         public override void fromXML(RFC.XObjectElement xUDSData, RFC.XDocumentWithMetadata xDoc)
         {
