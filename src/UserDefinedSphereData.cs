@@ -52,13 +52,12 @@ namespace Slide3
       if (!(other as UserDefinedSphereData == null))
       {
         UserDefinedSphereData o = other as UserDefinedSphereData;
-        // The points are assigned, not copied, so the source and the copy hold the same Point3D
-        // objects.
-        p1 = o.p1;
-        p2 = o.p2;
-        p3 = o.p3;
-        p4 = o.p4;
-        Center = o.Center;
+        // The points are copied, so the source and the copy hold separate Point3D objects.
+        p1 = o.p1?.Clone() as Point3D;
+        p2 = o.p2?.Clone() as Point3D;
+        p3 = o.p3?.Clone() as Point3D;
+        p4 = o.p4?.Clone() as Point3D;
+        Center = o.Center?.Clone() as Point3D;
         radius = o.radius;
         sphereType = o.sphereType;
         UDsurfType = o.UDsurfType;
