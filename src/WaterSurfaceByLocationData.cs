@@ -26,7 +26,7 @@ namespace Slide3
                 old_water_properties.Add(o);
 
             Affects.Add("Mesh", false);
-            Affects.Add("Results", false);
+            Affects.Add("Results", true);
             Affects.Add(CAD3DProject.AFFECTS_MATERIAL_OVERLAY, true);
         }
 
