@@ -67,11 +67,12 @@ namespace Slide3
             base.copyProperties(other);
             if (!(other is UserDefinedEllipsoidData)) { return; }
             UserDefinedEllipsoidData o = other as UserDefinedEllipsoidData;
-            p1 = o.p1;
-            p2 = o.p2;
-            p3 = o.p3;
-            p4 = o.p4;
-            Center = o.Center;
+            // The points are copied, so the source and the copy hold separate Point3D objects.
+            p1 = o.p1?.Clone() as Point3D;
+            p2 = o.p2?.Clone() as Point3D;
+            p3 = o.p3?.Clone() as Point3D;
+            p4 = o.p4?.Clone() as Point3D;
+            Center = o.Center?.Clone() as Point3D;
             axis1 = o.axis1;
             axis2 = o.axis2;
             axis3 = o.axis3;
