@@ -38,7 +38,7 @@ namespace Slide3
             }
 
             Affects.Add("Mesh", false);
-            Affects.Add("Results", false);
+            Affects.Add("Results", true);
             Affects.Add(CAD3DProject.AFFECTS_MATERIAL_OVERLAY, true);
         }
 
