@@ -37,6 +37,8 @@ namespace Slide3
             // The results folder is built from the model's directory, which a bare file name lacks.
             paths = paths.ConvertAll(Path.GetFullPath);
 
+            // Model, engine and 2-D files hold numbers with a decimal point, whatever the machine's locale.
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             AppData.Generator = SlideAppDataGenerator.Instance;
             ILongActionHandler handler = new LongActionHandler();
 
