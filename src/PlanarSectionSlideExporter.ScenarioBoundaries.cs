@@ -26,10 +26,10 @@ namespace Slide3 {
             var otherBoundaries = new List<List<Point>>();
 
             // export water surface
-            var weakestLayers =
+            var waterSurfaces =
                 CollectGeometriesByRole(gnToContoursDict, CAD3DGraph.WATERSURFACE_ROLE);
-            var weakestLayerTuples = ConvertContoursToLstPts(weakestLayers, propertyBoundaries);
-            AddToOtherBoundaries(ref otherBoundaries, weakestLayerTuples);
+            var waterSurfaceTuples = ConvertContoursToLstPts(waterSurfaces, propertyBoundaries);
+            AddToOtherBoundaries(ref otherBoundaries, waterSurfaceTuples);
 
             // export of external boundaries
             var externalRoles = new List<string> { CAD3DGraph.RESULT_ROLE };
@@ -191,13 +191,13 @@ namespace Slide3 {
 
             writeSucceeded &= WriteSideForceFunction(fileWriter);
 
-            writeSucceeded &= WriteMaterialsScenario(fileWriter, weakestLayerTuples, anisoSurfaces);
+            writeSucceeded &= WriteMaterialsScenario(fileWriter, waterSurfaceTuples, anisoSurfaces);
             writeSucceeded &= Write3DSectionalInfo(fileWriter, scenario);
             writeSucceeded &= WriteDesignStandards(fileWriter);
             writeSucceeded &= WriteProbabilityAnalysis(fileWriter);
             writeSucceeded &= WriteVertices(fileWriter, verticesDictionary);
             writeSucceeded &= WriteCells(fileWriter, cellList);
-            writeSucceeded &= WriteGroundwater(fileWriter, weakestLayerTuples, verticesDictionary, externalBoundary, scenario);
+            writeSucceeded &= WriteGroundwater(fileWriter, waterSurfaceTuples, verticesDictionary, externalBoundary, scenario);
             writeSucceeded &= WriteTensionCracks(fileWriter, clippedTensionCracks);
             writeSucceeded &= WriteGenAnisoAdvancedOptions(fileWriter);
             writeSucceeded &= WriteAnisotropicSurfaces(fileWriter, anisoSurfaces, verticesDictionary, scenario);
