@@ -19,8 +19,6 @@ namespace Slide3
     /// </summary>
     void write_weak_layer_surfaces()
     {
-      var stagedProject = project as StagedProject;
-      var firstStage = stagedProject.Stages.First();
       if (allWeakLayerSurfaces.Count == 0)
         return;
 
