@@ -120,12 +120,12 @@ namespace Slide3
                         // _external_cuts already holds.
                         if (proj.CachedResults.GlobalMinResultsMM.Any())
                         {
-                            // Each method key holds one entry per mode index. The Count checks
-                            // assume the indices are filled from 0 upward without gaps.
+                            // Each method key holds one entry per mode index, in whatever
+                            // order the modes are computed.
                             if (proj.CachedResults.CutEntitiesMMO.ContainsKey(key) && 
-                                proj.CachedResults.CutEntitiesMMO[key].Count > MMO_Index &&
+                                proj.CachedResults.CutEntitiesMMO[key].ContainsKey(MMO_Index) &&
                                 proj.CachedResults.StampMeshesMMO.ContainsKey(key) && 
-                                proj.CachedResults.StampMeshesMMO[key].Count > MMO_Index)
+                                proj.CachedResults.StampMeshesMMO[key].ContainsKey(MMO_Index))
                             {
                                 _external_cuts = proj.CachedResults.CutEntitiesMMO[key][MMO_Index];
                             }
