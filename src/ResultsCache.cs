@@ -358,6 +358,7 @@ namespace Slide3
             else compute_crc = ComputeCRC;
 
             var resfile = Results.getEngineCRCFilename(BaseFileName);
+            uint results_crc = 0;
             // READ RESULT FILE CRC
             if (compute_crc != 0 && File.Exists(resfile))
             {
@@ -369,7 +370,7 @@ namespace Slide3
                         // optionally, the engine version on its second; without the second line
                         // ResultsVersion keeps its previous value.
                         string result_line = reader.ReadLine();
-                        ResultsCRC = System.Convert.ToUInt32(result_line);
+                        ResultsCRC = results_crc = System.Convert.ToUInt32(result_line);
                         if (!reader.EndOfStream)
                         {
                             result_line = reader.ReadLine();
@@ -379,9 +380,10 @@ namespace Slide3
                 }
                 catch (Exception) { }
             }
-            // Results count as available only when both CRCs were read and are nonzero and equal;
-            // a zero from a missing or unparsable file always means "not available".
-            return compute_crc != 0 && ResultsCRC != 0 && compute_crc == ResultsCRC;
+            // Results count as available only when both CRCs were read by this call and are
+            // nonzero and equal; a zero from a missing or unparsable file always means "not
+            // available".
+            return compute_crc != 0 && results_crc != 0 && compute_crc == results_crc;
         }
 
         /// <summary>
@@ -1510,10 +1512,10 @@ namespace Slide3
         public void ReadInsetCuts(Results.AnalysisMethod method, out string log, int mmo_index = -1)
         {
             log = null;
-            // Cuts already loaded are not reread; the multi-minimum check is by count, not by key,
-            // so it assumes indices are filled in order.
+            // Cuts already loaded are not reread; a multi-minimum entry is looked up by its mode
+            // index.
             if (mmo_index==-1 && _cutEntities.ContainsKey(method) ||
-                mmo_index>-1 && _cutEntitiesMMO.ContainsKey(method) && _cutEntitiesMMO[method].Count>mmo_index)
+                mmo_index>-1 && _cutEntitiesMMO.ContainsKey(method) && _cutEntitiesMMO[method].ContainsKey(mmo_index))
                 // aready loaded
                 return;
 
