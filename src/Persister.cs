@@ -191,7 +191,9 @@ namespace Slide3
                                                 bw.LongActionHandler.KeepAlive(1000);
                                             }
                                         }
-                                        catch (Exception) {
+                                        catch (Exception ex) {
+                                            longActionLog = $"Could not read \"{ orig_file_loc }\"\n\nSystem returned the following error:\n{ ex.Message }";
+                                            project = null;
                                         }
                                     }
                                 }
