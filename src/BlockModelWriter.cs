@@ -88,8 +88,15 @@ namespace Slide3
             _shDoc = new SerialHierarchicalDocumentWithMetadata();
             _shRootObject = _shDoc.beginSave(stream, SLIDE_MODEL_BLOCK_MODEL_FILE_ROOT_LABEL, ref log);
             // Writes the model count, 0 or 1. The readers loop that many times, so at most one
-            // model is stored.
-            _shRootObject.Write(project.functionLibrary.HasBlockModels() ? 1 : 0);
+            // model is stored, and only one whose materials are in the library, as WriteBody
+            // writes it.
+            bool hasModel = project.functionLibrary.HasBlockModels();
+            if (hasModel)
+            {
+                project.functionLibrary.BlockModelFunction.CreateMaterialDictionary(project.MaterialsLibrary.OfType<MaterialData>().ToList());
+                hasModel = project.functionLibrary.BlockModelFunction.MatDataList.Count > 0;
+            }
+            _shRootObject.Write(hasModel ? 1 : 0);
             // Version 2.0 sends readers to the format that uses separate archive entries.
             _shDoc.addVersionMetadata("SLIDE3_BLOCK_MODEL_VERSION_LABEL", 2.0, "F3");
         }
@@ -120,8 +127,7 @@ namespace Slide3
                   var currentBlockModelFunction = project.functionLibrary.BlockModelFunction;
 
                   // When there is no function, or it has no blocks or materials, nothing is
-                  // written after the count. The count may still say 1, and the reader then fails
-                  // on the missing node.
+                  // written after the count, which WriteHeader then set to 0.
                   if (currentBlockModelFunction == null)
                   {
                       return;
@@ -159,6 +165,7 @@ namespace Slide3
                   Slide3BlockModel.FileWriterHelper.WriteBlockModel
                     (currentBlockModelFunction.BlockModelNew, tempFileName, dict);
                   archive.create_file_from_file(uuid, tempFileName);
+                  File.Delete(tempFileName);
                   if (bw != null)
                   {
                       bw.ReportProgress(100);
