@@ -182,11 +182,9 @@ namespace Slide3 {
             IList<SlideAnalysisTypes> analysisTypes = new List<SlideAnalysisTypes>();
             for (int i = 0; i < numAnalysisTypes; ++i) {
                 string analysisType = slideResultReader.ReadLine();
-                // Names that map to NONE are dropped, so the returned list can be shorter than
-                // numAnalysisTypes. Later FS columns are indexed by position in this list.
-                if (analysisType.ToAnalysisType() != SlideAnalysisTypes.None) {
-                    analysisTypes.Add(analysisType.ToAnalysisType());
-                }
+                // Names that map to None are kept in place, because later FS columns are indexed
+                // by position in this list; their FS values are not stored.
+                analysisTypes.Add(analysisType.ToAnalysisType());
             }
             return analysisTypes;
         }

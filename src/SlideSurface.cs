@@ -216,9 +216,9 @@ namespace Slide3
 				AnalysisTypeToFS = new Dictionary<SlideAnalysisTypes, double>();
 			}
 			// Dictionary.Add throws on a key that is already present, so each method may hold only
-			// one factor of safety. Loading two entries that both map to None, such as two unknown
-			// labels, fails here.
-			AnalysisTypeToFS.Add(type, FS);
+			// one factor of safety. None, an unknown label, holds none.
+			if (type != SlideAnalysisTypes.None)
+				AnalysisTypeToFS.Add(type, FS);
 		}
 
 		public void SetCenter(double xc, double yc) {
