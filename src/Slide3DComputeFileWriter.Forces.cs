@@ -268,10 +268,13 @@ namespace Slide3
                                                     break;
                                                 case LoadConditions.LoadType.non_uniform:
                                                     Point3D ep1 = pt1; Point3D ep2 = pt2;
-                                                    // Only the first two load points are read, as the
-                                                    // start and end magnitudes of the edge. The load
-                                                    // needs at least two points or this indexing throws.
-                                                    double edgeStart = (cond.Load as NonUniformLoad).Points[0].Magnitude, edgeEnd = (cond.Load as NonUniformLoad).Points[1].Magnitude;
+                                                    // Each end of the edge takes the load stored for its
+                                                    // vertex, as faces and vertices do. An end with none
+                                                    // takes the first or second load point's magnitude,
+                                                    // so the load needs at least two points.
+                                                    double edgeStart, edgeEnd;
+                                                    if (!pts_load_dict.TryGetValue(pts[nid][0], out edgeStart)) edgeStart = (cond.Load as NonUniformLoad).Points[0].Magnitude;
+                                                    if (!pts_load_dict.TryGetValue(pts[nid][1], out edgeEnd)) edgeEnd = (cond.Load as NonUniformLoad).Points[1].Magnitude;
                                                     for (int i = 0; i < temp.Count(); ++i)
                                                     {
                                                         //* Calculate load on each vertex for an edge that has two endpoints. Use ratio to edge length
