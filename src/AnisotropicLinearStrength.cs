@@ -104,12 +104,13 @@ namespace Slide3
         }
 
         /// <summary>
-        /// None of the seven fields is converted here: the angles have no unit, and C1 and C2 keep
-        /// their stored numbers across a unit change.
+        /// Only the cohesions C1 and C2 are converted; the angles have no unit.
         /// </summary>
         public override void ConvertToUnit(Units oldUnit, Units newUnit)
         {
             base.ConvertToUnit(oldUnit, newUnit);
+            C1 = Units.SpecialConversions(_c1, oldUnit, newUnit, Unit.UnitType.PRESSURE);
+            C2 = Units.SpecialConversions(_c2, oldUnit, newUnit, Unit.UnitType.PRESSURE);
         }
 
         /// <summary>

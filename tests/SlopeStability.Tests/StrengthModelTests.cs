@@ -66,5 +66,15 @@ namespace SlopeStability.Tests
             Assert.Equal(0.5, meanStress.PlasticStrain);
             Assert.Equal(0.025, meanStress.MeanStress);
         }
+
+        [Fact]
+        public void AnisotropicLinearCohesionsAreConvertedOnAUnitChange()
+        {
+            var strength = new AnisotropicLinearStrength(null) { C1 = 25, C2 = 50, Phi1 = 30 };
+            strength.ConvertToUnit(KiloPascal, MegaPascal);
+            Assert.Equal(0.025, strength.C1);
+            Assert.Equal(0.05, strength.C2);
+            Assert.Equal(30, strength.Phi1);
+        }
     }
 }
